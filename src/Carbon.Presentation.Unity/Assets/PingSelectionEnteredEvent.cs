@@ -1,0 +1,27 @@
+using System.Runtime.CompilerServices;
+using Carbon.Core;
+using Carbon.Core.Events;
+using UnityEngine.EventSystems;
+
+namespace Carbon.Presentation.Unity {
+    /// <summary>
+    /// An event that is triggered when a ping selection enters another input field
+    /// </summary>
+    public sealed class PingSelectionEnteredEvent : SynchronousEvent<PingSelectionEnteredEvent> {
+        /// <summary>
+        /// Retrieve an OS friendly/GC managed event from the <see cref="SynchronousEvent{PingSelectionEnteredEvent}"/> cache or from the OS heap if it does not have any left in the cache.
+        /// </summary>
+        [MethodImpl(Optimization.Inline)]
+        public static PingSelectionEnteredEvent GetEvent() {
+            PingSelectionEnteredEvent evt = SynchronousEvent<PingSelectionEnteredEvent>.GetEvent();
+            return evt;
+        }
+
+        /// <summary>
+        /// Releases the event
+        /// </summary>
+        [MethodImpl(Optimization.Inline)]
+        protected override void OnEventReleased() {
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System.Runtime.CompilerServices;
+using Carbon.Attributes;
+using Carbon.Audio;
+using Carbon.Core;
+
+namespace Carbon.Presentation.Unity.Data
+{
+    [AttributeType]
+    public class AudioParameterControlSourceReceiver : AudioRtpcProviderBase
+    {
+        public enum ReceiverType
+        {
+            Nearest,
+            Count
+        }
+
+        Audio.WwiseObjectIDWrapper m_Parameter;
+        ReceiverType m_Type;
+
+        [PropertyMetadata(true, "ParameterIn", "Audio", Description = "The parameter this receiver receives from Control Sources")]
+        [Audio.AudioAssetType(AudioAssetTypes.Rtpc)]
+        public Audio.WwiseObjectIDWrapper ParameterIn
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return m_Parameter;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                m_Parameter = value;
+            }
+        }
+
+        [PropertyMetadata(true, "Receiver Type", "Audio", Description = "How this receiver determines which controller(s) to receive from")]
+        public ReceiverType Type
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return m_Type;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                m_Type = value;
+            }
+        }
+    }
+}

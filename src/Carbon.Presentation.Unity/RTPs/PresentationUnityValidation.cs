@@ -1,0 +1,6 @@
+namespace Carbon.Presentation.Unity
+{
+    public static class PresentationUnityValidation
+    {
+    }
+}

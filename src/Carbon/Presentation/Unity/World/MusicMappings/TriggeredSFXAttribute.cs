@@ -1,0 +1,49 @@
+using Carbon.Audio;
+using Carbon.Core;
+
+using System.Runtime.CompilerServices;
+
+public sealed class TriggeredSFXAttribute
+{
+	public enum TargetType
+	{
+		Self,
+		Global,
+		Music
+	}
+
+	private WwiseObjectIDWrapper eventID;
+
+	private TargetType target;
+
+	[PropertyMetadata(true, "Triggered Audio", "Triggered Behaviour", "Audio Event to trigger")]
+	[AudioAssetType(AudioAssetTypes.EVENTS)]
+	public WwiseObjectIDWrapper Event
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		get
+		{
+			return eventID;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		set
+		{
+			eventID = value;
+		}
+	}
+
+	[PropertyMetadata(true, "Target", "Triggered Behaviour", "Audio Event target")]
+	public TargetType Target
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		get
+		{
+			return target;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		set
+		{
+			target = value;
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Carbon.Presentation.Unity
+{
+    public class OrcaStandaloneInputModule : StandaloneInputModule
+    {
+        static OrcaStandaloneInputModule sCurrentInput;
+
+        OrcaStandaloneInputModule CurrentInput
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get => sCurrentInput;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public GameObject GetGameObjectUnderPointer(int pointerId) =>
+            CurrentInput.GetCurrentFocusedGameObject();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public GameObject GetGameObjectUnderPointer() =>
+            CurrentInput.GetCurrentFocusedGameObject();
+    }
+}

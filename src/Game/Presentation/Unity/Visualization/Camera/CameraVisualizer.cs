@@ -1,0 +1,51 @@
+using Carbon.Core;
+using Carbon.Core.Services;
+using Carbon.Core.Unity;
+using UnityEngine;
+
+namespace Carbon.Presentation.Unity
+{
+    public sealed class CameraVisualizer : DebuggerServiceBase, IUse<CameraService>
+    {
+        private Texture2D kBorderTexture;
+        private CameraService mCameraService;
+
+        public override string Name
+        {
+            get { return "CameraVisualizer"; }
+        }
+
+        public override void DrawGUI()
+        {
+            if (mCameraService.mDeadZonePercent == 0)
+            {
+                return;
+            }
+            var bufffer = mCameraService.mDeadZonePercent * .01f;
+            var rect = new Rect(Screen.width * bufffer, Screen.height * bufffer, Screen.width * (1 - bufffer * 2), Screen.height * (1 - bufffer * 2));
+            DrawScreenRect(rect, Color.red);
+        }
+
+        private void DrawScreenRect(Rect rect, Color guiColor)
+        {
+            GUI.color = guiColor;
+            GUI.DrawTexture(new Rect(rect.xMin, rect.yMin, rect.width, 1), kBorderTexture);
+            GUI.DrawTexture(new Rect(rect.xMin, rect.yMin, 1, rect.height), kBorderTexture);
+            GUI.DrawTexture(new Rect(rect.xMax, rect.yMin, 1, rect.height), kBorderTexture);
+            GUI.DrawTexture(new Rect(rect.xMin, rect.yMax, rect.width, 1), kBorderTexture);
+        }
+
+        void IUse<CameraService>.Bind(CameraService service)
+        {
+            service.Register(new DebuggerEntry(this));
+            service.CameraMoveStart += _ => base.enabled = true;
+            service.CameraMoveEnd += _ => base.enabled = false;
+            mCameraService = service;
+        }
+
+        void IUse<CameraService>.Unbind(CameraService service)
+        {
+            service.Unregister(new DebuggerEntry(this));
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Carbon.Presentation.Unity
+{
+    using Carbon.Core;
+    using Carbon.Core.Unity;
+
+    public interface IDebugGridObjectsRenderer
+    {
+        void RenderObjects(UnityDebugDrawContext context);
+
+        void DrawGUI();
+
+        Name Name { get; set; }
+    }
+}

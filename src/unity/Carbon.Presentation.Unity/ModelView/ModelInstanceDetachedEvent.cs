@@ -1,0 +1,35 @@
+using System.Runtime.CompilerServices;
+using Carbon.Core;
+using Carbon.Core.Entities;
+using Carbon.Core.Events;
+using Carbon.Simulation;
+
+namespace Carbon.Presentation.Unity
+{
+    public class ModelInstanceDetachedEvent : SynchronousEvent<ModelInstanceDetachedEvent>
+    {
+        private Entity<Pres> mEntity;
+
+        public Entity<Pres> Entity
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get => mEntity;
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            private set => mEntity = value;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static ModelInstanceDetachedEvent GetEvent(Entity<Pres> entity)
+        {
+            var ev = GetFromPool();
+            ev.Entity = entity;
+            return ev;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void OnEventReleased()
+        {
+            Entity = Entity<Pres>.Null;
+        }
+    }
+}
