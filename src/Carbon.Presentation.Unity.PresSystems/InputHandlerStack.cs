@@ -10,6 +10,30 @@ namespace Carbon.Presentation.Unity
 
         protected Collection<LockableInputHandler<TActionDelegate>> mActionList;
 
+        protected delegate void HandlerInvoker(TActionDelegate action, ref bool isHandled, ref bool removeHandler);
+
+        // Calls the handlers from the top down, skipping the lockable ones while controls are locked, until one handles the input.
+        protected void Invoke(bool controlsLocked, HandlerInvoker invoke)
+        {
+            if (mActionList == null)
+                return;
+
+            for (var i = 0; i < mActionList.Count; ++i)
+            {
+                var handler = mActionList[i];
+                if (controlsLocked && handler.Lockable)
+                    continue;
+
+                var isHandled = false;
+                var removeHandler = false;
+                invoke(handler.Action, ref isHandled, ref removeHandler);
+                if (removeHandler)
+                    mActionList.RemoveAt(i--);
+                if (isHandled)
+                    break;
+            }
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddToTop(TActionDelegate newAction, bool lockable = true)
         {

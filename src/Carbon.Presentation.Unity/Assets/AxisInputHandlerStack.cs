@@ -13,15 +13,7 @@ namespace Carbon.Presentation.Unity {
         /// <param name="controlsLocked">Locks controls specified by whoever overrides this from being callable.</param>
         [MethodImpl(Optimization.Inline)]
         public void Invoke(float value, bool controlsLocked) {
-            for (int i = 0; i < this.StackCount; ++i) {
-                if (this.Stack[i] == null) {
-                    continue;
-                }
-                AxisInputHandlerAction item = this.Stack[i];
-                if (item(value, controlsLocked) == true) {
-                    break;
-                }
-            }
+            Invoke(controlsLocked, (AxisInputHandlerAction item, ref bool isHandled, ref bool removeHandler) => item(value, ref isHandled, ref removeHandler));
         }
     }
 }

@@ -85,6 +85,25 @@ namespace Carbon.Presentation.Unity
         private int mLastFrameTicked;
         public Counter UserAPMCounter { get; set; }
 
+        public InputService(InputServiceSettings inputServiceSettings)
+        {
+            mInputServiceSettings = inputServiceSettings;
+            mKeyDownActionDictionary = new Dictionary<KeyCode, KeyInputHandlerStack>();
+            mKeyUpActionDictionary = new Dictionary<KeyCode, KeyInputHandlerStack>();
+            mKeyDownsForFrame = new Collection<KeyValuePair<KeyCode, KeyInputHandlerStack>>();
+            mKeyUpsForFrame = new Collection<KeyValuePair<KeyCode, KeyInputHandlerStack>>();
+            mLockingObjects = new Collection<object>();
+            mLockingKeyboardObjects = new Collection<object>();
+            mDeadMouseZones = new Collection<Rect>();
+            mStandardInput = new UnityInputSource();
+            mGraphiteInput = new GraphiteInputSource();
+            RightClickDownActionList = new ClickInputHandlerStack();
+            RightClickUpActionList = new ClickInputHandlerStack();
+            LeftClickDownActionList = new ClickInputHandlerStack();
+            LeftClickUpActionList = new ClickInputHandlerStack();
+            MouseScrollActionList = new AxisInputHandlerStack();
+        }
+
         public void SetLockoutControls(bool isLockedOut, object locker)
         {
             if (!mLockingObjects.Contains(locker) && isLockedOut)
@@ -259,7 +278,7 @@ namespace Carbon.Presentation.Unity
 
         private bool IsMouseInDeadZone()
         {
-            var mousePosition = GetMousePosition();
+            var mousePosition = mSource.MousePosition;
             mousePosition.y = Screen.height - mousePosition.y;
             var zoneCount = mDeadMouseZones.Count;
             for (var i = 0; i < zoneCount; ++i)
@@ -320,7 +339,7 @@ namespace Carbon.Presentation.Unity
 
             if (mouseScrollDelta < 0f || mouseScrollDelta > 0f)
             {
-                MouseScrollActionList.Invoke(mouseScrollDelta);
+                MouseScrollActionList.Invoke(mouseScrollDelta, mLockoutControls);
             }
 
             if (MouseMove != null)

@@ -7,11 +7,7 @@ namespace Carbon.Presentation.Unity
     {
         public void Invoke(UnityEngine.KeyCode keyCode, bool controlsLocked)
         {
-            var handlerCount = mActionList.Count;
-            for (var i = 0; i < handlerCount; ++i)
-            {
-                mActionList[i].Invoke(keyCode, controlsLocked);
-            }
+            Invoke(controlsLocked, (KeyInputHandlerAction action, ref bool isHandled, ref bool removeHandler) => action(keyCode, ref isHandled, ref removeHandler));
         }
     }
 }

@@ -4,11 +4,11 @@ namespace Carbon.Presentation.Unity
 {
     public class UnityInputSource : IInputSource
     {
-        private bool[] mPreviousMouseButtonDown;
-        private bool[] mCurrentMouseButtonDown;
+        private bool[] mPreviousMouseButtonDown = new bool[3];
+        private bool[] mCurrentMouseButtonDown = new bool[3];
         private const int kNumKeys = 320;
-        private bool[] mPreviousKeyDown;
-        private bool[] mCurrentKeyDown;
+        private bool[] mPreviousKeyDown = new bool[kNumKeys];
+        private bool[] mCurrentKeyDown = new bool[kNumKeys];
 
         public void UpdateInputState()
         {

@@ -1,0 +1,32 @@
+using Carbon.Core.Entities;
+using Carbon.Core.Events;
+
+namespace Carbon.Presentation.Unity
+{
+    /// <summary>
+    /// A presentation system: it attaches its handlers to the simulation-to-presentation and presentation event systems,
+    /// is set up once its services are bound, and processes the presentation entities each frame.
+    /// </summary>
+    public abstract class PresentationProcessor
+    {
+        public virtual void AttachHandlers(IEventReceiver simToPresEventSystem, IEventReceiver presEventSystem)
+        {
+        }
+
+        public virtual void RemoveHandlers(IEventReceiver simToPresEventSystem, IEventReceiver presEventSystem)
+        {
+        }
+
+        public virtual void SetUp()
+        {
+        }
+
+        public virtual void TearDown()
+        {
+        }
+
+        public virtual void Process(EntitySystem<Pres> entitySystem, float subframeInterpolant, float deltaTime)
+        {
+        }
+    }
+}

@@ -1,0 +1,93 @@
+// Stand-in for the Carbon engine's event systems (Carbon.Core.Events). Handlers are attached per event type under
+// the several names the engine's versions use. Broadcast delivers at once; Post and Queue hold the event until
+// the frame runs DispatchEvents. The presentation event system is the IEventSystem; the simulation-to-presentation
+// one, which the simulation posts to, is the IAsynchronousEventSystem.
+using System;
+using System.Collections.Generic;
+
+namespace Carbon.Core.Events
+{
+    public interface IEventReceiver
+    {
+        void AddHandler<E>(Action<E> handler);
+        void AddHandler<E, TOwner>(Action<E> handler);
+        void RemoveHandler<E>(Action<E> handler);
+    }
+
+    public interface IEventBroadcaster
+    {
+        void Broadcast<E>(E ev);
+        void PostEvent<E>(E ev);
+    }
+
+    public interface IEventSystem : IEventReceiver, IEventBroadcaster
+    {
+    }
+
+    public interface IAsynchronousEventSystem : IEventReceiver, IEventBroadcaster
+    {
+    }
+
+    public abstract class EventSystemBase : IEventReceiver, IEventBroadcaster
+    {
+        private readonly Dictionary<Type, List<KeyValuePair<Delegate, Action<object>>>> mHandlers = new Dictionary<Type, List<KeyValuePair<Delegate, Action<object>>>>();
+        private readonly Queue<object> mQueue = new Queue<object>();
+
+        public void AddHandler<E>(Action<E> handler)
+        {
+            if (!mHandlers.TryGetValue(typeof(E), out var handlers))
+                mHandlers.Add(typeof(E), handlers = new List<KeyValuePair<Delegate, Action<object>>>());
+            handlers.Add(new KeyValuePair<Delegate, Action<object>>(handler, ev => handler((E)ev)));
+        }
+
+        public void AddHandler<E, TOwner>(Action<E> handler)
+        {
+            AddHandler(handler);
+        }
+
+        public void RemoveHandler<E>(Action<E> handler)
+        {
+            if (mHandlers.TryGetValue(typeof(E), out var handlers))
+            {
+                var index = handlers.FindIndex(pair => Equals(pair.Key, handler));
+                if (index >= 0)
+                    handlers.RemoveAt(index);
+            }
+        }
+
+        public void Broadcast<E>(E ev)
+        {
+            if (mHandlers.TryGetValue(ev.GetType(), out var handlers))
+            {
+                foreach (var handler in handlers.ToArray())
+                    handler.Value(ev);
+            }
+            (ev as EventBase)?.Release();
+        }
+
+        public void PostEvent<E>(E ev)
+        {
+            mQueue.Enqueue(ev);
+        }
+
+        public int QueuedEventCount
+        {
+            get { return mQueue.Count; }
+        }
+
+        // Delivers the queued events, and those their handlers queue, in order.
+        public void DispatchEvents()
+        {
+            while (mQueue.Count > 0)
+                Broadcast(mQueue.Dequeue());
+        }
+    }
+
+    public sealed class SynchronousEventSystem : EventSystemBase, IEventSystem
+    {
+    }
+
+    public sealed class AsynchronousEventSystem : EventSystemBase, IAsynchronousEventSystem
+    {
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the Carbon engine's pooled events (Carbon.Core.Events): an event is taken from its type's pool
+// with GetEvent() (or Reserve()), filled in, dispatched, then released back to the pool.
+using System;
+using System.Collections.Generic;
+
+namespace Carbon.Core.Events
+{
+    public abstract class EventBase
+    {
+        internal abstract void Release();
+    }
+
+    public abstract class SynchronousEvent<T> : EventBase where T : SynchronousEvent<T>
+    {
+        private static readonly Stack<T> sPool = new Stack<T>();
+        private bool mReserved;
+
+        public static T GetEvent()
+        {
+            var ev = sPool.Count > 0 ? sPool.Pop() : (T)Activator.CreateInstance(typeof(T), true);
+            ev.mReserved = true;
+            return ev;
+        }
+
+        public static T Reserve()
+        {
+            return GetEvent();
+        }
+
+        internal override void Release()
+        {
+            if (!mReserved)
+                return;
+            mReserved = false;
+            OnEventReleased();
+            sPool.Push((T)this);
+        }
+
+        protected virtual void OnEventReleased()
+        {
+        }
+    }
+}

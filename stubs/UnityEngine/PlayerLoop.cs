@@ -1,0 +1,55 @@
+// Stand-in for Unity's player loop, which the host drives: each frame advances Time, runs every active
+// MonoBehaviour (Awake, OnEnable, Start, Update, then LateUpdate) and ends the input frame; Shutdown destroys
+// the scene, which runs OnDisable and OnDestroy.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class PlayerLoop
+    {
+        private static readonly List<GameObject> sObjects = new List<GameObject>();
+
+        public static IEnumerable<GameObject> RootObjects
+        {
+            get { return sObjects.FindAll(go => go.transform.parent == null); }
+        }
+
+        internal static void Register(GameObject gameObject)
+        {
+            sObjects.Add(gameObject);
+        }
+
+        internal static void Unregister(GameObject gameObject)
+        {
+            sObjects.Remove(gameObject);
+        }
+
+        public static void RunFrame(float deltaTime)
+        {
+            Time.deltaTime = deltaTime;
+            Time.unscaledDeltaTime = deltaTime;
+            Time.time += deltaTime;
+            Time.unscaledTime += deltaTime;
+            Time.realtimeSinceStartup += deltaTime;
+            var behaviours = new List<MonoBehaviour>();
+            foreach (var gameObject in sObjects.ToArray())
+                behaviours.AddRange(gameObject.GetComponents<MonoBehaviour>());
+            foreach (var behaviour in behaviours)
+                behaviour.RunFrame();
+            foreach (var behaviour in behaviours)
+                behaviour.RunLateUpdate();
+            Input.EndFrame();
+            ++Time.frameCount;
+        }
+
+        public static void Shutdown()
+        {
+            foreach (var root in RootObjects)
+                Object.Destroy(root);
+            sObjects.Clear();
+            Input.Reset();
+            Time.deltaTime = Time.unscaledDeltaTime = Time.time = Time.unscaledTime = Time.realtimeSinceStartup = 0f;
+            Time.frameCount = 0;
+        }
+    }
+}
