@@ -1,7 +1,6 @@
-// Plays Unity's part for the presentation: puts PresentationBootstrap on a GameObject with what the scene would
-// give it, runs the stand-in player loop for some frames and prints the scene's objects.
+// Plays Unity's part for the presentation: loads the scene (PresentationBootstrap on a GameObject with what the scene
+// gives it), runs the stand-in player loop for some frames and prints the scene's objects.
 using System;
-using Carbon.Presentation.Unity;
 using UnityEngine;
 
 namespace UnityPlayer
@@ -13,15 +12,7 @@ namespace UnityPlayer
 
         public static int Main()
         {
-            var inputServiceSettings = new InputServiceSettings();
-            SerializedFields.Set(inputServiceSettings, "m_DoubleTapTimeInSeconds", 0.3f);
-            SerializedFields.Set(inputServiceSettings, "m_AtRestTimeoutInSeconds", 0.5f);
-
-            var presentation = new GameObject("Presentation");
-            presentation.SetActive(false);
-            var bootstrap = presentation.AddComponent<PresentationBootstrap>();
-            SerializedFields.Set(bootstrap, "m_InputServiceSettings", inputServiceSettings);
-            presentation.SetActive(true);
+            Scene.Load();
 
             for (var frame = 0; frame < kFrames; ++frame)
             {

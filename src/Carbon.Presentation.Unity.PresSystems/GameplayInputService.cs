@@ -15,7 +15,8 @@ namespace Carbon.Presentation.Unity
         IUse<InputService>,
         IUse<IEventSystem>,
         IUse<CameraService>,
-        IUse<ICarbonRaycaster>
+        IUse<ICarbonRaycaster>,
+        IUse<ISimController>
     {
         InputService  mInputService;
         IEventSystem  mEventSystem;
@@ -32,7 +33,7 @@ namespace Carbon.Presentation.Unity
         Vector3 mCurrentWorldPosition;
 
         bool                       mIsOverUI;
-        Collection<object>         mBlockingMenuObjects;
+        Collection<object>         mBlockingMenuObjects = new Collection<object>();
         IWorldViewProxyComponent   mCurrentViewProxy;
 
         public bool IsOverUI
@@ -209,13 +210,28 @@ namespace Carbon.Presentation.Unity
         void IUse<CameraService>.Unbind(CameraService service) => mCameraService = null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void IUse<IEventSystem>.Bind(IEventSystem presEventSystem) => mEventSystem  = presEventSystem;
+        void IUse<IEventSystem>.Bind(IEventSystem presEventSystem)
+        {
+            mEventSystem = presEventSystem;
+            mEventSystem.AddHandler<AbilityTargetingEnteredEvent>(AbilityTargetingEnteredEventHandler);
+            mEventSystem.AddHandler<AbilityTargetingExitedEvent>(AbilityTargetingExitEventHandler);
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void IUse<IEventSystem>.Unbind(IEventSystem presEventSystem) => mEventSystem = null;
+        void IUse<IEventSystem>.Unbind(IEventSystem presEventSystem)
+        {
+            mEventSystem.RemoveHandler<AbilityTargetingEnteredEvent>(AbilityTargetingEnteredEventHandler);
+            mEventSystem.RemoveHandler<AbilityTargetingExitedEvent>(AbilityTargetingExitEventHandler);
+            mEventSystem = null;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void IUse<ICarbonRaycaster>.Bind(ICarbonRaycaster service) => mTerrainRaycaster = service;
         [MethodImpl(MethodImplOptions.NoInlining)]
         void IUse<ICarbonRaycaster>.Unbind(ICarbonRaycaster service) => mTerrainRaycaster = null;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUse<ISimController>.Bind(ISimController service) => mSimController = service;
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUse<ISimController>.Unbind(ISimController service) => mSimController = null;
     }
 }

@@ -1,11 +1,14 @@
-using System;
 using Carbon.Core.Collections;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
 using Carbon.Core.Metrics;
+using Carbon.Core.Rendering;
 using Carbon.Core.Services;
+using Carbon.Core.Unity;
+using Carbon.Core.Utility.Profiler;
 using Carbon.Simulation;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Carbon.Presentation.Unity
 {
@@ -19,10 +22,15 @@ namespace Carbon.Presentation.Unity
         private const float kSubframeInterpolant = 1f;
 
         [SerializeField] private InputServiceSettings m_InputServiceSettings;
+        [SerializeField] private CameraServiceSettings m_CameraServiceSettings;
+        [SerializeField] private bool m_ConfineCursor;
 
         private readonly ServiceContainer mServices = new ServiceContainer();
         private readonly UpdateRegistry mUpdateRegistry = new UpdateRegistry();
         private readonly Collection<PresentationProcessor> mProcessors = new Collection<PresentationProcessor>();
+        private CameraService mCameraService;
+        private GameplayInputService mGameplayInputService;
+        private CarbonProfilerLoggerView mProfilerLoggerView;
 
         public AsynchronousEventSystem SimToPresEventSystem { get; private set; }
         public SynchronousEventSystem PresEventSystem { get; private set; }
@@ -33,14 +41,27 @@ namespace Carbon.Presentation.Unity
         private void Awake()
         {
             SimToPresEventSystem = mServices.Add(new AsynchronousEventSystem());
-            PresEventSystem = mServices.Add(new SynchronousEventSystem());
+            PresEventSystem = mServices.Add(new SynchronousEventSystem { eventSystem = EventSystem.current });
             EntitySystem = mServices.Add(new EntitySystem<Pres>());
             EntityMap = mServices.Add(new EntityMap<Sim, Pres>());
             mServices.Add(mUpdateRegistry);
+            mServices.Add(new AssetBundleManager());
+            mServices.Add(new ResolutionSettings());
+            mServices.Add(new SimController());
+            mServices.Add(new CarbonRaycaster(m_CameraServiceSettings.CinemachineBrain.OutputCamera));
+            mServices.Add(new CarbonProfilerLoggerService());
 
             var inputService = mServices.Add(new InputService(m_InputServiceSettings));
             inputService.SetSource(InputService.InputSourceType.SourceUnity);
             inputService.UserAPMCounter = new Counter("UserAPM");
+            mCameraService = mServices.Add(new CameraService(m_CameraServiceSettings));
+            mGameplayInputService = mServices.Add(new GameplayInputService());
+            mServices.Add(new UnityCursorService(m_ConfineCursor));
+
+            gameObject.AddComponent<DebuggerHost>();
+            mProfilerLoggerView = mServices.Add(new CarbonProfilerLoggerView());
+            DebuggerHost.Register(new DebuggerEntry(mProfilerLoggerView));
+            mServices.Add(new CameraVisualizer());
 
             mServices.BindAll();
 
@@ -55,6 +76,9 @@ namespace Carbon.Presentation.Unity
         {
             SimToPresEventSystem.DispatchEvents();
             mUpdateRegistry.Update();
+            mCameraService.Update();
+            mCameraService.GameplayCameraRig.UpdateRig();
+            mGameplayInputService.Tick();
             PresEventSystem.DispatchEvents();
 
             foreach (var processor in mProcessors)
@@ -71,6 +95,7 @@ namespace Carbon.Presentation.Unity
                 mProcessors[i].TearDown();
             }
 
+            DebuggerHost.Unregister(new DebuggerEntry(mProfilerLoggerView));
             mServices.UnbindAll();
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's serialization attributes, which only the editor reads.
+// Stand-in for UnityEngine's attributes for the editor and serialization, which only the editor reads.
 using System;
 
 namespace UnityEngine
@@ -6,5 +6,34 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute
     {
+    }
+
+    public abstract class PropertyAttribute : Attribute
+    {
+    }
+
+    public sealed class TooltipAttribute : PropertyAttribute
+    {
+        public TooltipAttribute(string tooltip)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExecuteInEditMode : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DisallowMultipleComponent : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public RequireComponent(Type requiredComponent)
+        {
+        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: components on a GameObject; the player loop
-// calls a MonoBehaviour's Awake, OnEnable, Start, Update, OnDisable and OnDestroy as Unity does.
+// calls a MonoBehaviour's Awake, OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable and OnDestroy as Unity does.
 using System;
 using System.Reflection;
 
@@ -54,6 +54,8 @@ namespace UnityEngine
             if (mDestroyed)
                 return;
             mGameObject.RemoveComponent(this);
+            if (this is Collider collider)
+                Physics.Unregister(collider);
             base.OnDestroyObject();
         }
     }
@@ -89,8 +91,7 @@ namespace UnityEngine
 
         internal void OnAdded()
         {
-            if (gameObject.activeInHierarchy)
-                Wake();
+            OnActiveChanged();
         }
 
         private void Wake()
@@ -144,6 +145,12 @@ namespace UnityEngine
         {
             if (mStarted && !mDestroyed && isActiveAndEnabled)
                 SendMessage("LateUpdate");
+        }
+
+        internal void RunOnGUI()
+        {
+            if (mStarted && !mDestroyed && isActiveAndEnabled)
+                SendMessage("OnGUI");
         }
 
         internal override void OnDestroyObject()

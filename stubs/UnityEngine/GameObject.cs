@@ -10,15 +10,19 @@ namespace UnityEngine
         private readonly Transform mTransform;
         private bool mActiveSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
 
-        public GameObject(string name)
+        // A UI object names RectTransform among its components, which then stands as its transform.
+        public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            mTransform = AddComponent<Transform>();
+            var isRect = Array.IndexOf(components, typeof(RectTransform)) >= 0;
+            mTransform = isRect ? AddComponent<RectTransform>() : AddComponent<Transform>();
             PlayerLoop.Register(this);
+            foreach (var component in components)
+            {
+                if (component != typeof(RectTransform))
+                    AddComponent(component);
+            }
         }
 
         public Transform transform
@@ -30,6 +34,8 @@ namespace UnityEngine
         {
             get { return this; }
         }
+
+        public int layer { get; set; }
 
         public bool activeSelf
         {
@@ -61,6 +67,8 @@ namespace UnityEngine
             component.mGameObject = this;
             component.name = name;
             mComponents.Add(component);
+            if (component is Collider collider)
+                Physics.Register(collider);
             (component as MonoBehaviour)?.OnAdded();
             return component;
         }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop, which the host drives: each frame advances Time, runs every active
-// MonoBehaviour (Awake, OnEnable, Start, Update, then LateUpdate) and ends the input frame; Shutdown destroys
-// the scene, which runs OnDisable and OnDestroy.
+// MonoBehaviour (Awake, OnEnable, Start, Update, then LateUpdate), updates the canvases, renders the enabled cameras, runs the OnGUI pass
+// and ends the input frame; Shutdown destroys the scene, which runs OnDisable and OnDestroy, and resets the devices.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -38,6 +38,21 @@ namespace UnityEngine
                 behaviour.RunFrame();
             foreach (var behaviour in behaviours)
                 behaviour.RunLateUpdate();
+            foreach (var gameObject in sObjects.ToArray())
+            {
+                var canvas = gameObject.GetComponent<Canvas>();
+                if (canvas != null && canvas.isActiveAndEnabled)
+                    canvas.UpdateGraphics();
+            }
+            foreach (var gameObject in sObjects.ToArray())
+            {
+                var camera = gameObject.GetComponent<Camera>();
+                if (camera != null && camera.isActiveAndEnabled)
+                    camera.Render();
+            }
+            GUI.BeginPass();
+            foreach (var behaviour in behaviours)
+                behaviour.RunOnGUI();
             Input.EndFrame();
             ++Time.frameCount;
         }
@@ -48,6 +63,8 @@ namespace UnityEngine
                 Object.Destroy(root);
             sObjects.Clear();
             Input.Reset();
+            Cursor.Reset();
+            Screen.Reset();
             Time.deltaTime = Time.unscaledDeltaTime = Time.time = Time.unscaledTime = Time.realtimeSinceStartup = 0f;
             Time.frameCount = 0;
         }

@@ -3,8 +3,16 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
+        private const int kDefaultWidth = 1920;
+        private const int kDefaultHeight = 1080;
+
+        public static int width { get; private set; } = kDefaultWidth;
+        public static int height { get; private set; } = kDefaultHeight;
+
+        internal static void Reset()
+        {
+            SetResolution(kDefaultWidth, kDefaultHeight, true);
+        }
 
         public static void SetResolution(int newWidth, int newHeight, bool fullscreen)
         {

@@ -106,11 +106,10 @@ namespace Carbon.Presentation.Unity.Tests
             Device.SetMousePosition(new Vector3(30f, 40f, 0f));
 
             RunFrame();
-            for (var i = 0; i < 4; ++i)
-                RunFrame();
+            RunFrames(4);
             Assert.False(Input.MouseResting);
 
-            RunFrame();
+            RunFrames(2);
             Assert.True(Input.MouseResting);
             Assert.Equal(new Vector3(30f, 40f, 0f), restedAt);
 

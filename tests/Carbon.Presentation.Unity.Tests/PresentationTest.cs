@@ -1,6 +1,6 @@
 using System;
-using Carbon.Presentation.Unity;
 using UnityEngine;
+using UnityPlayer;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -8,35 +8,38 @@ using Xunit;
 namespace Carbon.Presentation.Unity.Tests
 {
     /// <summary>
-    /// Starts the presentation as the example does, on a fresh stand-in scene, and shuts the scene down after the test.
+    /// Loads the example's scene, which starts the presentation, and shuts the scene down after the test.
     /// </summary>
     public abstract class PresentationTest : IDisposable
     {
         protected const float kFrameTime = 0.1f;
-        protected const float kAtRestTimeout = 0.45f;
 
-        protected readonly PresentationBootstrap mBootstrap;
+        protected readonly Scene mScene = Scene.Load();
 
-        protected PresentationTest()
+        protected PresentationBootstrap Bootstrap
         {
-            var inputServiceSettings = new InputServiceSettings();
-            SerializedFields.Set(inputServiceSettings, "m_AtRestTimeoutInSeconds", kAtRestTimeout);
-
-            var presentation = new GameObject("Presentation");
-            presentation.SetActive(false);
-            mBootstrap = presentation.AddComponent<PresentationBootstrap>();
-            SerializedFields.Set(mBootstrap, "m_InputServiceSettings", inputServiceSettings);
-            presentation.SetActive(true);
+            get { return mScene.Bootstrap; }
         }
 
         protected InputService Input
         {
-            get { return mBootstrap.Services.Get<InputService>(); }
+            get { return Bootstrap.Services.Get<InputService>(); }
+        }
+
+        protected T Get<T>()
+        {
+            return Bootstrap.Services.Get<T>();
         }
 
         protected static void RunFrame()
         {
             PlayerLoop.RunFrame(kFrameTime);
+        }
+
+        protected static void RunFrames(int count)
+        {
+            for (var i = 0; i < count; ++i)
+                RunFrame();
         }
 
         public void Dispose()

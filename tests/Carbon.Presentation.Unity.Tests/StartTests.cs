@@ -16,8 +16,8 @@ namespace Carbon.Presentation.Unity.Tests
             RunFrame();
             Assert.Equal(2, moves);
 
-            var updateRegistry = mBootstrap.Services.Get<UpdateRegistry>();
-            Object.Destroy(mBootstrap.gameObject);
+            var updateRegistry = Get<UpdateRegistry>();
+            Object.Destroy(Bootstrap.gameObject);
             updateRegistry.Update();
             Assert.Equal(2, moves);
         }

@@ -8,9 +8,9 @@ namespace Carbon.Presentation.Unity {
     /// Keeps track of entities in the camera frustum
     /// </summary>
     internal class EntitiesInCameraFrustumTracker {
-        private readonly SELRENEXHashSet<Entity<Pres>> mEntitiesInFrustum;
-        private readonly Collection<Entity<Pres>> mEntitiesAddedThisFrame;
-        private readonly Collection<Entity<Pres>> mEntitiesRemovedThisFrame;
+        private readonly SELRENEXHashSet<Entity<Pres>> mEntitiesInFrustum = new SELRENEXHashSet<Entity<Pres>>();
+        private readonly Collection<Entity<Pres>> mEntitiesAddedThisFrame = new Collection<Entity<Pres>>();
+        private readonly Collection<Entity<Pres>> mEntitiesRemovedThisFrame = new Collection<Entity<Pres>>();
 
         /// <summary>
         /// Indicates if there were any changes this frame
@@ -123,7 +123,7 @@ namespace Carbon.Presentation.Unity {
         /// <returns>A description of changes in the camera frustum</returns>
         [MethodImpl(Optimization.Inline)]
         public EntitiesInCameraFrustumChangedEvent GetEntitiesInCameraFrustumChangedEvent() {
-            return EntitiesInCameraFrustumChangedEvent.GetEvent(this.mEntitiesAddedThisFrame, this.mEntitiesRemovedThisFrame);
+            return EntitiesInCameraFrustumChangedEvent.GetEvent(this.mEntitiesInFrustum, this.mEntitiesAddedThisFrame, this.mEntitiesRemovedThisFrame);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Carbon.Presentation.Unity {
         /// <returns>A description of changes in the camera frustum</returns>
         [MethodImpl(Optimization.Inline)]
         public IdentifiedEntitiesInCameraFrustumChangedEvent GetIdentifiedEntitiesInCameraFrustumChangedEvent() {
-            return IdentifiedEntitiesInCameraFrustumChangedEvent.GetEvent(this.mEntitiesAddedThisFrame, this.mEntitiesRemovedThisFrame);
+            return IdentifiedEntitiesInCameraFrustumChangedEvent.GetEvent(this.mEntitiesInFrustum, this.mEntitiesAddedThisFrame, this.mEntitiesRemovedThisFrame);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Carbon.Presentation.Unity {
 		    }
 
             // Get and draw the current rectangle for the image.
-            Vector4 drawingDimensions = GetDrawingDimensions(false).normalized;
+            Vector4 drawingDimensions = GetDrawingDimensions(false);
 
             // Use the full packed UV.
             Vector4 v = DataUtility.GetOuterUV(this.sprite);

@@ -15,6 +15,9 @@ namespace Carbon.Presentation.Unity
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        void OnEnable() => sCurrentInput = this;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public GameObject GetGameObjectUnderPointer(int pointerId) =>
             CurrentInput.GetCurrentFocusedGameObject();
 

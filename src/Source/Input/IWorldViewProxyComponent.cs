@@ -1,3 +1,4 @@
+using Carbon.Core.Entities;
 using UnityEngine;
 
 namespace Carbon.Presentation.Unity
@@ -10,6 +11,11 @@ namespace Carbon.Presentation.Unity
 		/// Flags whether or not mouse hovering should target entities or the ground.
 		/// </summary>
 		bool AllowEntityCursorHover { get; }
+
+		/// <summary>
+		/// The entity this view shows.
+		/// </summary>
+		Entity<Pres> Entity { get; }
 
 		#endregion // Properties
 

@@ -1,6 +1,7 @@
 // Stand-in for the Carbon engine's assertion helpers (Carbon.Core): a failed check throws.
 using System;
 using System.Runtime.CompilerServices;
+using Carbon.Core.Entities;
 
 namespace Carbon.Core
 {
@@ -9,12 +10,74 @@ namespace Carbon.Core
         public const MethodImplOptions Inline = MethodImplOptions.AggressiveInlining;
     }
 
+    public class AssertionException : Exception
+    {
+        public AssertionException(string message) : base(message)
+        {
+        }
+    }
+
     public static class DebugAssert
     {
         public static void IsNotNull(object value)
         {
             if (value == null)
                 throw new ArgumentNullException();
+        }
+
+        public static void State(bool condition)
+        {
+            Assert.That(condition);
+        }
+
+        public static void Argument(bool condition)
+        {
+            if (!condition)
+                throw new ArgumentException("Argument check failed");
+        }
+    }
+
+    public static class Assert
+    {
+        public static void That(bool condition)
+        {
+            if (!condition)
+                throw new AssertionException("Assertion failed");
+        }
+
+        public static void That(bool condition, string message)
+        {
+            if (!condition)
+                throw new AssertionException(message);
+        }
+
+        public static void Fatal(bool condition, string message)
+        {
+            That(condition, message);
+        }
+    }
+
+    public static class Argument
+    {
+        public static void MustNotBeNull(object value, string name)
+        {
+            if (value == null)
+                throw new ArgumentNullException(name);
+        }
+
+        public static void MustNotBeNullEntity<T>(Entity<T> entity, string name)
+        {
+            if (entity.IsNull)
+                throw new ArgumentNullException(name);
+        }
+    }
+
+    public static class ObjectExtensions
+    {
+        // True for null, and for a Unity object that has been destroyed.
+        public static bool IsNull(this object value)
+        {
+            return value == null || (value is UnityEngine.Object unityObject && unityObject == null);
         }
     }
 }

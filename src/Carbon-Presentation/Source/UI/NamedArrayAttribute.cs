@@ -13,5 +13,7 @@ namespace Carbon.Presentation.Unity
 		public Type TargetEnum;
 
 		#endregion // Fields
+
+		public NamedArrayAttribute(Type t){TargetEnum=t;}
 	}
 }

@@ -9,17 +9,24 @@ using ManagerOutOfBoundsException = Carbon.Core.Entities.ManagerOutOfBoundsExcep
 namespace Carbon.Presentation.Unity
 {
     [DisallowMultipleComponent]
-    public class InteractableViewComponent : MonoBehaviour
+    public class InteractableViewComponent : MonoBehaviour, IWorldViewProxyComponent
     {       
         public Entity<Pres> PresEntity { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }        
-        public InteractionAttributes Attributes { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
+        public InteractionViewAttributes Attributes { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Initialize(Entity<Pres> entity, InteractionAttributes attributes)
+        public void Initialize(Entity<Pres> entity, InteractionViewAttributes attributes)
         {
             PresEntity = entity;
             Attributes = attributes;
         }
+
+        public Entity<Pres> Entity => PresEntity;
+
+        // Hovering an interactable targets it rather than the ground beneath.
+        public bool AllowEntityCursorHover => true;
+
+        public Vector3 GetWorldPosition(Vector2 screenPosition) => transform.position;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Shutdown()

@@ -18,9 +18,19 @@ namespace Carbon.Core.Collections
             mItems = new List<T>(capacity);
         }
 
+        public static Collection<T> Null
+        {
+            get { return null; }
+        }
+
         public int Count
         {
             get { return mItems.Count; }
+        }
+
+        public bool IsEmpty
+        {
+            get { return mItems.Count == 0; }
         }
 
         public T this[int index]
@@ -47,6 +57,21 @@ namespace Carbon.Core.Collections
         public bool Remove(T item)
         {
             return mItems.Remove(item);
+        }
+
+        public void EnsureContains(T item)
+        {
+            if (!mItems.Contains(item))
+                mItems.Add(item);
+        }
+
+        public bool RemoveByReference(T item)
+        {
+            var index = mItems.FindIndex(other => ReferenceEquals(other, item));
+            if (index < 0)
+                return false;
+            mItems.RemoveAt(index);
+            return true;
         }
 
         public void RemoveAt(int index)

@@ -20,6 +20,19 @@ namespace Carbon.Core.Entities
             get { return default; }
         }
 
+        // The engine lets null stand for the null entity.
+        public sealed class NullEntity
+        {
+            private NullEntity()
+            {
+            }
+        }
+
+        public static implicit operator Entity<T>(NullEntity nullEntity)
+        {
+            return default;
+        }
+
         public bool IsNull
         {
             get { return mSystem == null; }

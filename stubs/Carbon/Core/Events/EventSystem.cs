@@ -1,9 +1,12 @@
 // Stand-in for the Carbon engine's event systems (Carbon.Core.Events). Handlers are attached per event type under
 // the several names the engine's versions use. Broadcast delivers at once; Post and Queue hold the event until
 // the frame runs DispatchEvents. The presentation event system is the IEventSystem; the simulation-to-presentation
-// one, which the simulation posts to, is the IAsynchronousEventSystem.
+// one, which the simulation posts to, is the IAsynchronousEventSystem. The presentation event system also answers
+// for the UI's pointers: their event data from the UI event system, and the client data and cursor of each pointer.
 using System;
 using System.Collections.Generic;
+using Carbon.Core.Unity;
+using UnityEngine.EventSystems;
 
 namespace Carbon.Core.Events
 {
@@ -22,6 +25,21 @@ namespace Carbon.Core.Events
 
     public interface IEventSystem : IEventReceiver, IEventBroadcaster
     {
+        EventSystem eventSystem { get; }
+        PointerEventData GetPointerEventDataForId(int pointerId);
+        PointerClientData EventData(int pointerId);
+        void SetPointerCursor(int pointerId, eMouseCursor cursor);
+    }
+
+    public sealed class AbilityTargetingClientData
+    {
+        public eMouseCursor CursorType;
+    }
+
+    public sealed class PointerClientData
+    {
+        public readonly AbilityTargetingClientData mAbilityTargetingClientData = new AbilityTargetingClientData();
+        public eMouseCursor Cursor;
     }
 
     public interface IAsynchronousEventSystem : IEventReceiver, IEventBroadcaster
@@ -85,6 +103,27 @@ namespace Carbon.Core.Events
 
     public sealed class SynchronousEventSystem : EventSystemBase, IEventSystem
     {
+        private readonly Dictionary<int, PointerClientData> mPointers = new Dictionary<int, PointerClientData>();
+
+        public EventSystem eventSystem { get; set; }
+
+        public PointerEventData GetPointerEventDataForId(int pointerId)
+        {
+            var module = eventSystem == null ? null : eventSystem.currentInputModule as PointerInputModule;
+            return (module == null ? null : module.GetLastPointerEventData(pointerId)) ?? new PointerEventData(eventSystem) { pointerId = pointerId };
+        }
+
+        public PointerClientData EventData(int pointerId)
+        {
+            if (!mPointers.TryGetValue(pointerId, out var data))
+                mPointers.Add(pointerId, data = new PointerClientData());
+            return data;
+        }
+
+        public void SetPointerCursor(int pointerId, eMouseCursor cursor)
+        {
+            EventData(pointerId).Cursor = cursor;
+        }
     }
 
     public sealed class AsynchronousEventSystem : EventSystemBase, IAsynchronousEventSystem

@@ -2,6 +2,7 @@
 // with GetEvent() (or Reserve()), filled in, dispatched, then released back to the pool.
 using System;
 using System.Collections.Generic;
+using Carbon.Core.Entities;
 
 namespace Carbon.Core.Events
 {
@@ -38,6 +39,16 @@ namespace Carbon.Core.Events
 
         protected virtual void OnEventReleased()
         {
+        }
+
+        protected static void AssertValid(object value)
+        {
+            Assert.That(value != null, $"{typeof(T).Name}: a value is missing");
+        }
+
+        protected static void AssertValid<TWorld>(Entity<TWorld> entity)
+        {
+            Assert.That(!entity.IsNull, $"{typeof(T).Name}: an entity is missing");
         }
     }
 }

@@ -9,21 +9,28 @@ namespace Carbon.Presentation
 {
 	public class EntitiesInCameraFrustumChangedEvent : SynchronousEvent<EntitiesInCameraFrustumChangedEvent>
 	{
-		public readonly Collection<Entity<Pres>> EntitiesInCameraFrustum;
+		public HashSet<Entity<Pres>> EntitiesInCameraFrustum { get; private set; }
 
-		public readonly Collection<Entity<Pres>> EntitiesAdded;
+		public Collection<Entity<Pres>> EntitiesAdded { get; private set; }
 
-		public readonly Collection<Entity<Pres>> EntitiesRemoved;
+		public Collection<Entity<Pres>> EntitiesRemoved { get; private set; }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static EntitiesInCameraFrustumChangedEvent GetEvent(HashSet<Entity<Pres>> entitiesInCameraFrustum, Collection<Entity<Pres>> entitiesAdded, Collection<Entity<Pres>> entitiesRemoved)
 		{
-			return default(EntitiesInCameraFrustumChangedEvent);
+			EntitiesInCameraFrustumChangedEvent ev = GetEvent();
+			ev.EntitiesInCameraFrustum = entitiesInCameraFrustum;
+			ev.EntitiesAdded = entitiesAdded;
+			ev.EntitiesRemoved = entitiesRemoved;
+			return ev;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnEventReleased()
 		{
+			EntitiesInCameraFrustum = null;
+			EntitiesAdded = null;
+			EntitiesRemoved = null;
 		}
 	}
 }

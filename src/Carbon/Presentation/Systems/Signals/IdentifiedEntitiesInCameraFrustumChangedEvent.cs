@@ -9,21 +9,28 @@ namespace Carbon.Presentation
 {
 	public class IdentifiedEntitiesInCameraFrustumChangedEvent : SynchronousEvent<IdentifiedEntitiesInCameraFrustumChangedEvent>
 	{
-		public readonly Collection<Entity<Pres>> IdentifiedEntitiesInCameraFrustum;
+		public HashSet<Entity<Pres>> IdentifiedEntitiesInCameraFrustum { get; private set; }
 
-		public readonly Collection<Entity<Pres>> EntitiesAdded;
+		public Collection<Entity<Pres>> EntitiesAdded { get; private set; }
 
-		public readonly Collection<Entity<Pres>> EntitiesRemoved;
+		public Collection<Entity<Pres>> EntitiesRemoved { get; private set; }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static IdentifiedEntitiesInCameraFrustumChangedEvent GetEvent(HashSet<Entity<Pres>> identifiedEntitiesInCameraFrustum, Collection<Entity<Pres>> entitiesAdded, Collection<Entity<Pres>> entitiesRemoved)
 		{
-			return default(IdentifiedEntitiesInCameraFrustumChangedEvent);
+			IdentifiedEntitiesInCameraFrustumChangedEvent ev = GetEvent();
+			ev.IdentifiedEntitiesInCameraFrustum = identifiedEntitiesInCameraFrustum;
+			ev.EntitiesAdded = entitiesAdded;
+			ev.EntitiesRemoved = entitiesRemoved;
+			return ev;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnEventReleased()
 		{
+			IdentifiedEntitiesInCameraFrustum = null;
+			EntitiesAdded = null;
+			EntitiesRemoved = null;
 		}
 	}
 }

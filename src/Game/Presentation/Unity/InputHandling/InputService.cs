@@ -65,6 +65,12 @@ namespace Carbon.Presentation.Unity
 
         public InputServiceSettings InputServiceSettings { get { return mInputServiceSettings; } }
 
+        // Unity's mouse pointer.
+        public const int kKeyboardMouseCursorID = -1;
+
+        public static InputService Singleton { get; private set; }
+        public int KeyboardMouseCursorID { get { return kKeyboardMouseCursorID; } }
+
         private readonly InputServiceSettings mInputServiceSettings;
         private Dictionary<KeyCode, KeyInputHandlerStack> mKeyDownActionDictionary;
         private Dictionary<KeyCode, KeyInputHandlerStack> mKeyUpActionDictionary;
@@ -102,6 +108,7 @@ namespace Carbon.Presentation.Unity
             LeftClickDownActionList = new ClickInputHandlerStack();
             LeftClickUpActionList = new ClickInputHandlerStack();
             MouseScrollActionList = new AxisInputHandlerStack();
+            Singleton = this;
         }
 
         public void SetLockoutControls(bool isLockedOut, object locker)
@@ -358,6 +365,7 @@ namespace Carbon.Presentation.Unity
             if (mKeyDownsForFrame != null) mKeyDownsForFrame.Clear();
             if (mKeyUpsForFrame != null) mKeyUpsForFrame.Clear();
             MouseMove = null;
+            if (Singleton == this) Singleton = null;
         }
 
         public void RemoveAllHandlers()

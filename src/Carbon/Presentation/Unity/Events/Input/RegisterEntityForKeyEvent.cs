@@ -42,12 +42,17 @@ namespace Carbon.Presentation.Events
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static RegisterEntityForKeyEvent GetRegisterEntityForKeyEvent(Entity<Pres> entityToSelect, KeyCode keyToSelect)
 		{
-			return default(RegisterEntityForKeyEvent);
+			RegisterEntityForKeyEvent ev = GetEvent();
+			ev.EntityToSelect = entityToSelect;
+			ev.KeyToSelect = keyToSelect;
+			return ev;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnEventReleased()
 		{
+			EntityToSelect = Entity<Pres>.Null;
+			KeyToSelect = KeyCode.None;
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Carbon.Presentation.Unity
         public Transform PanRig => m_PanRig.transform;
         public CameraLensType ActiveLensType
         {
-            set => m_CameraLensKit.ActiveLensType = value;
+            set => m_CameraLensKit.SelectedLensType = value;
         }
 
         public CinemachineFreeLook VirtualCamera

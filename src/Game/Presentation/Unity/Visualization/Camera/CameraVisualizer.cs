@@ -7,7 +7,7 @@ namespace Carbon.Presentation.Unity
 {
     public sealed class CameraVisualizer : DebuggerServiceBase, IUse<CameraService>
     {
-        private Texture2D kBorderTexture;
+        private Texture2D kBorderTexture = Texture2D.whiteTexture;
         private CameraService mCameraService;
 
         public override string Name
@@ -17,11 +17,11 @@ namespace Carbon.Presentation.Unity
 
         public override void DrawGUI()
         {
-            if (mCameraService.mDeadZonePercent == 0)
+            if (mCameraService.Settings.LeftOffset == 0)
             {
                 return;
             }
-            var bufffer = mCameraService.mDeadZonePercent * .01f;
+            var bufffer = mCameraService.Settings.LeftOffset;
             var rect = new Rect(Screen.width * bufffer, Screen.height * bufffer, Screen.width * (1 - bufffer * 2), Screen.height * (1 - bufffer * 2));
             DrawScreenRect(rect, Color.red);
         }
@@ -37,15 +37,14 @@ namespace Carbon.Presentation.Unity
 
         void IUse<CameraService>.Bind(CameraService service)
         {
-            service.Register(new DebuggerEntry(this));
-            service.CameraMoveStart += _ => base.enabled = true;
-            service.CameraMoveEnd += _ => base.enabled = false;
+            DebuggerHost.Register(new DebuggerEntry(this));
+            service.PostCameraMove += _ => base.enabled = true;
             mCameraService = service;
         }
 
         void IUse<CameraService>.Unbind(CameraService service)
         {
-            service.Unregister(new DebuggerEntry(this));
+            DebuggerHost.Unregister(new DebuggerEntry(this));
         }
     }
 }

@@ -78,16 +78,27 @@ namespace Carbon.Presentation.Unity
 
         readonly Plane[] mCameraFrustumPlanes;
 
+        public CameraService(CameraServiceSettings settings)
+        {
+            mSettings = settings;
+            mCameraControlLock = new Collection<object>();
+            mCameraFrustumPlanes = new Plane[6];
+        }
+
         void ISetUp.SetUp()
         {
             mCinemachineBrain = mSettings.CinemachineBrain;
             mFreeLookCam = mSettings.GameplayCamera.VirtualCamera;
+            Camera.onPreRender += OnCamPreRender;
+            mCinemachineBrain.CameraUpdated += OnPostCinemachineCameraMove;
 
             GameManager.SetUp(this);
         }
 
         void ISetUp.TearDown()
         {
+            Camera.onPreRender -= OnCamPreRender;
+            mCinemachineBrain.CameraUpdated -= OnPostCinemachineCameraMove;
             GameManager.TearDown();
         }
 
@@ -225,7 +236,7 @@ namespace Carbon.Presentation.Unity
             if (IsCameraControlsLocked || InputFocusService.IsFocusLocked)
                 return;
             
-            mSettings.GameplayCamera.PanInDirection(direction * mSettings.CameraSpeed * amplitute);
+            mSettings.GameplayCamera.PanInDirection(new Vector3(direction.x, 0, direction.y) * mSettings.CameraSpeed * amplitute);
         }
         
         // Check if the mouse is on the screen edge or not
@@ -281,14 +292,14 @@ namespace Carbon.Presentation.Unity
         void IUse<InputService>.Bind(InputService service)
         {
             mInputService = service;
-            mInputService.RegisterObserver<MouseScrollWheelEvent>(OnMouseScroll);
-            mInputService.RegisterObserver<KeyDownInputEvent>(OnBackslashPressed);
+            mInputService.MouseScrollActionList.AddToTop(OnMouseScroll);
+            mInputService.GetKeyDownHandlerStack(kResetCameraZoomKey).AddToTop(OnBackslashPressed);
         }
 
         void IUse<InputService>.Unbind(InputService service)
         {
-            mInputService.DeregisterObserver<MouseScrollWheelEvent>(OnMouseScroll);
-            mInputService.DeregisterObserver<KeyDownInputEvent>(OnBackslashPressed);
+            mInputService.MouseScrollActionList.Remove(OnMouseScroll);
+            mInputService.GetKeyDownHandlerStack(kResetCameraZoomKey).Remove(OnBackslashPressed);
             mInputService = null;
         }
 

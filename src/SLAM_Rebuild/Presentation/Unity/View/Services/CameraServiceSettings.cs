@@ -18,7 +18,7 @@ namespace Carbon.Presentation.Unity
         [SerializeField] private TacticalMapSettings m_TacticalMapSettings;
         [SerializeField] private Camera m_DecoratorCamera;
 
-        private CinemachineBrain m_CinemachineBrain;
+        [SerializeField] private CinemachineBrain m_CinemachineBrain;
 
         public bool Use360EdgePan => m_Use360EdgePan;
         public float TopOffset => m_TopOffset;

@@ -14,6 +14,11 @@ namespace Carbon.Presentation.Unity
         private UnityCursorState mCursorState;
         private IResolutionSettings mResolutionSettings;
 
+        public UnityCursorService(bool confineCursor)
+        {
+            mConfineCursor = confineCursor;
+        }
+
         public bool CursorVisible => Cursor.visible;
         public UnityCursorState CursorState => mCursorState;
 

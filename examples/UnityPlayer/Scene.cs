@@ -1,0 +1,106 @@
+// The scene Unity would load for the presentation: the UI event system, a canvas with the tactical map's frustum
+// indicators, the main camera with its Cinemachine brain, the gameplay camera rig, the ground, and the GameObject
+// that holds PresentationBootstrap with the settings the scene serializes into it.
+using Carbon.Core.Data;
+using Carbon.Presentation.Unity;
+using Carbon.UI;
+using Cinemachine;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityPlayer
+{
+    public sealed class Scene
+    {
+        public PresentationBootstrap Bootstrap { get; private set; }
+        public Camera MainCamera { get; private set; }
+        public GameObject PanRig { get; private set; }
+        public CameraLensKit LensKit { get; private set; }
+        public GameObject[] LensCameras { get; private set; }
+        public UIDeformableSprite FrustumIndicator { get; private set; }
+        public UICameraFrustumDrawer FrustumDrawer { get; private set; }
+
+        public static Scene Load()
+        {
+            var scene = new Scene();
+            new GameObject("EventSystem", typeof(EventSystem), typeof(OrcaStandaloneInputModule));
+
+            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(OrcaGraphicRaycaster));
+            canvas.GetComponent<OrcaGraphicRaycaster>().ignoreReversedGraphics = false;
+            var tacticalMap = UIObject("TacticalMap", canvas, new Vector3(1700f, 160f, 0f), new Vector2(320f, 240f));
+            tacticalMap.AddComponent<Image>();
+            scene.FrustumIndicator = UIObject("FrustumIndicator", tacticalMap, new Vector3(1700f, 160f, 0f), new Vector2(80f, 60f)).AddComponent<UIDeformableSprite>();
+            scene.FrustumIndicator.sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f));
+            scene.FrustumDrawer = UIObject("FrustumDrawer", tacticalMap, new Vector3(1700f, 160f, 0f), new Vector2(320f, 240f)).AddComponent<UICameraFrustumDrawer>();
+            scene.FrustumDrawer.raycastTarget = false;
+            scene.FrustumDrawer.Scale = new Vector2(320f, 240f);
+            scene.FrustumDrawer.Offset = new Vector2(1540f, 40f);
+
+            var mainCamera = new GameObject("Main Camera", typeof(Camera), typeof(CinemachineBrain));
+            scene.MainCamera = mainCamera.GetComponent<Camera>();
+            UICamera.Camera = scene.MainCamera;
+
+            scene.PanRig = new GameObject("PanRig", typeof(BoxCollider));
+            var freeLook = new GameObject("FreeLook", typeof(CinemachineFreeLook));
+            freeLook.transform.SetParent(scene.PanRig.transform);
+            freeLook.transform.localPosition = new Vector3(0f, 30f, -30f);
+            freeLook.transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
+            scene.LensCameras = new GameObject[3];
+            for (var i = 0; i < scene.LensCameras.Length; ++i)
+            {
+                scene.LensCameras[i] = new GameObject($"Lens {(CameraLensType)i}", typeof(CinemachineVirtualCamera));
+                scene.LensCameras[i].transform.SetParent(scene.PanRig.transform, false);
+                scene.LensCameras[i].SetActive(false);
+            }
+            var tacticalMapCamera = new GameObject("TacticalMapCamera", typeof(CinemachineVirtualCamera));
+            tacticalMapCamera.SetActive(false);
+
+            var ground = new GameObject("Ground", typeof(BoxCollider));
+            ground.layer = Layers.kTerrainLayer;
+            ground.GetComponent<BoxCollider>().center = new Vector3(0f, -0.5f, 0f);
+            ground.GetComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+
+            scene.LensKit = new CameraLensKit();
+            SerializedFields.Set(scene.LensKit, "m_VirtualCameras", scene.LensCameras);
+            var rig = new RTSCameraRig();
+            SerializedFields.Set(rig, "m_PanRig", scene.PanRig);
+            SerializedFields.Set(rig, "m_CameraLensKit", scene.LensKit);
+            var virtualCameras = new VirtualCameraSettings();
+            SerializedFields.Set(virtualCameras, "mTacticalMapCamera", tacticalMapCamera);
+            var tacticalMapSettings = new TacticalMapSettings();
+            SerializedFields.Set(tacticalMapSettings, "mTacticalMapFrustumIndicator", scene.FrustumIndicator);
+            var cameraServiceSettings = new CameraServiceSettings();
+            SerializedFields.Set(cameraServiceSettings, "m_TopOffset", 0.05f);
+            SerializedFields.Set(cameraServiceSettings, "m_LeftOffset", 0.05f);
+            SerializedFields.Set(cameraServiceSettings, "m_CameraSpeed", 1f);
+            SerializedFields.Set(cameraServiceSettings, "m_KeyPanAmplitute", 1f);
+            SerializedFields.Set(cameraServiceSettings, "m_GameplayCamera", rig);
+            SerializedFields.Set(cameraServiceSettings, "m_VirtualCameras", virtualCameras);
+            SerializedFields.Set(cameraServiceSettings, "m_TacticalMapSettings", tacticalMapSettings);
+            SerializedFields.Set(cameraServiceSettings, "m_DecoratorCamera", scene.MainCamera);
+            SerializedFields.Set(cameraServiceSettings, "m_CinemachineBrain", mainCamera.GetComponent<CinemachineBrain>());
+            var inputServiceSettings = new InputServiceSettings();
+            SerializedFields.Set(inputServiceSettings, "m_DoubleTapTimeInSeconds", 0.3f);
+            SerializedFields.Set(inputServiceSettings, "m_AtRestTimeoutInSeconds", 0.5f);
+
+            var presentation = new GameObject("Presentation");
+            presentation.SetActive(false);
+            scene.Bootstrap = presentation.AddComponent<PresentationBootstrap>();
+            SerializedFields.Set(scene.Bootstrap, "m_InputServiceSettings", inputServiceSettings);
+            SerializedFields.Set(scene.Bootstrap, "m_CameraServiceSettings", cameraServiceSettings);
+            SerializedFields.Set(scene.Bootstrap, "m_ConfineCursor", true);
+            presentation.SetActive(true);
+            return scene;
+        }
+
+        private static GameObject UIObject(string name, GameObject parent, Vector3 position, Vector2 size)
+        {
+            var uiObject = new GameObject(name, typeof(RectTransform), typeof(CanvasRenderer));
+            uiObject.transform.SetParent(parent.transform);
+            uiObject.transform.position = position;
+            ((RectTransform)uiObject.transform).sizeDelta = size;
+            return uiObject;
+        }
+    }
+}

@@ -1,0 +1,127 @@
+// Stand-in for the Carbon attribute database (Carbon.Attributes): the data types blueprints are written in
+// (references by locator, asset descriptors, ids) and the attributes the editor reads. The database resolves
+// a reference's locator to the object registered under it, and calls OnLoad on the IPostProcessed objects it loads.
+using System;
+using System.Collections.Generic;
+
+namespace Carbon.Attributes
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AttributeTypeAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class ValueRangeAttribute : Attribute
+    {
+        public double MinValue { get; set; }
+        public double MaxValue { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class RequiredReferenceAttribute : Attribute
+    {
+    }
+
+    public interface IPostProcessed
+    {
+        void OnLoad(IAttributeDatabase attributeDB);
+    }
+
+    public interface IAttributeDatabase
+    {
+        Reference<T> Resolve<T>(Locator<T> locator) where T : class;
+    }
+
+    // Where an object of type T stands in the attribute database.
+    [Serializable]
+    public struct Locator<T> where T : class
+    {
+        public Locator(string path)
+        {
+            Path = path;
+        }
+
+        public string Path { get; }
+    }
+
+    // A reference to an object of the attribute database, by its locator; valid once resolved.
+    [Serializable]
+    public struct Reference<T> where T : class
+    {
+        private readonly T mValue;
+
+        public Reference(Locator<T> locator)
+        {
+            Locator = locator;
+            mValue = null;
+        }
+
+        public Reference(Locator<T> locator, T value)
+        {
+            Locator = locator;
+            mValue = value;
+        }
+
+        public Locator<T> Locator { get; }
+        public T Value { get { return mValue; } }
+        public bool IsValid { get { return mValue != null; } }
+        public bool IsEmpty { get { return mValue == null && string.IsNullOrEmpty(Locator.Path); } }
+
+        public static implicit operator Reference<T>(T value) { return new Reference<T>(default, value); }
+        public static implicit operator T(Reference<T> reference) { return reference.mValue; }
+    }
+
+    public sealed class AttributeDatabase : IAttributeDatabase
+    {
+        private readonly Dictionary<string, object> mObjects = new Dictionary<string, object>();
+
+        public void Add(string locator, object value)
+        {
+            mObjects[locator] = value;
+        }
+
+        public Reference<T> Resolve<T>(Locator<T> locator) where T : class
+        {
+            mObjects.TryGetValue(locator.Path ?? "", out var value);
+            return new Reference<T>(locator, value as T);
+        }
+
+        public void Load(IPostProcessed value)
+        {
+            value.OnLoad(this);
+        }
+    }
+
+    [Serializable]
+    public struct StreamableAssetDescriptor : IEquatable<StreamableAssetDescriptor>
+    {
+        public StreamableAssetDescriptor(string path)
+        {
+            Path = path;
+        }
+
+        public string Path { get; }
+
+        public static StreamableAssetDescriptor None { get { return default; } }
+
+        public bool Equals(StreamableAssetDescriptor other) { return Path == other.Path; }
+        public override bool Equals(object other) { return other is StreamableAssetDescriptor d && Equals(d); }
+        public override int GetHashCode() { return Path == null ? 0 : Path.GetHashCode(); }
+    }
+
+    [Serializable]
+    public struct Suid : IEquatable<Suid>
+    {
+        public readonly ulong Value;
+
+        public Suid(ulong value)
+        {
+            Value = value;
+        }
+
+        public bool Equals(Suid other) { return Value == other.Value; }
+        public override bool Equals(object other) { return other is Suid s && Equals(s); }
+        public override int GetHashCode() { return Value.GetHashCode(); }
+    }
+}

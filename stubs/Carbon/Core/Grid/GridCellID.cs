@@ -1,0 +1,20 @@
+// Stand-in for the Carbon engine's grid cell id (Carbon.Core.Grid).
+using System;
+
+namespace Carbon.Core.Grid
+{
+    [Serializable]
+    public struct GridCellID : IEquatable<GridCellID>
+    {
+        public readonly int Value;
+
+        public GridCellID(int value)
+        {
+            Value = value;
+        }
+
+        public bool Equals(GridCellID other) { return Value == other.Value; }
+        public override bool Equals(object other) { return other is GridCellID id && Equals(id); }
+        public override int GetHashCode() { return Value; }
+    }
+}

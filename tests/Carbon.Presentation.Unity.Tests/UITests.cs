@@ -1,0 +1,61 @@
+using Carbon.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Device = UnityEngine.Input;
+
+namespace Carbon.Presentation.Unity.Tests
+{
+    public sealed class UITests : PresentationTest
+    {
+        [Fact]
+        public void ThePointerIsOverTheTopmostGraphicUnderIt()
+        {
+            var module = EventSystem.current.GetComponent<OrcaStandaloneInputModule>();
+            RunFrame(); // the canvas draws its graphics before the pointer can hit them
+
+            Device.SetMousePosition(new Vector3(1700f, 160f, 0f));
+            RunFrame();
+            Assert.Same(mScene.FrustumIndicator.gameObject, module.GetGameObjectUnderPointer());
+
+            Device.SetMousePosition(new Vector3(1600f, 100f, 0f));
+            RunFrame();
+            Assert.Equal("TacticalMap", module.GetGameObjectUnderPointer().name);
+
+            Device.SetMousePosition(new Vector3(100f, 100f, 0f));
+            RunFrame();
+            Assert.Null(module.GetGameObjectUnderPointer());
+            Assert.False(EventSystem.current.IsPointerOverGameObject(InputService.kKeyboardMouseCursorID));
+        }
+
+        [Fact]
+        public void TheDeformableSpriteMovesItsCornersByTheirOffsets()
+        {
+            var sprite = mScene.FrustumIndicator;
+            sprite.CornerPositionType = UIDeformableSprite.CornerPositions.Offset;
+            sprite.TopRightPoint = new Vector3(10f, 5f, 0f);
+            sprite.SetVerticesDirty();
+            RunFrame();
+
+            var vertices = sprite.canvasRenderer.mesh.vertices;
+            Assert.Equal(new Vector3(-40f, -30f, 0f), vertices[0]);
+            Assert.Equal(new Vector3(-40f, 30f, 0f), vertices[1]);
+            Assert.Equal(new Vector3(50f, 35f, 0f), vertices[2]);
+            Assert.Equal(new Vector3(40f, -30f, 0f), vertices[3]);
+            Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, sprite.canvasRenderer.mesh.triangles);
+        }
+
+        [Fact]
+        public void TheFrustumDrawerRedrawsTheMapFrustumEachFrame()
+        {
+            var drawer = mScene.FrustumDrawer;
+            UILevelAssetPreviewRenderer.UIFrustumVerts = new[] { new Vector3(0f, 0f), new Vector3(0f, 540f), new Vector3(960f, 540f), new Vector3(960f, 0f) };
+            RunFrame();
+            Assert.Equal(new Vector3(1700f, 160f, 0f), drawer.canvasRenderer.mesh.vertices[2]);
+
+            UILevelAssetPreviewRenderer.UIFrustumVerts = new[] { new Vector3(0f, 0f), new Vector3(0f, 0f), new Vector3(1920f, 1080f), new Vector3(0f, 0f) };
+            RunFrame();
+            Assert.Equal(new Vector3(1860f, 280f, 0f), drawer.canvasRenderer.mesh.vertices[2]);
+        }
+    }
+}
