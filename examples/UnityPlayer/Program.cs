@@ -22,7 +22,10 @@ namespace UnityPlayer
             Console.WriteLine($"Ran {Time.frameCount} frames ({Time.time:F2} s). Scene:");
             foreach (var root in PlayerLoop.RootObjects)
             {
-                Print(root.transform, 1);
+                if ((root.hideFlags & HideFlags.HideInHierarchy) == 0)
+                {
+                    Print(root.transform, 1);
+                }
             }
 
             PlayerLoop.Shutdown();

@@ -1,8 +1,16 @@
 // The scene Unity would load for the presentation: the UI event system, a canvas with the tactical map's frustum
-// indicators, the main camera with its Cinemachine brain, the gameplay camera rig, the ground, and the GameObject
-// that holds PresentationBootstrap with the settings the scene serializes into it.
+// indicators, the main camera with its Cinemachine brain and LOD controller, the gameplay camera rig, the ground, the
+// asset holders with the tank model prefab, and the GameObject that holds PresentationBootstrap with the settings the
+// scene serializes into it.
+using Carbon.Core.Collections;
 using Carbon.Core.Data;
+using Carbon.Core.Numerics;
+using Carbon.Core.Unity;
+using Carbon.Presentation.Data;
 using Carbon.Presentation.Unity;
+using Carbon.Presentation.Unity.Data;
+using Carbon.Simulation.Data;
+using Carbon.Simulation.ModelViewTypes;
 using Carbon.UI;
 using Cinemachine;
 using UnityEngine;
@@ -20,6 +28,9 @@ namespace UnityPlayer
         public GameObject[] LensCameras { get; private set; }
         public UIDeformableSprite FrustumIndicator { get; private set; }
         public UICameraFrustumDrawer FrustumDrawer { get; private set; }
+        public GameObject TankPrefab { get; private set; }
+        public Material[] OverrideMaterials { get; private set; }
+        public Texture2D[] PowerGridDecals { get; private set; }
 
         public static Scene Load()
         {
@@ -37,7 +48,7 @@ namespace UnityPlayer
             scene.FrustumDrawer.Scale = new Vector2(320f, 240f);
             scene.FrustumDrawer.Offset = new Vector2(1540f, 40f);
 
-            var mainCamera = new GameObject("Main Camera", typeof(Camera), typeof(CinemachineBrain));
+            var mainCamera = new GameObject("Main Camera", typeof(Camera), typeof(CinemachineBrain), typeof(LODGroupController));
             scene.MainCamera = mainCamera.GetComponent<Camera>();
             UICamera.Camera = scene.MainCamera;
 
@@ -84,14 +95,59 @@ namespace UnityPlayer
             SerializedFields.Set(inputServiceSettings, "m_DoubleTapTimeInSeconds", 0.3f);
             SerializedFields.Set(inputServiceSettings, "m_AtRestTimeoutInSeconds", 0.5f);
 
+            var presentationAssets = new PresentationAssetHolder();
+            scene.TankPrefab = Prefab("Tank", "Hull", "Turret");
+            SerializedFields.Set(presentationAssets, "m_ModelVisualisers", new[] { scene.TankPrefab });
+            var tankSubmeshes = new ModelSubmeshCollection
+            {
+                new ModelSubmeshDefinition { Type = SubmeshTypes.Neutral, ModelBone = "Hull" },
+                new ModelSubmeshDefinition { Type = SubmeshTypes.Team1, ModelBone = "Turret" }
+            };
+            SerializedFields.Set(presentationAssets, "m_ModelViewAttributes", new[] { new ModelViewAttributes { Submeshes = tankSubmeshes, RenderingLayer = "Default" } });
+            var tankSkeleton = new SkeletonAttributes();
+            tankSkeleton.Bone.Add(new SkeletonBindingAttributes { Type = BindableSkeletons.Weapon, ID = "Turret" });
+            SerializedFields.Set(presentationAssets, "m_SkeletonAttributes", new[] { tankSkeleton });
+            var materialAssets = new ResourceMaterialAssetHolder();
+            scene.OverrideMaterials = new[] { new Material("Ally", "_MainTex", "_Color"), new Material("Enemy", "_MainTex", "_Color") };
+            SerializedFields.Set(materialAssets, "m_ModelViewMaterials", scene.OverrideMaterials);
+            var blueprintAssets = new BlueprintAssetHolder();
+            scene.PowerGridDecals = new[] { new Texture2D(128, 128) { name = "Grid0" }, new Texture2D(128, 128) { name = "Grid1" } };
+            SerializedFields.Set(blueprintAssets, "m_PowerGridGridDecals", scene.PowerGridDecals);
+            var sightViewEasing = new SightViewEasingAttributes
+            {
+                ScaleEasingParameters = new Easing<float>.Parameters(1f, time => time),
+                DistanceRate = 0.25f,
+                CurrentRate = 0.25f,
+                EasingLimit = 2f
+            };
+
             var presentation = new GameObject("Presentation");
             presentation.SetActive(false);
             scene.Bootstrap = presentation.AddComponent<PresentationBootstrap>();
             SerializedFields.Set(scene.Bootstrap, "m_InputServiceSettings", inputServiceSettings);
             SerializedFields.Set(scene.Bootstrap, "m_CameraServiceSettings", cameraServiceSettings);
             SerializedFields.Set(scene.Bootstrap, "m_ConfineCursor", true);
+            SerializedFields.Set(scene.Bootstrap, "m_LODGroupController", mainCamera.GetComponent<LODGroupController>());
+            SerializedFields.Set(scene.Bootstrap, "m_SightViewEasingAttributes", sightViewEasing);
+            SerializedFields.Set(scene.Bootstrap, "m_PresentationAssetHolder", presentationAssets);
+            SerializedFields.Set(scene.Bootstrap, "m_ResourceMaterialAssetHolder", materialAssets);
+            SerializedFields.Set(scene.Bootstrap, "m_BlueprintAssetHolder", blueprintAssets);
             presentation.SetActive(true);
             return scene;
+        }
+
+        // A prefab asset: not part of the scene, its instances are.
+        public static GameObject Prefab(string name, params string[] meshes)
+        {
+            var prefab = new GameObject(name) { hideFlags = HideFlags.HideAndDontSave };
+            prefab.SetActive(false);
+            foreach (var mesh in meshes)
+            {
+                var part = new GameObject(mesh, typeof(MeshRenderer));
+                part.transform.SetParent(prefab.transform);
+                part.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(mesh, "_MainTex", "_Color") };
+            }
+            return prefab;
         }
 
         private static GameObject UIObject(string name, GameObject parent, Vector3 position, Vector2 size)

@@ -1,5 +1,6 @@
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
+using Carbon.Core.Services;
 
 namespace Carbon.Presentation.Unity
 {
@@ -7,8 +8,15 @@ namespace Carbon.Presentation.Unity
     /// A presentation system: it attaches its handlers to the simulation-to-presentation and presentation event systems,
     /// is set up once its services are bound, and processes the presentation entities each frame.
     /// </summary>
-    public abstract class PresentationProcessor
+    public abstract class PresentationProcessor : IUse<EntitySystem<Pres>>
     {
+        protected EntitySystem<Pres> mEntitySystem;
+
+        protected EntitySystem<Pres> EntitySystem
+        {
+            get { return mEntitySystem; }
+        }
+
         public virtual void AttachHandlers(IEventReceiver simToPresEventSystem, IEventReceiver presEventSystem)
         {
         }
@@ -27,6 +35,16 @@ namespace Carbon.Presentation.Unity
 
         public virtual void Process(EntitySystem<Pres> entitySystem, float subframeInterpolant, float deltaTime)
         {
+        }
+
+        void IUse<EntitySystem<Pres>>.Bind(EntitySystem<Pres> service)
+        {
+            mEntitySystem = service;
+        }
+
+        void IUse<EntitySystem<Pres>>.Unbind(EntitySystem<Pres> service)
+        {
+            mEntitySystem = null;
         }
     }
 }

@@ -2,11 +2,16 @@ using Carbon.Core.Collections;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
 using Carbon.Core.Metrics;
+using Carbon.Core.Pooling;
 using Carbon.Core.Rendering;
 using Carbon.Core.Services;
 using Carbon.Core.Unity;
 using Carbon.Core.Utility.Profiler;
+using Carbon.Presentation.Data;
+using Carbon.Presentation.Unity.Data;
 using Carbon.Simulation;
+using Carbon.Simulation.Data;
+using Carbon.Simulation.Modules.AttributeIntercepts;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -24,6 +29,11 @@ namespace Carbon.Presentation.Unity
         [SerializeField] private InputServiceSettings m_InputServiceSettings;
         [SerializeField] private CameraServiceSettings m_CameraServiceSettings;
         [SerializeField] private bool m_ConfineCursor;
+        [SerializeField] private LODGroupController m_LODGroupController;
+        [SerializeField] private SightViewEasingAttributes m_SightViewEasingAttributes;
+        [SerializeField] private PresentationAssetHolder m_PresentationAssetHolder;
+        [SerializeField] private ResourceMaterialAssetHolder m_ResourceMaterialAssetHolder;
+        [SerializeField] private BlueprintAssetHolder m_BlueprintAssetHolder;
 
         private readonly ServiceContainer mServices = new ServiceContainer();
         private readonly UpdateRegistry mUpdateRegistry = new UpdateRegistry();
@@ -42,10 +52,18 @@ namespace Carbon.Presentation.Unity
         {
             SimToPresEventSystem = mServices.Add(new AsynchronousEventSystem());
             PresEventSystem = mServices.Add(new SynchronousEventSystem { eventSystem = EventSystem.current });
-            EntitySystem = mServices.Add(new EntitySystem<Pres>());
+            EntitySystem = mServices.Add(new EntitySystem<Pres>(PresEventSystem));
             EntityMap = mServices.Add(new EntityMap<Sim, Pres>());
             mServices.Add(mUpdateRegistry);
-            mServices.Add(new AssetBundleManager());
+            var bundleManager = mServices.Add(gameObject.AddComponent<AssetBundleManager>());
+            bundleManager.AddAsset(ResourcePath.kPresentationAssetPath, m_PresentationAssetHolder);
+            bundleManager.AddAsset(ResourcePath.kResourceMaterialAssetPath, m_ResourceMaterialAssetHolder);
+            bundleManager.AddAsset(ResourcePath.kBlueprintAssetPath, m_BlueprintAssetHolder);
+            var spawnPoolManager = mServices.Add(gameObject.AddComponent<SpawnPoolManager>());
+            var commandScheduler = mServices.Add(new CommandScheduler(SimToPresEventSystem));
+            var gameAttributes = mServices.Add(new GameAttributes());
+            mServices.Add(new LocalCommanderService());
+            var sightService = mServices.Add(new SightService());
             mServices.Add(new ResolutionSettings());
             mServices.Add(new SimController());
             mServices.Add(new CarbonRaycaster(m_CameraServiceSettings.CinemachineBrain.OutputCamera));
@@ -62,6 +80,19 @@ namespace Carbon.Presentation.Unity
             mProfilerLoggerView = mServices.Add(new CarbonProfilerLoggerView());
             DebuggerHost.Register(new DebuggerEntry(mProfilerLoggerView));
             mServices.Add(new CameraVisualizer());
+
+            mProcessors.Add(new ModelViewProcessor(EntityMap));
+            mProcessors.Add(new LODProcessor(EntityMap, PresEventSystem, commandScheduler, m_LODGroupController));
+            mProcessors.Add(new SightViewProcessor(EntityMap, commandScheduler, gameAttributes, sightService));
+            foreach (var processor in mProcessors)
+            {
+                mServices.Add(processor);
+            }
+
+            ModelView.InitializePooledComponentID(EntitySystem, new PoolManager());
+            EntitySystem.RegisterInitializer(AttributeTypes.ModelView, ModelViewInitializer.CreateInitializer(spawnPoolManager, bundleManager, PresEventSystem));
+            EntitySystem.RegisterInitializer(AttributeTypes.AbilityPowerNetworkProvider, PowerGridProviderViewInitializer.CreateInitializer(bundleManager));
+            EntitySystem.RegisterInitializer<SightViewAttributes>(SightViewInitializer.CreateInitializer(spawnPoolManager, bundleManager, PresEventSystem, m_SightViewEasingAttributes));
 
             mServices.BindAll();
 
@@ -97,6 +128,7 @@ namespace Carbon.Presentation.Unity
 
             DebuggerHost.Unregister(new DebuggerEntry(mProfilerLoggerView));
             mServices.UnbindAll();
+            ModelView.ShutdownPooledComponentID();
         }
     }
 }

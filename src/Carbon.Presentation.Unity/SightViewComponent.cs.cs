@@ -147,6 +147,7 @@ namespace Carbon.Presentation.Unity
             component.mSightRadiusPrefab = prefab;
             component.mSpawnPool = spawnPool;
             component.EasingAttributes = easingAttributes;
+            component.ScaleEasingParameters = easingAttributes.ScaleEasingParameters;
 
             component.mParentTransform = parentTransform;
             component.mTransform = component.gameObject.transform;

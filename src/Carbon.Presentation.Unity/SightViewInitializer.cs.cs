@@ -25,6 +25,7 @@ namespace Carbon.Presentation.Unity
                 var sightView = SightViewComponent.Reserve(sightAttributes, sightViewAttributes, shapeAttributes, sightRadiusPrefab, spawnPool, entity.GetComponent<PresentationEntityComponent>().Transform, easingAttributes);
 
                 entity.AddComponent(sightView);
+                eventSystem.Broadcast(SightViewAttachedEvent.GetEvent(entity));
 
                 bool handleSpawnRequested(Entity<Pres> e, Simulation.EntityBlueprintElement backgroundAttribute, Simulation.EntityBlueprint background)
                 {

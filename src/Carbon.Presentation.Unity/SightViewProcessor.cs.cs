@@ -22,6 +22,16 @@ namespace Carbon.Presentation.Unity
         private readonly GameAttributes mGameAttributes;
         private readonly SightService mSightService;
 
+        public SightViewProcessor(EntityMap<Sim, Pres> entityMap, ICommandScheduler commandScheduler, GameAttributes gameAttributes, SightService sightService)
+        {
+            mEntityMap = entityMap;
+            mCommandScheduler = commandScheduler;
+            mGameAttributes = gameAttributes;
+            mSightService = sightService;
+            mProcessSightViewDelegate = ProcessSightView;
+            mShowOrHideSightRadiusForEntityDelegate = ShowOrHideSightRadiusForEntity;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void AttachHandlers(IEventReceiver simToPresEventSystem, IEventReceiver presEventSystem)
         {
@@ -34,7 +44,7 @@ namespace Carbon.Presentation.Unity
 
             simToPresEventSystem.AttachEventHandler<EntitySuspensionStateChangedEvent<Pres>>(OnSuspensionStateChangedHandler);
             simToPresEventSystem.AttachEventHandler<CommanderEntityPossessionEvent>(CommanderEntityPossessionEventHandler);
-            simToPresEventSystem.AttachEventHandler<SightViewAttachedEvent>(SightViewAttachedEventHandler);
+            presEventSystem.AttachEventHandler<SightViewAttachedEvent>(SightViewAttachedEventHandler);
             simToPresEventSystem.AttachEventHandler<CommanderOwnershipChangedEvent<Pres>>(CommanderOwnershipChangedEventHandler);
             simToPresEventSystem.AttachEventHandler<BuffCalculatedEvent<Pres>>(OnBuffCalculatedEvent);
         }
@@ -51,7 +61,7 @@ namespace Carbon.Presentation.Unity
             
             simToPresEventSystem.DetachEventHandler<EntitySuspensionStateChangedEvent<Pres>>(OnSuspensionStateChangedHandler);
             simToPresEventSystem.DetachEventHandler<CommanderEntityPossessionEvent>(CommanderEntityPossessionEventHandler);
-            simToPresEventSystem.DetachEventHandler<SightViewAttachedEvent>(SightViewAttachedEventHandler);
+            presEventSystem.DetachEventHandler<SightViewAttachedEvent>(SightViewAttachedEventHandler);
             simToPresEventSystem.DetachEventHandler<CommanderOwnershipChangedEvent<Pres>>(CommanderOwnershipChangedEventHandler);
             simToPresEventSystem.DetachEventHandler<BuffCalculatedEvent<Pres>>(OnBuffCalculatedEvent);
         }
@@ -75,7 +85,7 @@ namespace Carbon.Presentation.Unity
 
             var hasChunkBuffers = TerrainRenderingBufferManager.HasChunkBuffers;
 
-            entitySystem.ForEachActiveEntity(mProcessSightViewDelegate, deltaTime, c => true);
+            entitySystem.ForEachActiveEntity(mProcessSightViewDelegate, deltaTime, c => c.HasComponent<SightViewComponent>());
             
             if (hasChunkBuffers)
             {
@@ -174,7 +184,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SightViewAttachedEventHandler(SightViewAttachedEvent ev)
         {
-            var entity = mEntityMap[ev.EntityId];
+            var entity = ev.AttachedToEntity;
             if (entity.HasComponent<SightViewComponent>())
             {
                 var sightView = entity.GetComponent<SightViewComponent>();

@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine's assets: textures, sprites, meshes and materials, and Animator's parameter hashes, which hold only what the project
 // reads and writes of them (their art is blank).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Texture : Object
@@ -49,8 +51,38 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
     }
 
+    // A material keeps the properties set on it; a copy starts with its source's properties.
     public class Material : Object
     {
+        private readonly Dictionary<string, object> mProperties = new Dictionary<string, object>();
+
+        public Material(Material source)
+        {
+            name = source.name;
+            foreach (var property in source.mProperties)
+                mProperties[property.Key] = property.Value;
+        }
+
+        public Material(string name, params string[] propertyNames)
+        {
+            this.name = name;
+            foreach (var propertyName in propertyNames)
+                mProperties[propertyName] = null;
+        }
+
+        public bool HasProperty(string propertyName) { return mProperties.ContainsKey(propertyName); }
+        public Texture GetTexture(string propertyName) { return Get(propertyName) as Texture; }
+        public void SetTexture(string propertyName, Texture value) { mProperties[propertyName] = value; }
+        public Color GetColor(string propertyName) { return Get(propertyName) is Color c ? c : Color.black; }
+        public void SetColor(string propertyName, Color value) { mProperties[propertyName] = value; }
+        public float GetFloat(int nameID) { return Get(nameID.ToString()) is float f ? f : 0f; }
+        public void SetFloat(int nameID, float value) { mProperties[nameID.ToString()] = value; }
+
+        private object Get(string propertyName)
+        {
+            mProperties.TryGetValue(propertyName, out var value);
+            return value;
+        }
     }
 
     public class Animator : Behaviour

@@ -12,6 +12,18 @@ namespace UnityEngine
     {
     }
 
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+
+    public sealed class HeaderAttribute : PropertyAttribute
+    {
+        public HeaderAttribute(string header)
+        {
+        }
+    }
+
     public sealed class TooltipAttribute : PropertyAttribute
     {
         public TooltipAttribute(string tooltip)

@@ -44,6 +44,11 @@ namespace UnityEngine
             return mGameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
+        public void GetComponentsInChildren<T>(bool includeInactive, System.Collections.Generic.List<T> results)
+        {
+            mGameObject.GetComponentsInChildren(includeInactive, results);
+        }
+
         public T GetComponentInParent<T>()
         {
             return mGameObject.GetComponentInParent<T>();

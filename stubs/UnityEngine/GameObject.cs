@@ -118,6 +118,12 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            CollectInChildren(results, includeInactive);
+        }
+
         private void CollectInChildren<T>(List<T> found, bool includeInactive)
         {
             if (!includeInactive && !mActiveSelf)

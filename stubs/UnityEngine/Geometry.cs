@@ -25,6 +25,19 @@ namespace UnityEngine
             return point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
         }
 
+        public void Encapsulate(Vector3 point)
+        {
+            var newMin = new Vector3(Math.Min(min.x, point.x), Math.Min(min.y, point.y), Math.Min(min.z, point.z));
+            var newMax = new Vector3(Math.Max(max.x, point.x), Math.Max(max.y, point.y), Math.Max(max.z, point.z));
+            center = (newMin + newMax) * 0.5f;
+            extents = (newMax - newMin) * 0.5f;
+        }
+
+        public void Expand(float amount)
+        {
+            extents += Vector3.one * (amount * 0.5f);
+        }
+
         public Vector3 ClosestPoint(Vector3 point)
         {
             return new Vector3(Mathf.Clamp(point.x, min.x, max.x), Mathf.Clamp(point.y, min.y, max.y), Mathf.Clamp(point.z, min.z, max.z));

@@ -21,6 +21,8 @@ namespace UnityEngine
 
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 
+        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
+
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z + w * w); } }
 
         public Vector4 normalized

@@ -1,11 +1,28 @@
 // Stand-in for UnityEngine.Object: the base of every engine object; a destroyed object compares equal to null.
+// Instantiate copies a GameObject with its children and their components' fields.
 using System;
+using System.Reflection;
 
 namespace UnityEngine
 {
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+        HideInInspector = 2,
+        DontSaveInEditor = 4,
+        NotEditable = 8,
+        DontSaveInBuild = 16,
+        DontUnloadUnusedAsset = 32,
+        DontSave = 52,
+        HideAndDontSave = 61
+    }
+
     public class Object
     {
         public string name { get; set; }
+        public HideFlags hideFlags { get; set; }
 
         internal bool mDestroyed;
 
@@ -61,6 +78,53 @@ namespace UnityEngine
         internal virtual void OnDestroyObject()
         {
             mDestroyed = true;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)(Object)Clone((GameObject)(Object)original, null);
+        }
+
+        public static GameObject Instantiate(GameObject original, Transform parent)
+        {
+            return Clone(original, parent);
+        }
+
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
+        {
+            var clone = Clone(original, null);
+            clone.transform.SetPositionAndRotation(position, rotation);
+            return clone;
+        }
+
+        private static GameObject Clone(GameObject original, Transform parent)
+        {
+            var clone = new GameObject(original.name + "(Clone)");
+            clone.SetActive(false);
+            clone.layer = original.layer;
+            clone.transform.SetParent(parent, false);
+            clone.transform.localPosition = original.transform.localPosition;
+            clone.transform.localRotation = original.transform.localRotation;
+            foreach (var component in original.GetComponents<Component>())
+            {
+                if (component is Transform)
+                    continue;
+                var copy = clone.AddComponent(component.GetType());
+                for (var type = component.GetType(); type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour); type = type.BaseType)
+                {
+                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!field.IsInitOnly)
+                            field.SetValue(copy, field.GetValue(component));
+                    }
+                }
+                if (component is Behaviour behaviour)
+                    ((Behaviour)copy).enabled = behaviour.enabled;
+            }
+            for (var i = 0; i < original.transform.childCount; ++i)
+                Clone(original.transform.GetChild(i).gameObject, clone.transform);
+            clone.SetActive(original.activeSelf);
+            return clone;
         }
     }
 }

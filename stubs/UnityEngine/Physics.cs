@@ -9,7 +9,14 @@ namespace UnityEngine
     {
         public int value;
 
+        private static readonly string[] sLayerNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+
         public static implicit operator int(LayerMask mask) { return mask.value; }
+
+        public static int NameToLayer(string layerName)
+        {
+            return System.Array.IndexOf(sLayerNames, layerName);
+        }
         public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
     }
 

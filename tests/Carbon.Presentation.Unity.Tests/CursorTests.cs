@@ -4,6 +4,7 @@ using Carbon.Core.Rendering;
 using Carbon.Core.Unity;
 using UnityEngine;
 using Xunit;
+using Assert = Xunit.Assert;
 
 namespace Carbon.Presentation.Unity.Tests
 {

@@ -5,6 +5,7 @@ using Carbon.Simulation;
 using Carbon.Simulation.Data;
 using UnityEngine;
 using Xunit;
+using Assert = Xunit.Assert;
 using Device = UnityEngine.Input;
 
 namespace Carbon.Presentation.Unity.Tests

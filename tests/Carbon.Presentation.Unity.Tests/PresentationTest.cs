@@ -1,4 +1,7 @@
 using System;
+using Carbon.Core.Entities;
+using Carbon.Core.Unity;
+using Carbon.Simulation;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
@@ -15,6 +18,7 @@ namespace Carbon.Presentation.Unity.Tests
         protected const float kFrameTime = 0.1f;
 
         protected readonly Scene mScene = Scene.Load();
+        protected readonly EntitySystem<Sim> mSimulation = new EntitySystem<Sim>();
 
         protected PresentationBootstrap Bootstrap
         {
@@ -29,6 +33,30 @@ namespace Carbon.Presentation.Unity.Tests
         protected T Get<T>()
         {
             return Bootstrap.Services.Get<T>();
+        }
+
+        // Plays the simulation's part: a simulation entity and the presentation entity made from the same blueprint.
+        protected Entity<Pres> Spawn(out Entity<Sim> simEntity, params EntityBlueprintElement[] elements)
+        {
+            var blueprint = new EntityBlueprint();
+            foreach (var element in elements)
+                blueprint.Add(element);
+            simEntity = mSimulation.CreateEntity();
+            var presEntity = Bootstrap.EntitySystem.CreateEntity(blueprint);
+            Bootstrap.EntityMap.Register(simEntity, presEntity);
+            return presEntity;
+        }
+
+        // Plays the simulation's part: the entity is deleted, then the presentation lets it go.
+        protected void Delete(Entity<Pres> entity)
+        {
+            Bootstrap.SimToPresEventSystem.Broadcast(EntityDeletedEvent<Pres>.GetEvent(entity));
+            Bootstrap.EntitySystem.DestroyEntity(entity);
+        }
+
+        protected static Transform SceneTransform(Entity<Pres> entity)
+        {
+            return entity.GetComponent<PresentationEntityComponent>().Transform;
         }
 
         protected static void RunFrame()

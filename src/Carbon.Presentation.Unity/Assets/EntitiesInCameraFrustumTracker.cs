@@ -13,6 +13,14 @@ namespace Carbon.Presentation.Unity {
         private readonly Collection<Entity<Pres>> mEntitiesRemovedThisFrame = new Collection<Entity<Pres>>();
 
         /// <summary>
+        /// The entities in the frustum
+        /// </summary>
+        public SELRENEXHashSet<Entity<Pres>> TMap {
+            [MethodImpl(Optimization.Inline)]
+            get => this.mEntitiesInFrustum;
+        }
+
+        /// <summary>
         /// Indicates if there were any changes this frame
         /// </summary>
         public bool ChangedThisFrame {

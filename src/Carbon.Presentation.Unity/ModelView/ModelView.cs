@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Carbon.Attributes;
 using Carbon.Core.Collections;
@@ -202,7 +203,7 @@ namespace Carbon.Presentation.Unity
             modelView.Attributes = mvAttributes;
             modelView.SkeletonAttributes = sAttributes;
 
-            modelView.mRenderingLayer = LayerMask.NameToLayer(mvAttributes.LayerName);
+            modelView.mRenderingLayer = LayerMask.NameToLayer(mvAttributes.RenderingLayer);
             modelView.TeamRampIndex = 0;
 
             // Cache Renderer States from Prefab.
@@ -236,6 +237,12 @@ namespace Carbon.Presentation.Unity
 
             mBoundBones.Clear();
             mSubmeshes.Clear();
+            mSubmeshStates.Clear();
+            mNamedSubmeshStates.Clear();
+            mOriginalMaterials.Clear();
+            mOverriddenMaterials.Clear();
+            mIsGhostEnabled = false;
+            mIsShieldEnabled = false;
             Renderers.Clear();
             mAABoundsCached = false;
             mHasSpecializedMaterials = false;
@@ -356,6 +363,7 @@ namespace Carbon.Presentation.Unity
             if (ModelInstance != null)
             {
                 OnModelSpawnedOrAttached();
+                Owner.CommitEvent(ModelInstanceSpawnedEvent.GetEvent(Owner));
             }
         }
 
@@ -388,6 +396,7 @@ namespace Carbon.Presentation.Unity
 
                 mSpawnPoolManager.GetPoolForPrefab(mModelPrefab).Release(ModelInstance);
                 ModelInstance = null;
+                Owner.CommitEvent(ModelInstanceDespawnedEvent.GetEvent(Owner));
             }
         }
 
@@ -398,6 +407,8 @@ namespace Carbon.Presentation.Unity
             GameTimerQueue.TimedEvent(delay * 0.5f, ReparentModelInstanceToPool);
 
             mSpawnPoolManager.GetPoolForPrefab(mModelPrefab).ReleaseWithDelay(ModelInstance, delay);
+            OnModelDespawnedOrDetached();
+            ModelInstance = null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -428,7 +439,7 @@ namespace Carbon.Presentation.Unity
                 }
 
                 // Do we want to assign an overlay, or retrieve the prefab default?
-                r.sharedMaterials = toggle ? mModelPrefab.GetComponentsInChildren<Renderer>(true)[i].sharedMaterials : mRendererCache.SharedMaterials[i];
+                r.sharedMaterials = toggle ? mModelPrefab.GetComponentsInChildren<Renderer>(true)[i].sharedMaterials : mRendererCache.RendererIndexedSharedMaterials[i];
             }
         }
 
@@ -454,7 +465,7 @@ namespace Carbon.Presentation.Unity
                 }
 
                 // Do we want to assign an overlay, or retrieve the prefab default?
-                r.sharedMaterials = toggle ? mModelPrefab.GetComponentsInChildren<Renderer>(true)[i].sharedMaterials : mRendererCache.SharedMaterials[i];
+                r.sharedMaterials = toggle ? mModelPrefab.GetComponentsInChildren<Renderer>(true)[i].sharedMaterials : mRendererCache.RendererIndexedSharedMaterials[i];
             }
         }
 
@@ -567,13 +578,13 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void BindOriginalMaterials()
         {
-            for (int i = 0; i < mSubmeshes.Count; ++i)
+            for (int i = 0; i < Renderers.Count; ++i)
             {
                 Renderer r = mModelPrefab.GetComponentsInChildren<Renderer>(true)[i];
 
                 mOriginalMaterials[Renderers[i]] = r.sharedMaterials;
 
-                Assert.Warn(r.sharedMaterials == mModelPrefab.GetComponentsInChildren<MeshRenderer>(true)[i].sharedMaterials);
+                Assert.Warn(r.sharedMaterials.SequenceEqual(mModelPrefab.GetComponentsInChildren<MeshRenderer>(true)[i].sharedMaterials));
             }
         }
 
@@ -590,7 +601,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void BindSubmeshes(List<Renderer> modelRenderers, ModelViewAttributes attributes, Dictionary<SubmeshTypes, Renderer> submeshes, Dictionary<SubmeshTypes, bool> initialStates)
         {
-            Collection<SubmeshAttributes> submeshAttributes = attributes.Submesh;
+            ModelSubmeshCollection submeshAttributes = attributes.Submeshes;
             for (int i = 0; i < modelRenderers.Count; ++i)
             {
                 Renderer renderer = modelRenderers[i];
@@ -644,7 +655,7 @@ namespace Carbon.Presentation.Unity
                 // Bind each bone by type name.
                 for (int i = 0; i < bindingSet.Count; ++i)
                 {
-                    boundBones[bindingSet[i].Type] = CreateTransformCollection();
+                    boundBones[bindingSet[i].Type] = ReserveTransformCollection();
                 }
 
                 // Scan for Bindings

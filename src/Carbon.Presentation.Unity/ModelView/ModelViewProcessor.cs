@@ -27,6 +27,12 @@ namespace Carbon.Presentation.Unity
         private InventoryAttributes mBarrierAttributes;
         private Color mGhostStageColor;
 
+        public ModelViewProcessor(EntityMap<Sim, Pres> entityMapper)
+        {
+            mEntityMapper = entityMapper;
+            mProcessModelView = ProcessModelView;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void AttachHandlers(IEventReceiver simToPresEventSystem, IEventReceiver presEventSystem)
         {
@@ -81,6 +87,17 @@ namespace Carbon.Presentation.Unity
         private void ProcessModelView(Entity<Pres> entity)
         {
             ModelView modelView = entity.GetPooledComponent<ModelView>();
+            Transform entityTransform = entity.GetComponent<PresentationEntityComponent>().Transform;
+
+            // The model instance stands where its entity is.
+            if (modelView.ModelInstance == null)
+            {
+                modelView.SpawnModelInstance(entityTransform.position, entityTransform.rotation);
+            }
+            else
+            {
+                modelView.ModelInstance.transform.SetPositionAndRotation(entityTransform.position, entityTransform.rotation);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -93,21 +93,48 @@ namespace Carbon.Attributes
         }
     }
 
-    [Serializable]
-    public struct StreamableAssetDescriptor : IEquatable<StreamableAssetDescriptor>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class StreamableAssetTypePropertyAttribute : Attribute
     {
-        public StreamableAssetDescriptor(string path)
+        public string AssetBundleSubPath { get; set; }
+        public Type UnityType { get; set; }
+    }
+
+    // Where a streamable asset lives (its url), and the asset once loaded.
+    [Serializable]
+    public class StreamableAssetDescriptor : IEquatable<StreamableAssetDescriptor>
+    {
+        public enum eAssetClass
         {
-            Path = path;
+            Default,
+            VFX,
+            AudioSound
         }
 
-        public string Path { get; }
+        public StreamableAssetDescriptor()
+        {
+        }
 
-        public static StreamableAssetDescriptor None { get { return default; } }
+        public StreamableAssetDescriptor(string url, eAssetClass assetClass = eAssetClass.Default)
+        {
+            Url = url;
+            AssetClass = assetClass;
+        }
 
-        public bool Equals(StreamableAssetDescriptor other) { return Path == other.Path; }
-        public override bool Equals(object other) { return other is StreamableAssetDescriptor d && Equals(d); }
-        public override int GetHashCode() { return Path == null ? 0 : Path.GetHashCode(); }
+        public static StreamableAssetDescriptor None { get { return null; } }
+
+        public string Url { get; set; }
+        public eAssetClass AssetClass { get; set; }
+        public object Asset { get; set; }
+
+        public bool TryLoadObject()
+        {
+            return Asset != null;
+        }
+
+        public bool Equals(StreamableAssetDescriptor other) { return other != null && Url == other.Url; }
+        public override bool Equals(object other) { return Equals(other as StreamableAssetDescriptor); }
+        public override int GetHashCode() { return Url == null ? 0 : Url.GetHashCode(); }
     }
 
     [Serializable]

@@ -51,10 +51,6 @@ namespace Carbon.Core
                 throw new AssertionException(message);
         }
 
-        public static void Fatal(bool condition, string message)
-        {
-            That(condition, message);
-        }
     }
 
     public static class Argument

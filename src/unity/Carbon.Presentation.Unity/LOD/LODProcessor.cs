@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using Carbon.Core;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
-using Carbon.Core.Graphs;
+using Carbon.Core.Services;
 using Carbon.Core.Unity;
 using Carbon.Simulation;
 using Carbon.Simulation.Modules.AttributeIntercepts;
@@ -13,7 +13,7 @@ using LOD = Carbon.Core.Unity.LOD;
 
 namespace Carbon.Presentation.Unity
 {
-    public sealed class LODProcessor : PresentationProcessor
+    public sealed class LODProcessor : PresentationProcessor, IUse<LocalCommanderService>
     {
         private const string kLODProcesorSystemName = "LODComponents";
         private readonly EntityMap<Sim, Pres> mEntityMapper;
@@ -25,6 +25,20 @@ namespace Carbon.Presentation.Unity
         private EntitiesInCameraFrustumTracker mIdentifiedEntitiesInCameraFrustum;
         private readonly System.Action<Entity<Pres>> mUpdateLODTokenPositionDelegate;
         private readonly LODGroupController.LODChangedDelegate mLODChangedDelegate;
+        private LocalCommanderService mLocalCommanderService;
+
+        public LODProcessor(EntityMap<Sim, Pres> entityMapper, IEventSystem presentationEventSystem, ICommandScheduler commandScheduler, LODGroupController lodGroupController)
+        {
+            mEntityMapper = entityMapper;
+            mPresentationEventSystem = presentationEventSystem;
+            mCommandScheduler = commandScheduler;
+            mLODGroupController = lodGroupController;
+            mTokenToEntityMap = new Dictionary<LODGroupController.LODGroupToken, Entity<Pres>>();
+            mEntitiesInCameraFrustum = new EntitiesInCameraFrustumTracker();
+            mIdentifiedEntitiesInCameraFrustum = new EntitiesInCameraFrustumTracker();
+            mUpdateLODTokenPositionDelegate = UpdateLODTokenPosition;
+            mLODChangedDelegate = OnLODChanged;
+        }
 
         // Pres Event Handlers
 
@@ -184,6 +198,14 @@ namespace Carbon.Presentation.Unity
             if (instance == null)
                 return;
 
+            if (!entity.TryGetReadableAttribute(PresAttributes.LODToken, out LODGroupController.LODGroupToken token))
+            {
+                token = mLODGroupController.CreateToken();
+                token.LODChangedCallback = mLODChangedDelegate;
+                entity.SetWriteReadableAttribute(PresAttributes.LODToken, token);
+                mTokenToEntityMap[token] = entity;
+            }
+
             var vizualizerAnimdriven = instance.GetComponent<AnimDrivenVisualizer>();
 
             if (vizualizerAnimdriven != null)
@@ -197,7 +219,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnModelInstanceDespawnedOrDetached(Entity<Pres> entity)
         {
-            if (mIdentifiedEntitiesInCameraFrustum.TryRemoveFromTMap(entity))
+            if (mIdentifiedEntitiesInCameraFrustum.TryRemove(entity))
             {
                 OnIdentifiedEntitiesInCameraFrustumChanged();
             }
@@ -253,7 +275,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddEntityInCameraFrustum(Entity<Pres> entity)
         {
-            if (mEntitiesInCameraFrustum.TryAddToTMap(entity))
+            if (mEntitiesInCameraFrustum.TryAdd(entity))
             {
                 OnEntitiesInCameraFrustumChanged();
             }
@@ -262,7 +284,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RemoveEntityInCameraFrustum(Entity<Pres> entity)
         {
-            if (mEntitiesInCameraFrustum.TryRemoveFromTMap(entity))
+            if (mEntitiesInCameraFrustum.TryRemove(entity))
             {
                 OnEntitiesInCameraFrustumChanged();
             }
@@ -272,7 +294,7 @@ namespace Carbon.Presentation.Unity
         private void TryAddIdentifiedEntityInCameraFrustum(Entity<Pres> entity)
         {
             if (EntityIsIdentifiedByLocalCommander(entity)
-                && mIdentifiedEntitiesInCameraFrustum.TryAddToTMap(entity))
+                && mIdentifiedEntitiesInCameraFrustum.TryAdd(entity))
             {
                 OnIdentifiedEntitiesInCameraFrustumChanged();
             }
@@ -281,7 +303,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TryRemoveIdentifiedEntityInCameraFrustum(Entity<Pres> entity)
         {
-            if (mIdentifiedEntitiesInCameraFrustum.TryRemoveFromTMap(entity))
+            if (mIdentifiedEntitiesInCameraFrustum.TryRemove(entity))
             {
                 OnIdentifiedEntitiesInCameraFrustumChanged();
             }
@@ -297,7 +319,7 @@ namespace Carbon.Presentation.Unity
         {
             if (mIdentifiedEntitiesInCameraFrustum.TMap.Count > 0)
             {
-                mLODGroupController.PopulationDynamics.AddRequesters(mIdentifiedEntitiesInCameraFrustum.TMap.Keys);
+                mLODGroupController.PopulationDynamics.AddRequesters(mIdentifiedEntitiesInCameraFrustum.TMap);
             }
             else
             {
@@ -329,6 +351,18 @@ namespace Carbon.Presentation.Unity
             {
                 RemoveEntityInCameraFrustum(entity);
             }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUse<LocalCommanderService>.Bind(LocalCommanderService service)
+        {
+            mLocalCommanderService = service;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUse<LocalCommanderService>.Unbind(LocalCommanderService service)
+        {
+            mLocalCommanderService = null;
         }
     }
 }

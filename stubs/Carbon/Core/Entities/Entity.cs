@@ -1,24 +1,78 @@
 // Stand-in for the Carbon engine's entities (Carbon.Core.Entities): an entity is a handle into its entity system,
-// which holds its components.
+// which holds its components, its attributes (values under attribute handles) and the blueprints it was made from.
+// The engine's versions reach components under several names (Has/Get, HasComponent/GetComponent,
+// HasPooledComponent/GetPooledComponent): one implementation, with aliases. This stand-in has no fog of war:
+// every commander may read every entity.
 using System;
+using Carbon.Simulation;
 
 namespace Carbon.Core.Entities
 {
+    public readonly struct EntityId : IEquatable<EntityId>
+    {
+        public readonly int ID;
+
+        public EntityId(int id)
+        {
+            ID = id;
+        }
+
+        public static EntityId None { get { return default; } }
+        public int Value { get { return ID; } }
+
+        public static implicit operator int(EntityId id) { return id.ID; }
+        public static bool operator ==(EntityId a, EntityId b) { return a.ID == b.ID; }
+        public static bool operator !=(EntityId a, EntityId b) { return a.ID != b.ID; }
+
+        public bool Equals(EntityId other) { return ID == other.ID; }
+        public override bool Equals(object other) { return other is EntityId id && Equals(id); }
+        public override int GetHashCode() { return ID; }
+        public override string ToString() { return ID.ToString(); }
+    }
+
+    // An entity of a world the engine does not name (the presentation's, say): services that hand out such entities
+    // return a handle, which converts to and from the entity.
+    public readonly struct EntityHandle
+    {
+        internal readonly object System;
+        public readonly EntityId Id;
+
+        internal EntityHandle(object system, EntityId id)
+        {
+            System = system;
+            Id = id;
+        }
+
+        public bool IsNull { get { return System == null; } }
+    }
+
+    // A key under which an entity holds an attribute value.
+    public sealed class AttributeHandle
+    {
+        public string Name { get; }
+
+        public AttributeHandle(string name)
+        {
+            Name = name;
+        }
+
+        public override string ToString() { return Name; }
+    }
+
     public readonly struct Entity<T> : IEquatable<Entity<T>>
     {
         private readonly EntitySystem<T> mSystem;
-        public readonly int ID;
+        public readonly EntityId ID;
 
         internal Entity(EntitySystem<T> system, int id)
         {
             mSystem = system;
-            ID = id;
+            ID = new EntityId(id);
         }
 
-        public static Entity<T> Null
-        {
-            get { return default; }
-        }
+        public static Entity<T> Null { get { return default; } }
+        public static Entity<T> None { get { return default; } }
+        public static Entity<T> Invalid { get { return default; } }
 
         // The engine lets null stand for the null entity.
         public sealed class NullEntity
@@ -33,41 +87,36 @@ namespace Carbon.Core.Entities
             return default;
         }
 
-        public bool IsNull
+        public static implicit operator Entity<T>(EntityHandle handle)
         {
-            get { return mSystem == null; }
+            return handle.IsNull ? default : ((EntitySystem<T>)handle.System).GetEntity(handle.Id);
         }
 
-        public bool IsAlive
+        public static implicit operator EntityHandle(Entity<T> entity)
         {
-            get { return mSystem != null && mSystem.IsAlive(this); }
+            return new EntityHandle(entity.mSystem, entity.ID);
         }
 
-        public EntitySystem<T> System
-        {
-            get { return mSystem; }
-        }
+        public Entity<T> Handle { get { return this; } }
+        public EntityId GetEntityID() { return ID; }
 
+        public EntityId Id { get { return ID; } }
+        public bool IsNull { get { return mSystem == null; } }
+        public bool IsAlive { get { return mSystem != null && mSystem.IsAlive(this); } }
+        public EntitySystem<T> System { get { return mSystem; } }
+
+        // Components.
         public void AddComponent<C>(C component)
         {
-            mSystem.Components(this).Add(typeof(C), component);
-        }
-
-        public C GetComponent<C>()
-        {
-            return TryGetComponent(out C component) ? component : default;
-        }
-
-        public bool HasComponent<C>()
-        {
-            return TryGetComponent(out C _);
+            mSystem.Data(this).Components[typeof(C)] = component;
+            (component as IPooledComponent)?.OnAttached(mSystem, ID);
         }
 
         public bool TryGetComponent<C>(out C component)
         {
             if (IsAlive)
             {
-                foreach (var item in mSystem.Components(this).Values)
+                foreach (var item in mSystem.Data(this).Components.Values)
                 {
                     if (item is C found)
                     {
@@ -80,39 +129,98 @@ namespace Carbon.Core.Entities
             return false;
         }
 
+        public C GetComponent<C>() { return TryGetComponent(out C component) ? component : default; }
+        public bool HasComponent<C>() { return TryGetComponent(out C _); }
+        public bool Has<C>() { return HasComponent<C>(); }
+        public C Get<C>() { return GetComponent<C>(); }
+        public C GetOptional<C>() { return GetComponent<C>(); }
+        public bool TryGet<C>(out C component) { return TryGetComponent(out component); }
+        public bool HasPooledComponent<C>() { return HasComponent<C>(); }
+        public C GetPooledComponent<C>() { return GetComponent<C>(); }
+
         public bool RemoveComponent<C>()
         {
-            return IsAlive && mSystem.Components(this).Remove(typeof(C));
+            if (!TryGetComponent(out C component))
+                return false;
+            mSystem.Data(this).Components.Remove(typeof(C));
+            (component as IPooledComponent)?.Release();
+            return true;
         }
 
-        public bool Equals(Entity<T> other)
+        // Attributes.
+        public void SetWriteReadableAttribute<V>(AttributeHandle handle, V value)
         {
-            return mSystem == other.mSystem && ID == other.ID;
+            mSystem.Data(this).Attributes[handle] = value;
         }
 
-        public override bool Equals(object other)
+        public bool TryGetReadableAttribute<V>(AttributeHandle handle, out V value)
         {
-            return other is Entity<T> entity && Equals(entity);
+            if (IsAlive && mSystem.Data(this).Attributes.TryGetValue(handle, out var item) && item is V found)
+            {
+                value = found;
+                return true;
+            }
+            value = default;
+            return false;
         }
 
-        public override int GetHashCode()
+        public V GetReadableAttribute<V>(AttributeHandle handle)
         {
-            return ID;
+            TryGetReadableAttribute(handle, out V value);
+            return value;
         }
 
-        public static bool operator ==(Entity<T> a, Entity<T> b)
+        public bool HasAttribute(AttributeHandle handle)
         {
-            return a.Equals(b);
+            return IsAlive && mSystem.Data(this).Attributes.ContainsKey(handle);
         }
 
-        public static bool operator !=(Entity<T> a, Entity<T> b)
+        public bool CanReadAttribute(AttributeHandle handle) { return HasAttribute(handle); }
+
+        public bool CanBeReadBy(Entity<T> commander) { return IsAlive; }
+
+        // Ownership: the team the simulation gave the entity; entities of two different teams are enemies.
+        public int Team { get { return IsAlive ? mSystem.Data(this).Team : 0; } }
+
+        public bool IsOwnedByEnemyOf(Entity<T> commander)
         {
-            return !a.Equals(b);
+            return mSystem.GetRelationship(ID, commander.ID) == EntityRelationship.Enemy;
         }
+
+        // The blueprints the entity was made from, until the handler answers true.
+        public void HandleBlueprints(Func<Entity<T>, EntityBlueprintElement, EntityBlueprint, bool> handler)
+        {
+            foreach (var blueprint in mSystem.Data(this).Blueprints)
+            {
+                foreach (var element in blueprint.Elements)
+                {
+                    if (handler(this, element, blueprint))
+                        return;
+                }
+            }
+        }
+
+        public void CommitEvent<E>(E ev)
+        {
+            mSystem.EventBroadcaster.Broadcast(ev);
+        }
+
+        public bool Equals(Entity<T> other) { return mSystem == other.mSystem && ID == other.ID; }
+        public override bool Equals(object other) { return other is Entity<T> entity && Equals(entity); }
+        public override int GetHashCode() { return ID.ID; }
+        public static bool operator ==(Entity<T> a, Entity<T> b) { return a.Equals(b); }
+        public static bool operator !=(Entity<T> a, Entity<T> b) { return !a.Equals(b); }
 
         public override string ToString()
         {
             return IsNull ? $"Entity<{typeof(T).Name}>(null)" : $"Entity<{typeof(T).Name}>({ID})";
         }
+    }
+
+    // A component handed out by a pool: it learns its owner when attached and goes back to its pool when released.
+    public interface IPooledComponent
+    {
+        void OnAttached(object entitySystem, EntityId owner);
+        void Release();
     }
 }

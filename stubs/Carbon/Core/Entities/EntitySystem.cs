@@ -1,8 +1,12 @@
-// Stand-in for the Carbon engine's entity system (Carbon.Core.Entities): it creates and destroys entities; an
-// entity created from a blueprint runs, for each element of the blueprint, the initializers registered for that
-// element's type.
+// Stand-in for the Carbon engine's entity system (Carbon.Core.Entities): it creates and destroys entities. An entity
+// created from a blueprint runs, for each element of the blueprint, the initializers registered for that element's
+// type or for an attribute the element holds. Destroying an entity releases its pooled components to their pools.
+// The simulation (the host here) gives entities their team, from which relationships follow. Every entity gets its
+// place in the scene (PresentationEntityComponent) when made.
 using System;
 using System.Collections.Generic;
+using Carbon.Core.Events;
+using Carbon.Core.Pooling;
 using Carbon.Simulation;
 
 namespace Carbon.Core.Entities
@@ -11,9 +15,25 @@ namespace Carbon.Core.Entities
 
     public class EntitySystem<T>
     {
-        private readonly Dictionary<int, Dictionary<Type, object>> mEntities = new Dictionary<int, Dictionary<Type, object>>();
-        private readonly List<KeyValuePair<Type, EntityInitializer<T>>> mInitializers = new List<KeyValuePair<Type, EntityInitializer<T>>>();
+        internal sealed class EntityData
+        {
+            public readonly Dictionary<Type, object> Components = new Dictionary<Type, object>();
+            public readonly Dictionary<AttributeHandle, object> Attributes = new Dictionary<AttributeHandle, object>();
+            public readonly List<EntityBlueprint> Blueprints = new List<EntityBlueprint>();
+            public int Team;
+        }
+
+        private readonly SortedDictionary<int, EntityData> mEntities = new SortedDictionary<int, EntityData>();
+        private readonly List<KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>> mInitializers = new List<KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>>();
+        private readonly HashSet<Type> mPooledComponentTypes = new HashSet<Type>();
         private int mNextID = 1;
+
+        public EntitySystem(IEventBroadcaster eventBroadcaster = null)
+        {
+            EventBroadcaster = eventBroadcaster;
+        }
+
+        public IEventBroadcaster EventBroadcaster { get; }
 
         public int EntityCount
         {
@@ -22,24 +42,38 @@ namespace Carbon.Core.Entities
 
         public void RegisterInitializer<TElement>(EntityInitializer<T> initializer) where TElement : EntityBlueprintElement
         {
-            mInitializers.Add(new KeyValuePair<Type, EntityInitializer<T>>(typeof(TElement), initializer));
+            mInitializers.Add(new KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>(element => element is TElement, initializer));
+        }
+
+        public void RegisterInitializer(AttributeTypes attribute, EntityInitializer<T> initializer)
+        {
+            mInitializers.Add(new KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>(element => element.Has(attribute), initializer));
+        }
+
+        public void RegisterPool<C>(ComponentPool<C> pool)
+        {
+            mPooledComponentTypes.Add(typeof(C));
         }
 
         public Entity<T> CreateEntity()
         {
             var entity = new Entity<T>(this, mNextID++);
-            mEntities.Add(entity.ID, new Dictionary<Type, object>());
+            mEntities.Add(entity.ID.ID, new EntityData());
+            var scene = new Unity.PresentationEntityComponent(entity.ToString());
+            entity.AddComponent(scene);
+            entity.AddComponent(new Unity.PresentationTransformComponent(scene));
             return entity;
         }
 
         public Entity<T> CreateEntity(EntityBlueprint blueprint)
         {
             var entity = CreateEntity();
+            mEntities[entity.ID.ID].Blueprints.Add(blueprint);
             foreach (var element in blueprint.Elements)
             {
                 foreach (var initializer in mInitializers)
                 {
-                    if (initializer.Key.IsInstanceOfType(element))
+                    if (initializer.Key(element))
                         initializer.Value(entity, element, blueprint);
                 }
             }
@@ -48,17 +82,79 @@ namespace Carbon.Core.Entities
 
         public void DestroyEntity(Entity<T> entity)
         {
-            mEntities.Remove(entity.ID);
+            if (!mEntities.TryGetValue(entity.ID.ID, out var data))
+                return;
+            mEntities.Remove(entity.ID.ID);
+            foreach (var component in data.Components.Values)
+            {
+                (component as IPooledComponent)?.Release();
+                (component as Unity.PresentationEntityComponent)?.Destroy();
+            }
+        }
+
+        public Entity<T> GetEntity(EntityId id)
+        {
+            return mEntities.ContainsKey(id.ID) ? new Entity<T>(this, id.ID) : Entity<T>.Null;
+        }
+
+        public void SetTeam(Entity<T> entity, int team)
+        {
+            Data(entity).Team = team;
+        }
+
+        public EntityRelationship GetRelationship(EntityId a, EntityId b)
+        {
+            if (!mEntities.TryGetValue(a.ID, out var first) || !mEntities.TryGetValue(b.ID, out var second))
+                return EntityRelationship.None;
+            if (a == b)
+                return EntityRelationship.Player;
+            if (first.Team == 0 || second.Team == 0)
+                return EntityRelationship.Neutral;
+            return first.Team == second.Team ? EntityRelationship.Ally : EntityRelationship.Enemy;
+        }
+
+        public void ForEachActiveEntity(Action<Entity<T>> action)
+        {
+            foreach (var id in new List<int>(mEntities.Keys))
+            {
+                if (mEntities.ContainsKey(id))
+                    action(new Entity<T>(this, id));
+            }
+        }
+
+        public void ForEachActiveEntity<A>(Action<Entity<T>, A> action, A argument, Func<Entity<T>, bool> filter)
+        {
+            ForEachActiveEntity(entity =>
+            {
+                if (filter(entity))
+                    action(entity, argument);
+            });
+        }
+
+        // The entities holding a component of a registered pool.
+        public void ForEachPooledComponent(Action<Entity<T>> action)
+        {
+            ForEachActiveEntity(entity =>
+            {
+                foreach (var type in mEntities[entity.ID.ID].Components.Keys)
+                {
+                    if (mPooledComponentTypes.Contains(type))
+                    {
+                        action(entity);
+                        return;
+                    }
+                }
+            });
         }
 
         internal bool IsAlive(Entity<T> entity)
         {
-            return mEntities.ContainsKey(entity.ID);
+            return mEntities.ContainsKey(entity.ID.ID);
         }
 
-        internal Dictionary<Type, object> Components(Entity<T> entity)
+        internal EntityData Data(Entity<T> entity)
         {
-            return mEntities[entity.ID];
+            return mEntities[entity.ID.ID];
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Carbon engine's event systems (Carbon.Core.Events). Handlers are attached per event type under
-// the several names the engine's versions use. Broadcast delivers at once; Post and Queue hold the event until
+// the several names the engine's versions use (one implementation, with aliases). Broadcast delivers at once; Post and Queue hold the event until
 // the frame runs DispatchEvents. The presentation event system is the IEventSystem; the simulation-to-presentation
 // one, which the simulation posts to, is the IAsynchronousEventSystem. The presentation event system also answers
 // for the UI's pointers: their event data from the UI event system, and the client data and cursor of each pointer.
@@ -15,12 +15,27 @@ namespace Carbon.Core.Events
         void AddHandler<E>(Action<E> handler);
         void AddHandler<E, TOwner>(Action<E> handler);
         void RemoveHandler<E>(Action<E> handler);
+        void Attach<E>(Action<E> handler);
+        void Detach<E>(Action<E> handler);
+        void AttachHandler<E>(Action<E> handler);
+        void AttachEventHandler<E>(Action<E> handler);
+        void DetachEventHandler<E>(Action<E> handler);
+        void AddArchetypedEventHandler<E>(Action<E> handler);
+        void RemoveArchetypedEventHandler<E>(Action<E> handler);
+        void Subscribe<E>(Action<E> handler);
+        void Unsubscribe<E>(Action<E> handler);
+        void AddListener<E>(Action<E> handler);
+        void RemoveListener<E>(Action<E> handler);
+        void AddHandlers(params Delegate[] handlers);
+        void RemoveHandlers(params Delegate[] handlers);
     }
 
     public interface IEventBroadcaster
     {
         void Broadcast<E>(E ev);
+        void BroadcastEvent<E>(E ev);
         void PostEvent<E>(E ev);
+        void QueueEvent<E>(E ev);
     }
 
     public interface IEventSystem : IEventReceiver, IEventBroadcaster
@@ -72,6 +87,46 @@ namespace Carbon.Core.Events
                     handlers.RemoveAt(index);
             }
         }
+
+        // Handlers whose event type is their parameter's.
+        public void AddHandlers(params Delegate[] handlers)
+        {
+            foreach (var handler in handlers)
+            {
+                var eventType = handler.Method.GetParameters()[0].ParameterType;
+                if (!mHandlers.TryGetValue(eventType, out var list))
+                    mHandlers.Add(eventType, list = new List<KeyValuePair<Delegate, Action<object>>>());
+                list.Add(new KeyValuePair<Delegate, Action<object>>(handler, ev => handler.Method.Invoke(handler.Target, System.Reflection.BindingFlags.DoNotWrapExceptions, null, new[] { ev }, null)));
+            }
+        }
+
+        public void RemoveHandlers(params Delegate[] handlers)
+        {
+            foreach (var handler in handlers)
+            {
+                if (mHandlers.TryGetValue(handler.Method.GetParameters()[0].ParameterType, out var list))
+                {
+                    var index = list.FindIndex(pair => Equals(pair.Key, handler));
+                    if (index >= 0)
+                        list.RemoveAt(index);
+                }
+            }
+        }
+
+        public void Attach<E>(Action<E> handler) { AddHandler(handler); }
+        public void Detach<E>(Action<E> handler) { RemoveHandler(handler); }
+        public void AttachHandler<E>(Action<E> handler) { AddHandler(handler); }
+        public void AttachEventHandler<E>(Action<E> handler) { AddHandler(handler); }
+        public void DetachEventHandler<E>(Action<E> handler) { RemoveHandler(handler); }
+        public void AddArchetypedEventHandler<E>(Action<E> handler) { AddHandler(handler); }
+        public void RemoveArchetypedEventHandler<E>(Action<E> handler) { RemoveHandler(handler); }
+        public void Subscribe<E>(Action<E> handler) { AddHandler(handler); }
+        public void Unsubscribe<E>(Action<E> handler) { RemoveHandler(handler); }
+        public void AddListener<E>(Action<E> handler) { AddHandler(handler); }
+        public void RemoveListener<E>(Action<E> handler) { RemoveHandler(handler); }
+
+        public void BroadcastEvent<E>(E ev) { Broadcast(ev); }
+        public void QueueEvent<E>(E ev) { PostEvent(ev); }
 
         public void Broadcast<E>(E ev)
         {

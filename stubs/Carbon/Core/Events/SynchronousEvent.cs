@@ -1,11 +1,17 @@
 // Stand-in for the Carbon engine's pooled events (Carbon.Core.Events): an event is taken from its type's pool
-// with GetEvent() (or Reserve()), filled in, dispatched, then released back to the pool.
+// with GetEvent() (Reserve() and GetFromPool() in other versions), filled in, dispatched, then released back to the
+// pool. An event about a component being attached names the entity it was attached to.
 using System;
 using System.Collections.Generic;
 using Carbon.Core.Entities;
 
 namespace Carbon.Core.Events
 {
+    public interface IComponentAttachedEvent<T>
+    {
+        Entity<T> AttachedToEntity { get; }
+    }
+
     public abstract class EventBase
     {
         internal abstract void Release();
@@ -24,6 +30,11 @@ namespace Carbon.Core.Events
         }
 
         public static T Reserve()
+        {
+            return GetEvent();
+        }
+
+        public static T GetFromPool()
         {
             return GetEvent();
         }

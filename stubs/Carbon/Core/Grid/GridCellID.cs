@@ -1,8 +1,16 @@
-// Stand-in for the Carbon engine's grid cell id (Carbon.Core.Grid).
+// Stand-in for the Carbon engine's grid types (Carbon.Core.Grid): a cell's id and its neighbours' directions.
 using System;
 
 namespace Carbon.Core.Grid
 {
+    public enum GridCellNeighbour
+    {
+        Top,
+        Right,
+        Bottom,
+        Left
+    }
+
     [Serializable]
     public struct GridCellID : IEquatable<GridCellID>
     {

@@ -1,13 +1,26 @@
-// Stand-in for the Carbon engine's asset bundle manager (Carbon.Core.Unity): it serves the assets the host has put
-// in it, by path or by asset descriptor.
+// Stand-in for the Carbon engine's asset bundle manager (Carbon.Core.Unity), a component of the scene: it serves the
+// assets the host has put in it, by path, by bundle and file, or by asset descriptor.
 using System.Collections.Generic;
 using Carbon.Attributes;
+using UnityEngine;
 
 namespace Carbon.Core.Unity
 {
-    public class AssetBundleManager
+    public class AssetBundleManager : MonoBehaviour
     {
+        public sealed class UpdateState
+        {
+            public bool UpdateEnabled { get; private set; }
+
+            public void EnableUpdate()
+            {
+                UpdateEnabled = true;
+            }
+        }
+
         private readonly Dictionary<string, object> mAssets = new Dictionary<string, object>();
+
+        public UpdateState EntityState { get; } = new UpdateState();
 
         public void AddAsset(string path, object asset)
         {
@@ -20,9 +33,19 @@ namespace Carbon.Core.Unity
             return asset as T;
         }
 
+        public T Load<T>(string bundleName, string folder, string fileName) where T : class
+        {
+            return GetAsset<T>(bundleName + "/" + folder + fileName);
+        }
+
         public T LoadAsset<T>(StreamableAssetDescriptor descriptor) where T : class
         {
-            return descriptor.Path == null ? null : GetAsset<T>(descriptor.Path);
+            return descriptor == null || descriptor.Url == null ? null : GetAsset<T>(descriptor.Url);
+        }
+
+        public T LoadAssetFromAssetBundle<T>(StreamableAssetDescriptor descriptor) where T : class
+        {
+            return LoadAsset<T>(descriptor);
         }
     }
 }

@@ -2,13 +2,12 @@ using Carbon.Core;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
 using Carbon.Core.Numerics.Q64;
-using Carbon.Core.Attributes;
+using Carbon.Core.Unity;
 using Carbon.Audio;
 using Carbon.Simulation;
 using Carbon.Simulation.Combat;
 using Carbon.Simulation.Data;
 using Carbon.Simulation.EnemyActors;
-using Carbon.Simulation.Screenshake;
 using Carbon.Simulation.Statuses;
 using System;
 using System.Runtime.CompilerServices;
@@ -23,6 +22,9 @@ namespace Carbon.Presentation.Unity
         Carbon.Core.Services.IUse<IEventSystem>,
         Carbon.Core.Services.IUse<IAsynchronousEventSystem>
     {
+        private const float kTerrainProbeHeight = 1000f;
+        private const float kHeightTierHeight = 4f;
+
         private EntityMap<Sim, Pres> mEntityMap;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -35,7 +37,7 @@ namespace Carbon.Presentation.Unity
             }
             else
             {
-               return EntityCanSee(entity, new SightPositionPredicate(position));
+               return EntityCanSee(entity, new CanSeePositionPresPredicate(position));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -48,7 +50,7 @@ namespace Carbon.Presentation.Unity
             }
             else
             {
-                return EntityCanSee(entity, new SightCirclePredicate(circle));
+                return EntityCanSee(entity, new CanSeeCirclePresPredicate(circle));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -61,7 +63,7 @@ namespace Carbon.Presentation.Unity
             }
             else
             {
-                return EntityCanSee(entity, new SightStealthPredicate(circle));
+                return EntityCanSee(entity, new CanSeeCirclePresPredicate(circle));
             }
         }
 
@@ -87,7 +89,7 @@ namespace Carbon.Presentation.Unity
                 var observerData = observer.GetOptional<SightObserverData>();
                 if (observerData == default(SightObserverData) || !observerData.Enabled) { continue; }
 
-                if (entity.TryGet<IsPlayerOnlyVisible>(out var playerOnlyVisible) && !mCommanderInformation.IsPlayerControlled(observer.Get<Sim.Commander>().Commander))
+                if (entity.TryGet<IsPlayerOnlyVisible>(out var playerOnlyVisible) && !mCommanderInformation.IsPlayerControlled(observer.Get<Sim.Commander>().Ref))
                 {
                     continue;
                 }
@@ -100,7 +102,7 @@ namespace Carbon.Presentation.Unity
                     continue;
                 }
 
-                var observerPosition = mCompRepository.Get<TransformComponent>(observer.ID.ID).Position2;
+                var observerPosition = mCompRepository.Get<Simulation.Components.TransformComponent>(observer.ID.ID).Position2;
 
                 // visibility culling only if entity is buildable
                 if (visibleToAll
@@ -118,14 +120,14 @@ namespace Carbon.Presentation.Unity
                 var vantage = mVantageUpdateService.GetVantage(observerData.VantageId);
                 if (SimulationConfig.IsFlag(SimulationConfigData.Flags.EnableFanOrientingDisabling) && ShouldCheckOrientation(entity))
                 {
-                    if (predicate.CheckSight(observerPosition, ot.Orientation, fanAngle, viewRadius, vantage.VantageHeight, vantage.VantagePosition))
+                    if (predicate.Invoke(observer, viewRadius))
                     {
                         return true;
                     }
                 }
                 else
                 {
-                    if (predicate.CheckSight(observerPosition, null, fanAngle, viewRadius, vantage.VantageHeight, vantage.VantagePosition))
+                    if (predicate.Invoke(observer, viewRadius))
                     {
                         return true;
                     }
@@ -162,8 +164,66 @@ namespace Carbon.Presentation.Unity
                 var entity = mEntityMap.Get(cmdID.ID);
 
                 var commander = entity.Get<Sim.Commander>();
-                mCommanderToObserverMap[commander.Commander.ID] = new CommanderRef { ID = cmdID.Value };
+                mCommanderToObserverMap[commander.Ref.ID] = new CommanderRef { ID = cmdID.Value };
             }
+        }
+
+        // The terrain's height tier under a position on the ground.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ushort CurrentHeightTierAt(UnityEngine.Vector2 position)
+        {
+            var probe = new Ray(new UnityEngine.Vector3(position.x, kTerrainProbeHeight, position.y), UnityEngine.Vector3.down);
+            if (!Physics.Raycast(probe, out var ground, kTerrainProbeHeight * 2f, 1 << Layers.kTerrainLayer))
+            {
+                return 0;
+            }
+
+            return (ushort)Mathf.Max(0, Mathf.FloorToInt(ground.point.y / kHeightTierHeight));
+        }
+
+        // The observers whose sight covers the entity.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Carbon.Core.Collections.Collection<EntityId> GetVisionEmitterIds(Entity<Pres> player, Entity<Pres> entity)
+        {
+            var emitterIds = new Carbon.Core.Collections.Collection<EntityId>();
+            for (int obindex = OBserverCount - 1; obindex >= 0; obindex--)
+            {
+                var observer = GetObserver(obindex);
+                if (ObserverSees(observer, entity))
+                {
+                    emitterIds.Add(observer.ID);
+                }
+            }
+
+            return emitterIds;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool ProvidesVisionOnEntity(Entity<Pres> visionProvider, Entity<Pres> visionReceiver)
+        {
+            for (int obindex = OBserverCount - 1; obindex >= 0; obindex--)
+            {
+                if (GetObserver(obindex) == visionProvider)
+                {
+                    return ObserverSees(visionProvider, visionReceiver);
+                }
+            }
+
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool ObserverSees(Entity<Pres> observer, Entity<Pres> entity)
+        {
+            var observerData = observer.GetOptional<SightObserverData>();
+            if (observerData == default(SightObserverData) || !observerData.Enabled)
+            {
+                return false;
+            }
+
+            var position = entity.GetComponent<PresentationTransformComponent>().Position;
+            var viewRadius = observerData.FanRadius * SightCheckerBase<Sim>.kObserverRadiusToColliderCircleMultiplier + observerData.FlashViewRadiusIncrease;
+            return new CanSeePositionPresPredicate(new Vector2(Real.UnsafeFromFloat(position.x), Real.UnsafeFromFloat(position.y))).Invoke(observer, viewRadius);
         }
 
         #region Bindings

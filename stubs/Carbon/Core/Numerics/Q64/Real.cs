@@ -1,5 +1,5 @@
 // Stand-in for the Carbon engine's deterministic fixed-point numbers (Carbon.Core.Numerics.Q64): Real and the
-// vector and rectangle types built on it. This stand-in keeps the value in a double.
+// vector, circle and rectangle types built on it. This stand-in keeps the value in a double.
 using System;
 
 namespace Carbon.Core.Numerics.Q64
@@ -86,6 +86,19 @@ namespace Carbon.Core.Numerics.Q64
         public static implicit operator Vector3(UnityEngine.Vector3 v)
         {
             return new Vector3(Real.UnsafeFromFloat(v.x), Real.UnsafeFromFloat(v.y), Real.UnsafeFromFloat(v.z));
+        }
+    }
+
+    [Serializable]
+    public struct Circle
+    {
+        public Vector2 Center;
+        public Real Radius;
+
+        public Circle(Vector2 center, Real radius)
+        {
+            Center = center;
+            Radius = radius;
         }
     }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Carbon.Attributes;
 using Carbon.Core.Data;
-using Carbon.Core.Diagnostics;
 using Carbon.Core.Services;
 using Carbon.Core.Unity;
 

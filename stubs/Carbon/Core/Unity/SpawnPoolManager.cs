@@ -1,0 +1,123 @@
+// Stand-in for the Carbon engine's spawn pools (Carbon.Core.Unity): a pool per prefab keeps released instances
+// inactive under its pool object and hands them out again before making new ones; a release with a delay waits
+// for the delay to pass.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Carbon.Core.Unity
+{
+    public sealed class PrefabPool
+    {
+        private readonly GameObject mPrefab;
+        private readonly Stack<GameObject> mFree = new Stack<GameObject>();
+        private readonly List<KeyValuePair<GameObject, float>> mDelayed = new List<KeyValuePair<GameObject, float>>();
+
+        internal PrefabPool(GameObject prefab, Transform parent)
+        {
+            mPrefab = prefab;
+            PoolObject = new GameObject(prefab.name + " Pool");
+            PoolObject.transform.SetParent(parent);
+        }
+
+        public GameObject PoolObject { get; }
+
+        public GameObject Spawn(Vector3 position, Quaternion rotation)
+        {
+            GameObject instance = null;
+            while (instance == null && mFree.Count > 0)
+                instance = mFree.Pop();
+            if (instance == null)
+            {
+                instance = Object.Instantiate(mPrefab, PoolObject.transform);
+                SpawnPoolManager.sInstancePools[instance] = this;
+            }
+            instance.transform.SetParent(null);
+            instance.transform.SetPositionAndRotation(position, rotation);
+            instance.SetActive(true);
+            return instance;
+        }
+
+        public void Release(GameObject instance)
+        {
+            if (instance == null || mFree.Contains(instance))
+                return;
+            mDelayed.RemoveAll(pair => pair.Key == instance);
+            instance.SetActive(false);
+            instance.transform.SetParent(PoolObject.transform);
+            mFree.Push(instance);
+        }
+
+        public void ReleaseWithDelay(GameObject instance, float delay)
+        {
+            mDelayed.Add(new KeyValuePair<GameObject, float>(instance, Time.time + delay));
+        }
+
+        internal void ReleaseDue()
+        {
+            foreach (var pair in mDelayed.ToArray())
+            {
+                if (pair.Value <= Time.time)
+                    Release(pair.Key);
+            }
+        }
+    }
+
+    public class SpawnPoolManager : MonoBehaviour
+    {
+        internal static readonly Dictionary<GameObject, PrefabPool> sInstancePools = new Dictionary<GameObject, PrefabPool>();
+        private readonly Dictionary<GameObject, PrefabPool> mPools = new Dictionary<GameObject, PrefabPool>();
+
+        public bool Alive { get; private set; }
+
+        public void Awake()
+        {
+            Alive = true;
+        }
+
+        public void Instantiate(bool dontDestroyOnLoad)
+        {
+        }
+
+        private void Update()
+        {
+            foreach (var pool in mPools.Values)
+                pool.ReleaseDue();
+        }
+
+        public PrefabPool GetPoolForPrefab(GameObject prefab)
+        {
+            if (!mPools.TryGetValue(prefab, out var pool))
+                mPools.Add(prefab, pool = new PrefabPool(prefab, transform));
+            return pool;
+        }
+
+        public GameObject Spawn(GameObject prefab, Transform parent)
+        {
+            var instance = GetPoolForPrefab(prefab).Spawn(parent.position, parent.rotation);
+            instance.transform.SetParent(parent);
+            return instance;
+        }
+
+        public GameObject GetAnyInstance(GameObject prefab)
+        {
+            return GetPoolForPrefab(prefab).Spawn(Vector3.zero, Quaternion.identity);
+        }
+
+        public void Despawn(GameObject instance)
+        {
+            instance.ReturnToPool();
+        }
+    }
+
+    public static class PooledGameObjectExtensions
+    {
+        // Back to the pool the instance was spawned from; an instance of no pool is destroyed.
+        public static void ReturnToPool(this GameObject instance)
+        {
+            if (SpawnPoolManager.sInstancePools.TryGetValue(instance, out var pool))
+                pool.Release(instance);
+            else
+                Object.Destroy(instance);
+        }
+    }
+}

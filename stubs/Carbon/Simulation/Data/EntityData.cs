@@ -1,0 +1,81 @@
+// Stand-in for the simulation's entity attribute data (Carbon.Simulation.Data): attribute types, sight, shape,
+// skeleton and inventory attributes, the game's global attributes, commanders; plain data the simulation loads.
+using System.Collections.Generic;
+using Carbon.Core.Collections;
+using Carbon.Core.Data;
+using Carbon.Core.Entities;
+
+namespace Carbon.Simulation.Data
+{
+    public enum DiplomacyStates
+    {
+        Allied,
+        Neutral,
+        Hostile,
+        HideHostile
+    }
+
+    public enum InventorySlots
+    {
+        Health,
+        Barrier,
+        Count
+    }
+
+    public enum InventoryBasedMeshes
+    {
+        Default = 8
+    }
+
+    public class InventoryAttributes
+    {
+        public int Capacity { get; set; }
+
+        public void Copy(InventoryAttributes other)
+        {
+            Capacity = other.Capacity;
+        }
+    }
+
+    public class SightAttributes : EntityBlueprintElement
+    {
+        public float SightRange { get; set; }
+        public float StealthDetectionRange { get; set; }
+        public float Scale { get; set; }
+        public float TargetScale { get; set; } = 1f;
+        public float Elevation { get; set; }
+    }
+
+    public class ShapeAttributes : EntityBlueprintElement
+    {
+        public float ShapeRadius { get; set; }
+    }
+
+    public sealed class SkeletonBindingAttributes
+    {
+        public BindableSkeletons Type { get; set; }
+        public string ID { get; set; }
+    }
+
+    public sealed class SkeletonAttributes
+    {
+        public Collection<SkeletonBindingAttributes> Bone { get; } = new Collection<SkeletonBindingAttributes>();
+    }
+
+    public struct CommanderRef
+    {
+        public EntityId ID;
+        public EntityId Value { get { return ID; } }
+    }
+
+    public sealed class GameAttributes
+    {
+        public sealed class GameDataAttributes
+        {
+            public Dictionary<EntityId, EntityRelationship> PlayerFactionActiveEntities { get; } = new Dictionary<EntityId, EntityRelationship>();
+        }
+
+        public GameDataAttributes GameData { get; } = new GameDataAttributes();
+        public Dictionary<EntityId, EntityRelationship> PlayerEntities { get; } = new Dictionary<EntityId, EntityRelationship>();
+    }
+}

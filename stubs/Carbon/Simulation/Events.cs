@@ -1,0 +1,237 @@
+// Stand-in for the simulation's events that the presentation handles (Carbon.Simulation): plain data; the simulation
+// (the host here) takes one with GetEvent and posts it to the simulation-to-presentation event system.
+using System.Collections.Generic;
+using Carbon.Core.Collections;
+using Carbon.Core.Entities;
+using Carbon.Core.Events;
+using Carbon.Simulation.Data;
+using Carbon.Simulation.ModelViewTypes;
+
+namespace Carbon.Simulation
+{
+    public sealed class EntityLifetimeStageEvent<T> : SynchronousEvent<EntityLifetimeStageEvent<T>>
+    {
+        public Entity<T> Entity { get; private set; }
+        public EntityId EntityId { get; private set; }
+        public EntityLifetimeStage LifetimeStage { get; private set; }
+
+        public static EntityLifetimeStageEvent<T> GetEvent(Entity<T> entity, EntityId entityId, EntityLifetimeStage stage)
+        {
+            var ev = GetEvent();
+            ev.Entity = entity;
+            ev.EntityId = entityId;
+            ev.LifetimeStage = stage;
+            return ev;
+        }
+    }
+
+    public sealed class EntityDeletedEvent<T> : SynchronousEvent<EntityDeletedEvent<T>>
+    {
+        public Entity<T> DeletedEntity { get; private set; }
+
+        public static EntityDeletedEvent<T> GetEvent(Entity<T> deletedEntity)
+        {
+            var ev = GetEvent();
+            ev.DeletedEntity = deletedEntity;
+            return ev;
+        }
+    }
+
+    public sealed class EntitySuspensionStateChangedEvent<T> : SynchronousEvent<EntitySuspensionStateChangedEvent<T>>
+    {
+        public Entity<T> Entity { get; private set; }
+
+        public static EntitySuspensionStateChangedEvent<T> GetEvent(Entity<T> entity)
+        {
+            var ev = GetEvent();
+            ev.Entity = entity;
+            return ev;
+        }
+    }
+
+    public sealed class CommanderOwnershipChangedEvent<T> : SynchronousEvent<CommanderOwnershipChangedEvent<T>>
+    {
+        public Entity<T> Entity { get; private set; }
+
+        public static CommanderOwnershipChangedEvent<T> GetEvent(Entity<T> entity)
+        {
+            var ev = GetEvent();
+            ev.Entity = entity;
+            return ev;
+        }
+    }
+
+    public sealed class CommanderCreatedEvent<T> : SynchronousEvent<CommanderCreatedEvent<T>>
+    {
+        public Entity<T> Entity { get; private set; }
+
+        public static CommanderCreatedEvent<T> GetEvent(Entity<T> entity)
+        {
+            var ev = GetEvent();
+            ev.Entity = entity;
+            return ev;
+        }
+    }
+
+    public sealed class BuffCalculatedEvent<T> : SynchronousEvent<BuffCalculatedEvent<T>>
+    {
+        public EntityId EntityId { get; private set; }
+
+        public static BuffCalculatedEvent<T> GetEvent(EntityId entityId)
+        {
+            var ev = GetEvent();
+            ev.EntityId = entityId;
+            return ev;
+        }
+    }
+
+    public sealed class CommanderEntityPossessionEvent : SynchronousEvent<CommanderEntityPossessionEvent>
+    {
+    }
+
+    public sealed class ObserverAddedEvent : SynchronousEvent<ObserverAddedEvent>
+    {
+        public CommanderRef CommanderRef { get; private set; }
+
+        public static ObserverAddedEvent GetEvent(CommanderRef commanderRef)
+        {
+            var ev = GetEvent();
+            ev.CommanderRef = commanderRef;
+            return ev;
+        }
+    }
+
+    public sealed class ObserverRemovedEvent : SynchronousEvent<ObserverRemovedEvent>
+    {
+        public CommanderRef CommanderRef { get; private set; }
+
+        public static ObserverRemovedEvent GetEvent(CommanderRef commanderRef)
+        {
+            var ev = GetEvent();
+            ev.CommanderRef = commanderRef;
+            return ev;
+        }
+    }
+
+    public sealed class ObserversUpdatedEvent : SynchronousEvent<ObserversUpdatedEvent>
+    {
+        public List<CommanderRef> CommandersList { get; } = new List<CommanderRef>();
+    }
+
+    // Construction, mesh and material events about a simulation entity.
+    public sealed class ConstructionEnqueuedEvent : SynchronousEvent<ConstructionEnqueuedEvent>
+    {
+        public Entity<Sim> Subject { get; private set; }
+        public int ConstructionSlot { get; private set; }
+
+        public static ConstructionEnqueuedEvent GetEvent(Entity<Sim> subject, int constructionSlot)
+        {
+            var ev = GetEvent();
+            ev.Subject = subject;
+            ev.ConstructionSlot = constructionSlot;
+            return ev;
+        }
+    }
+
+    public sealed class ConstructionStartedEvent : SynchronousEvent<ConstructionStartedEvent>
+    {
+        public Entity<Sim> Subject { get; private set; }
+
+        public static ConstructionStartedEvent GetEvent(Entity<Sim> subject)
+        {
+            var ev = GetEvent();
+            ev.Subject = subject;
+            return ev;
+        }
+    }
+
+    public sealed class ToggleMeshActionEvent : SynchronousEvent<ToggleMeshActionEvent>
+    {
+        public Entity<Sim> Subject { get; private set; }
+        public SubmeshTypes Submesh { get; private set; }
+        public bool State { get; private set; }
+
+        public static ToggleMeshActionEvent GetEvent(Entity<Sim> subject, SubmeshTypes submesh, bool state)
+        {
+            var ev = GetEvent();
+            ev.Subject = subject;
+            ev.Submesh = submesh;
+            ev.State = state;
+            return ev;
+        }
+    }
+
+    public sealed class ToggleNamedMeshActionEvent : SynchronousEvent<ToggleNamedMeshActionEvent>
+    {
+        public Entity<Sim> Subject { get; private set; }
+        public string Submesh { get; private set; }
+        public bool State { get; private set; }
+
+        public static ToggleNamedMeshActionEvent GetEvent(Entity<Sim> subject, string submesh, bool state)
+        {
+            var ev = GetEvent();
+            ev.Subject = subject;
+            ev.Submesh = submesh;
+            ev.State = state;
+            return ev;
+        }
+    }
+
+    public sealed class SetModelMaterialOverrideEvent : SynchronousEvent<SetModelMaterialOverrideEvent>
+    {
+        public Entity<Sim> Subject { get; private set; }
+        public int AssetIndex { get; private set; }
+
+        public static SetModelMaterialOverrideEvent GetEvent(Entity<Sim> subject, int assetIndex)
+        {
+            var ev = GetEvent();
+            ev.Subject = subject;
+            ev.AssetIndex = assetIndex;
+            return ev;
+        }
+    }
+
+    public sealed class SetModelMaterialByDiplomacyStateEvent : SynchronousEvent<SetModelMaterialByDiplomacyStateEvent>
+    {
+        public Entity<Sim> Subject { get; private set; }
+        public DiplomacyStates DiplomacyState { get; private set; }
+
+        public static SetModelMaterialByDiplomacyStateEvent GetEvent(Entity<Sim> subject, DiplomacyStates diplomacyState)
+        {
+            var ev = GetEvent();
+            ev.Subject = subject;
+            ev.DiplomacyState = diplomacyState;
+            return ev;
+        }
+    }
+
+    public sealed class ClearModelMaterialOverrideEvent : SynchronousEvent<ClearModelMaterialOverrideEvent>
+    {
+        public Entity<Sim> Subject { get; private set; }
+
+        public static ClearModelMaterialOverrideEvent GetEvent(Entity<Sim> subject)
+        {
+            var ev = GetEvent();
+            ev.Subject = subject;
+            return ev;
+        }
+    }
+
+    public sealed class InventoryRegistrationEvent<T> : SynchronousEvent<InventoryRegistrationEvent<T>>
+    {
+        public int Type { get; private set; }
+        public InventoryAttributes Attributes { get; private set; }
+
+        public static InventoryRegistrationEvent<T> GetEvent(int type, InventoryAttributes attributes)
+        {
+            var ev = GetEvent();
+            ev.Type = type;
+            ev.Attributes = attributes;
+            return ev;
+        }
+    }
+
+    public sealed class InventoryTransactionHandlingModeChangedEvent : SynchronousEvent<InventoryTransactionHandlingModeChangedEvent>
+    {
+    }
+}

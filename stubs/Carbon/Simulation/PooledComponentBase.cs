@@ -1,0 +1,47 @@
+// Stand-in for the Carbon engine's pooled components (Carbon.Simulation): Reserve takes an instance from the type's
+// pool (GetFromPool and ReserveFromPool are the other versions' names for it); when its entity is destroyed or the
+// component removed, OnPoolObjectReleased runs and the instance goes back to the pool. A pooled component may carry
+// a GameObject of its own, made when first asked for.
+using System;
+using System.Collections.Generic;
+using Carbon.Core.Entities;
+
+namespace Carbon.Simulation
+{
+    public abstract class PooledComponentBase<K, T> : IPooledComponent where T : PooledComponentBase<K, T>
+    {
+        private static readonly Stack<T> sPool = new Stack<T>();
+        private UnityEngine.GameObject mGameObject;
+
+        public Entity<K> Owner { get; private set; }
+
+        public UnityEngine.GameObject gameObject
+        {
+            get { return mGameObject ?? (mGameObject = new UnityEngine.GameObject(typeof(T).Name)); }
+        }
+
+        public static T Reserve()
+        {
+            return sPool.Count > 0 ? sPool.Pop() : (T)Activator.CreateInstance(typeof(T), true);
+        }
+
+        public static T GetFromPool() { return Reserve(); }
+        public static T ReserveFromPool() { return Reserve(); }
+
+        protected virtual void OnPoolObjectReleased()
+        {
+        }
+
+        void IPooledComponent.OnAttached(object entitySystem, EntityId owner)
+        {
+            Owner = ((EntitySystem<K>)entitySystem).GetEntity(owner);
+        }
+
+        void IPooledComponent.Release()
+        {
+            OnPoolObjectReleased();
+            Owner = Entity<K>.Null;
+            sPool.Push((T)this);
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System.Linq;
+using Carbon.Core.Entities;
+using Carbon.Simulation;
+using Carbon.Simulation.Data;
+using Carbon.Simulation.ModelViewTypes;
+using UnityEngine;
+using Xunit;
+
+namespace Carbon.Presentation.Unity.Tests
+{
+    public sealed class ModelViewTests : PresentationTest
+    {
+        private Entity<Pres> SpawnTank(out Entity<Sim> simEntity)
+        {
+            var element = new EntityBlueprintElement();
+            element[AttributeTypes.ModelView] = new AttributeValue(GameplayConstants.kInvalidModelID);
+            return Spawn(out simEntity, element);
+        }
+
+        private static string[] MaterialNames(GameObject instance)
+        {
+            return instance.GetComponentsInChildren<Renderer>(true).Select(r => r.sharedMaterials[0].name).ToArray();
+        }
+
+        [Fact]
+        public void AnEntityWithAModelViewGetsItsInstanceWhereItStandsUntilItGoes()
+        {
+            var spawned = 0;
+            var despawned = 0;
+            Bootstrap.PresEventSystem.AddHandler<ModelInstanceSpawnedEvent>(ev => ++spawned);
+            Bootstrap.PresEventSystem.AddHandler<ModelInstanceDespawnedEvent>(ev => ++despawned);
+            var tank = SpawnTank(out _);
+            SceneTransform(tank).position = new Vector3(5f, 0f, 5f);
+
+            RunFrame();
+            var instance = tank.GetPooledComponent<ModelView>().ModelInstance;
+            Assert.Equal("Tank(Clone)", instance.name);
+            Assert.True(instance.activeInHierarchy);
+            Assert.Equal(new Vector3(5f, 0f, 5f), instance.transform.position);
+            Assert.Equal(1, spawned);
+
+            SceneTransform(tank).position = new Vector3(8f, 0f, 5f);
+            RunFrame();
+            Assert.Equal(new Vector3(8f, 0f, 5f), instance.transform.position);
+
+            Delete(tank);
+            Assert.False(instance.activeSelf);
+            Assert.Equal(1, despawned);
+        }
+
+        [Fact]
+        public void MaterialEventsOverrideRestoreAndFollowDiplomacy()
+        {
+            var tank = SpawnTank(out var simTank);
+            RunFrame();
+            var instance = tank.GetPooledComponent<ModelView>().ModelInstance;
+
+            Bootstrap.PresEventSystem.Broadcast(SetModelMaterialOverrideEvent.GetEvent(simTank, 0));
+            Assert.Equal(new[] { "Ally", "Ally" }, MaterialNames(instance));
+
+            Bootstrap.PresEventSystem.Broadcast(ClearModelMaterialOverrideEvent.GetEvent(simTank));
+            Assert.Equal(new[] { "Hull", "Turret" }, MaterialNames(instance));
+
+            var modelView = tank.GetPooledComponent<ModelView>();
+            Bootstrap.PresEventSystem.Broadcast(SetModelMaterialByDiplomacyStateEvent.GetEvent(simTank, DiplomacyStates.Hostile));
+            Assert.Equal("Enemy", modelView.OverriddenMaterial.name);
+
+            Bootstrap.PresEventSystem.Broadcast(SetModelMaterialByDiplomacyStateEvent.GetEvent(simTank, DiplomacyStates.Allied));
+            Assert.Null(modelView.OverriddenMaterial);
+            Assert.Equal(new[] { "Hull", "Turret" }, MaterialNames(instance));
+        }
+
+        [Fact]
+        public void MeshEventsSwitchSubmeshesAndAReusedViewStartsClean()
+        {
+            var tank = SpawnTank(out var simTank);
+            RunFrame();
+            var renderers = tank.GetPooledComponent<ModelView>().Renderers.ToArray();
+
+            Bootstrap.PresEventSystem.Broadcast(ToggleMeshActionEvent.GetEvent(simTank, SubmeshTypes.Team1, true));
+            Assert.False(renderers[0].enabled);
+            Assert.True(renderers[1].enabled);
+
+            Bootstrap.PresEventSystem.Broadcast(ToggleNamedMeshActionEvent.GetEvent(simTank, "Turret", false));
+            Assert.False(renderers[1].enabled);
+
+            Delete(tank);
+            var next = SpawnTank(out _);
+            RunFrame();
+            Assert.All(next.GetPooledComponent<ModelView>().Renderers, renderer => Assert.True(renderer.enabled));
+        }
+    }
+}
