@@ -1,11 +1,14 @@
 // The scene Unity would load for the presentation: the UI event system, a canvas with the tactical map's frustum
 // indicators, the main camera with its Cinemachine brain and LOD controller, the gameplay camera rig, the ground, the
-// asset holders with the tank model prefab, and the GameObject that holds PresentationBootstrap with the settings the
-// scene serializes into it.
+// asset holders with the tank model prefab, the attribute database with the FX pool's settings, and the GameObject that
+// holds PresentationBootstrap with the settings the scene serializes into it. Then the asset bundles with the FX
+// prefabs (a spark, a glow that plays until it is stopped, a laser and a missile trail) are loaded.
+using Carbon.Attributes;
 using Carbon.Core.Collections;
 using Carbon.Core.Data;
 using Carbon.Core.Numerics;
 using Carbon.Core.Unity;
+using Carbon.Core.Unity.Data;
 using Carbon.Presentation.Data;
 using Carbon.Presentation.Unity;
 using Carbon.Presentation.Unity.Data;
@@ -31,6 +34,11 @@ namespace UnityPlayer
         public GameObject TankPrefab { get; private set; }
         public Material[] OverrideMaterials { get; private set; }
         public Texture2D[] PowerGridDecals { get; private set; }
+        public UnityObjectPoolAttributes FXPool { get; private set; }
+        public StreamableAssetDescriptor SparkFX { get; private set; }
+        public StreamableAssetDescriptor GlowFX { get; private set; }
+        public StreamableAssetDescriptor LaserFX { get; private set; }
+        public StreamableAssetDescriptor MissileTrailFX { get; private set; }
 
         public static Scene Load()
         {
@@ -121,6 +129,12 @@ namespace UnityPlayer
                 EasingLimit = 2f
             };
 
+            var attributeDatabase = new AttributeDatabase();
+            scene.FXPool = new UnityObjectPoolAttributes { Target = UnityObjectPoolAttributes.TargetPool.FXPool };
+            scene.FXPool.SpawnProperties.MaxInstances = 64;
+            scene.FXPool.SpawnProperties.SpawnPolicies = new SpawnPolicySet { MaxInstancesLimitPolicies = new Reference<SpawnLimitExceededPolicy>[] { new FXPolicyRecycleOldestInstances() } };
+            attributeDatabase.Add("Pools/FX", scene.FXPool);
+
             var presentation = new GameObject("Presentation");
             presentation.SetActive(false);
             scene.Bootstrap = presentation.AddComponent<PresentationBootstrap>();
@@ -132,7 +146,37 @@ namespace UnityPlayer
             SerializedFields.Set(scene.Bootstrap, "m_PresentationAssetHolder", presentationAssets);
             SerializedFields.Set(scene.Bootstrap, "m_ResourceMaterialAssetHolder", materialAssets);
             SerializedFields.Set(scene.Bootstrap, "m_BlueprintAssetHolder", blueprintAssets);
+            SerializedFields.Set(scene.Bootstrap, "m_AttributeDatabase", attributeDatabase);
             presentation.SetActive(true);
+
+            var bundles = scene.Bootstrap.Services.Get<AssetBundleManager>();
+            scene.SparkFX = FXAsset(bundles, "FX/Spark", FXPrefab("Spark", 2f));
+            scene.GlowFX = FXAsset(bundles, "FX/Glow", FXPrefab("Glow", 0f));
+            var laser = FXPrefab("Laser", 2f, typeof(LineRenderer), typeof(LaserLineRender));
+            laser.GetComponent<LaserLineRender>().Settings = new LaserLineRenderSettings
+            {
+                DurationInSeconds = 0.5f,
+                IterationCount = 8,
+                MagnitudeDistanceCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(50f, 1f)),
+                Displacement = 0.02f,
+                WaveAmplitude = 0.5f,
+                WaveFrequencyInHertz = 2f,
+                TurbulenceRateInHertz = 1f,
+                CollisionSkin = 0.1f
+            };
+            scene.LaserFX = FXAsset(bundles, "FX/Laser", laser);
+            var missileTrail = FXPrefab("MissileTrail", 0f, typeof(LineRenderer), typeof(MissileLineRender));
+            missileTrail.GetComponent<LineRenderer>().sharedMaterial = new Material("Trail", "_LineColor", "_EdgeColor");
+            SerializedFields.Set(missileTrail.GetComponent<MissileLineRender>(), "m_Settings", new MissileLineRenderSettings
+            {
+                MaxPoints = 32,
+                Spawnrate = 64f,
+                SegmentLength = 0.5f,
+                RotationRate = 90f,
+                WindStrength = 1f,
+                SpreadCoeficient = 4f
+            });
+            scene.MissileTrailFX = FXAsset(bundles, "FX/MissileTrail", missileTrail);
             return scene;
         }
 
@@ -148,6 +192,23 @@ namespace UnityPlayer
                 part.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(mesh, "_MainTex", "_Color") };
             }
             return prefab;
+        }
+
+        // An FX prefab: its FX element plays for its lifetime (none: until it is stopped).
+        public static GameObject FXPrefab(string name, float lifetime, params System.Type[] components)
+        {
+            var prefab = new GameObject(name) { hideFlags = HideFlags.HideAndDontSave };
+            prefab.SetActive(false);
+            prefab.AddComponent<FXElement>().Lifetime = lifetime;
+            foreach (var component in components)
+                prefab.AddComponent(component);
+            return prefab;
+        }
+
+        private static StreamableAssetDescriptor FXAsset(AssetBundleManager bundles, string path, GameObject prefab)
+        {
+            bundles.AddAsset(path, prefab);
+            return new StreamableAssetDescriptor(path, StreamableAssetDescriptor.eAssetClass.VFX);
         }
 
         private static GameObject UIObject(string name, GameObject parent, Vector3 position, Vector2 size)

@@ -1,7 +1,7 @@
 using System;
+using System.Runtime.CompilerServices;
 using Carbon.Core.Entities;
 using Carbon.Core.Unity;
-using Carbon.Double;
 using Carbon.Simulation;
 using Carbon.Simulation.Data;
 using UnityEngine;
@@ -18,6 +18,29 @@ namespace Carbon.Presentation.Unity
         {
             Element = element;
             Transform = transform;
+        }
+    }
+
+    /// <summary>
+    /// The FX an entity shows for as long as it lives: the FX is despawned when the entity lets it go.
+    /// </summary>
+    public sealed class FXViewComponent : PooledComponentBase<Pres, FXViewComponent>
+    {
+        public FXElement Instance { get; private set; }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static FXViewComponent Reserve(FXElement instance)
+        {
+            FXViewComponent component = Reserve();
+            component.Instance = instance;
+            return component;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void OnPoolObjectReleased()
+        {
+            Instance.DisposeThis();
+            Instance = default;
         }
     }
 }

@@ -9,6 +9,8 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Initializer(Entity<Pres> entity, EntityBlueprintElement attributes, IFXSpawnerService fxSpawnerService)
         {
+            entity.AddComponent(PassiveFXComponent.Reserve((Data.FXViewAttributes)attributes));
+
             void handleSpawnRequested(Entity<Pres> e, Simulation.EntityBlueprintElement background, EntityBlueprint entityBlueprint)
             {
                 if (entityBlueprint.Type == EntityBlueprintType.SpawnRequested)

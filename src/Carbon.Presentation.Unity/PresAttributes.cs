@@ -1,22 +1,29 @@
 using Carbon.Core.Entities;
+using Carbon.Simulation.Data;
 
 namespace Carbon.Presentation.Unity
 {
     /// <summary>
-    /// The attributes presentation entities hold: the LOD token of their model, and whether their identity and progress
-    /// are known (can be read).
+    /// The attributes presentation entities hold: the LOD token of their model, whether their identity and progress
+    /// are known (can be read), the FX they host (the host reads as the clump of its attached FX, the FX bound to it,
+    /// and the host whose team colour may be dirty), and the colour an FX pointed at them takes.
     /// </summary>
     public static class PresAttributes
     {
         public static readonly AttributeHandle LODToken = new AttributeHandle(nameof(LODToken));
         public static readonly AttributeHandle IdentityAndProgressData = new AttributeHandle(nameof(IdentityAndProgressData));
+        public static readonly AttributeHandle<FXHostComponent> AttachedFXClump = new AttributeHandle<FXHostComponent>(nameof(FXHostComponent));
+        public static readonly AttributeHandle<FXHostComponent> BoundFX = AttachedFXClump;
+        public static readonly AttributeHandle<FXHostComponent> TeamColorFXHost = AttachedFXClump;
+        public static readonly AttributeHandle<FXColorComponent> ActiveFXColor = new AttributeHandle<FXColorComponent>(nameof(ActiveFXColor));
     }
 
     /// <summary>
-    /// Attributes every entity may hold: whether it is visible in the camera frustum.
+    /// Attributes every entity may hold: whether it is visible in the camera frustum, and its bounding circle.
     /// </summary>
     public static class CommonAttributes
     {
         public static readonly AttributeHandle FrustumVisibility = new AttributeHandle(nameof(FrustumVisibility));
+        public static readonly AttributeHandle<BoundingCircle> BoundingCircle = new AttributeHandle<BoundingCircle>(nameof(BoundingCircle));
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+using Carbon.Attributes;
 using Carbon.Core.Collections;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
@@ -34,6 +36,7 @@ namespace Carbon.Presentation.Unity
         [SerializeField] private PresentationAssetHolder m_PresentationAssetHolder;
         [SerializeField] private ResourceMaterialAssetHolder m_ResourceMaterialAssetHolder;
         [SerializeField] private BlueprintAssetHolder m_BlueprintAssetHolder;
+        [SerializeField] private AttributeDatabase m_AttributeDatabase;
 
         private readonly ServiceContainer mServices = new ServiceContainer();
         private readonly UpdateRegistry mUpdateRegistry = new UpdateRegistry();
@@ -60,13 +63,23 @@ namespace Carbon.Presentation.Unity
             bundleManager.AddAsset(ResourcePath.kResourceMaterialAssetPath, m_ResourceMaterialAssetHolder);
             bundleManager.AddAsset(ResourcePath.kBlueprintAssetPath, m_BlueprintAssetHolder);
             var spawnPoolManager = mServices.Add(gameObject.AddComponent<SpawnPoolManager>());
+            mServices.Add(m_AttributeDatabase);
+            mServices.Add(new AssetHookService());
+            mServices.Add(new PresentationAssetManager());
+            var fxPool = gameObject.AddComponent<SpawnPoolManager>();
+            fxPool.PrefabPoolFactory = mServices.Add(new PresPrefabPoolFactory());
+            fxPool.SpawnProperties = m_AttributeDatabase.Query<UnityObjectPoolAttributes>().First(pool => pool.Target == UnityObjectPoolAttributes.TargetPool.FXPool).SpawnProperties;
+            mServices.Add(new CarbonFXSpawner(fxPool));
+            var fxSpawnerService = mServices.Add(new FXSpawnerService());
+            mServices.Add(new FXSpawnEventHandler());
+            mServices.Add(new RequirementValidator<Pres>());
             var commandScheduler = mServices.Add(new CommandScheduler(SimToPresEventSystem));
             var gameAttributes = mServices.Add(new GameAttributes());
             mServices.Add(new LocalCommanderService());
             var sightService = mServices.Add(new SightService());
             mServices.Add(new ResolutionSettings());
-            mServices.Add(new SimController());
-            mServices.Add(new CarbonRaycaster(m_CameraServiceSettings.CinemachineBrain.OutputCamera));
+            mServices.Add(new SimController(SimToPresEventSystem));
+            mServices.Add(new CarbonRaycaster(m_CameraServiceSettings.CinemachineBrain.OutputCamera) { CameraRaycastPlane = 1 << Layers.kTerrainLayer });
             mServices.Add(new CarbonProfilerLoggerService());
 
             var inputService = mServices.Add(new InputService(m_InputServiceSettings));
@@ -84,15 +97,19 @@ namespace Carbon.Presentation.Unity
             mProcessors.Add(new ModelViewProcessor(EntityMap));
             mProcessors.Add(new LODProcessor(EntityMap, PresEventSystem, commandScheduler, m_LODGroupController));
             mProcessors.Add(new SightViewProcessor(EntityMap, commandScheduler, gameAttributes, sightService));
+            mProcessors.Add(new FXProcessor(EntityMap));
             foreach (var processor in mProcessors)
             {
                 mServices.Add(processor);
             }
 
-            ModelView.InitializePooledComponentID(EntitySystem, new PoolManager());
+            var poolManager = new PoolManager();
+            ModelView.InitializePooledComponentID(EntitySystem, poolManager);
+            FXHostPayload.InitializePool(poolManager);
             EntitySystem.RegisterInitializer(AttributeTypes.ModelView, ModelViewInitializer.CreateInitializer(spawnPoolManager, bundleManager, PresEventSystem));
             EntitySystem.RegisterInitializer(AttributeTypes.AbilityPowerNetworkProvider, PowerGridProviderViewInitializer.CreateInitializer(bundleManager));
             EntitySystem.RegisterInitializer<SightViewAttributes>(SightViewInitializer.CreateInitializer(spawnPoolManager, bundleManager, PresEventSystem, m_SightViewEasingAttributes));
+            EntitySystem.RegisterInitializer<FXViewAttributes>(FXViewInitializer.CreateInitializer(fxSpawnerService));
 
             mServices.BindAll();
 
@@ -129,6 +146,7 @@ namespace Carbon.Presentation.Unity
             DebuggerHost.Unregister(new DebuggerEntry(mProfilerLoggerView));
             mServices.UnbindAll();
             ModelView.ShutdownPooledComponentID();
+            FXHostPayload.ShutdownPool();
         }
     }
 }

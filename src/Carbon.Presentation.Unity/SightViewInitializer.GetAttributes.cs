@@ -1,6 +1,7 @@
 using System.Runtime.CompilerServices;
 using Carbon.Core.Unity;
 using Carbon.Simulation;
+using Carbon.Simulation.Components;
 
 namespace Carbon.Presentation.Unity
 {

@@ -77,6 +77,7 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color value) { mProperties[propertyName] = value; }
         public float GetFloat(int nameID) { return Get(nameID.ToString()) is float f ? f : 0f; }
         public void SetFloat(int nameID, float value) { mProperties[nameID.ToString()] = value; }
+        public void SetFloat(string propertyName, float value) { mProperties[propertyName] = value; }
 
         private object Get(string propertyName)
         {

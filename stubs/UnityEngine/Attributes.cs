@@ -31,6 +31,20 @@ namespace UnityEngine
         }
     }
 
+    public sealed class RangeAttribute : PropertyAttribute
+    {
+        public RangeAttribute(float min, float max)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CreateAssetMenuAttribute : Attribute
+    {
+        public string fileName { get; set; }
+        public string menuName { get; set; }
+    }
+
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute
     {

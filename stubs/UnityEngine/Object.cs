@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Object: the base of every engine object; a destroyed object compares equal to null.
-// Instantiate copies a GameObject with its children and their components' fields.
+// Instantiate copies a GameObject with its children and their components' fields, less those not serialized.
 using System;
 using System.Reflection;
 
@@ -114,7 +114,7 @@ namespace UnityEngine
                 {
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!field.IsInitOnly)
+                        if (!field.IsInitOnly && (field.Attributes & FieldAttributes.NotSerialized) == 0)
                             field.SetValue(copy, field.GetValue(component));
                     }
                 }

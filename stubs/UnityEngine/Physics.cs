@@ -13,6 +13,19 @@ namespace UnityEngine
 
         public static implicit operator int(LayerMask mask) { return mask.value; }
 
+        // The mask of the named layers; names of no layer are left out.
+        public static int GetMask(params string[] layerNames)
+        {
+            var mask = 0;
+            foreach (var layerName in layerNames)
+            {
+                var layer = NameToLayer(layerName);
+                if (layer >= 0)
+                    mask |= 1 << layer;
+            }
+            return mask;
+        }
+
         public static int NameToLayer(string layerName)
         {
             return System.Array.IndexOf(sLayerNames, layerName);
@@ -79,6 +92,11 @@ namespace UnityEngine
                 hitInfo = new RaycastHit { point = point, distance = distance, normal = FaceNormal(bounds, point), collider = collider };
             }
             return hitInfo.collider != null;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+        {
+            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)

@@ -86,7 +86,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         void IUse<IAttributeDatabase>.Bind(IAttributeDatabase service)
         {
-            mAssetHookServiceCache.Initialize(service.GetAssetAttributes());
+            mAssetHookServiceCache.Initialize(service.Query<AssetAttribute>());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -108,7 +108,7 @@ namespace Carbon.Presentation.Unity
         {
             foreach(var asset in assetAttributes)
             {
-                mAssetAttributes.Add(asset.AssetDescriptor, asset);
+                mAssetAttributes.Add(asset.Asset, asset);
             }
         }
 
@@ -161,6 +161,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void Clear()
         {
+            mAssetAttributes.Clear();
             foreach(var assetComponentMap in mStreamableAssetToComponentsList.Values)
             {
                 assetComponentMap.Clear();
@@ -183,7 +184,7 @@ namespace Carbon.Presentation.Unity
             {
                 var assetComponentsMap = GetOrCreateAssetComponentsMap<T>();
 
-                assetComponentsMap.Add(assetAttribute.AssetDescriptor, cacheStrategyAttributes);
+                assetComponentsMap.Add(assetAttribute.Asset, cacheStrategyAttributes);
             }
         }
 
@@ -222,7 +223,10 @@ namespace Carbon.Presentation.Unity
             internal void Add(Carbon.Attributes.StreamableAssetDescriptor assetDescriptor, TComponentAttribute[] components)
             {
                 mAssetDescriptors.Add(assetDescriptor);
-                mComponents.Add(components);
+                foreach (var component in components)
+                {
+                    mComponents.Add(component);
+                }
 
                 mComponentsByDescriptor.Add(assetDescriptor, components);
             }

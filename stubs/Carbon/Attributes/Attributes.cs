@@ -1,6 +1,7 @@
 // Stand-in for the Carbon attribute database (Carbon.Attributes): the data types blueprints are written in
 // (references by locator, asset descriptors, ids) and the attributes the editor reads. The database resolves
-// a reference's locator to the object registered under it, and calls OnLoad on the IPostProcessed objects it loads.
+// a reference's locator to the object registered under it, answers for all its objects of a type, and calls OnLoad
+// on the IPostProcessed objects it loads.
 using System;
 using System.Collections.Generic;
 
@@ -31,6 +32,12 @@ namespace Carbon.Attributes
     public interface IAttributeDatabase
     {
         Reference<T> Resolve<T>(Locator<T> locator) where T : class;
+        IEnumerable<T> Query<T>();
+    }
+
+    // An object of the attribute database.
+    public abstract class ObjectBase
+    {
     }
 
     // Where an object of type T stands in the attribute database.
@@ -47,7 +54,7 @@ namespace Carbon.Attributes
 
     // A reference to an object of the attribute database, by its locator; valid once resolved.
     [Serializable]
-    public struct Reference<T> where T : class
+    public sealed class Reference<T> where T : class
     {
         private readonly T mValue;
 
@@ -65,11 +72,12 @@ namespace Carbon.Attributes
 
         public Locator<T> Locator { get; }
         public T Value { get { return mValue; } }
+        public object ReferenceObject { get { return mValue; } }
         public bool IsValid { get { return mValue != null; } }
         public bool IsEmpty { get { return mValue == null && string.IsNullOrEmpty(Locator.Path); } }
 
         public static implicit operator Reference<T>(T value) { return new Reference<T>(default, value); }
-        public static implicit operator T(Reference<T> reference) { return reference.mValue; }
+        public static implicit operator T(Reference<T> reference) { return reference?.mValue; }
     }
 
     public sealed class AttributeDatabase : IAttributeDatabase
@@ -85,6 +93,15 @@ namespace Carbon.Attributes
         {
             mObjects.TryGetValue(locator.Path ?? "", out var value);
             return new Reference<T>(locator, value as T);
+        }
+
+        public IEnumerable<T> Query<T>()
+        {
+            foreach (var value in mObjects.Values)
+            {
+                if (value is T found)
+                    yield return found;
+            }
         }
 
         public void Load(IPostProcessed value)
@@ -124,6 +141,8 @@ namespace Carbon.Attributes
         public static StreamableAssetDescriptor None { get { return null; } }
 
         public string Url { get; set; }
+        public string AssetPath { get { return Url; } }
+        public AssetManifest Manifest { get { return new AssetManifest { Id = Url }; } }
         public eAssetClass AssetClass { get; set; }
         public object Asset { get; set; }
 
@@ -135,6 +154,12 @@ namespace Carbon.Attributes
         public bool Equals(StreamableAssetDescriptor other) { return other != null && Url == other.Url; }
         public override bool Equals(object other) { return Equals(other as StreamableAssetDescriptor); }
         public override int GetHashCode() { return Url == null ? 0 : Url.GetHashCode(); }
+    }
+
+    // The entry of an asset in its bundle's manifest.
+    public struct AssetManifest
+    {
+        public string Id;
     }
 
     [Serializable]

@@ -8,7 +8,8 @@ namespace Carbon.Audio
         Event,
         Switch,
         State,
-        Rtpc
+        Rtpc,
+        EVENTS = Event
     }
 
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]

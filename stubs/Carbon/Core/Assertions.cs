@@ -35,6 +35,15 @@ namespace Carbon.Core
             if (!condition)
                 throw new ArgumentException("Argument check failed");
         }
+
+        // Checks of debug builds.
+        public static class Debug
+        {
+            public static void Assert(bool condition, string message = "Assertion failed")
+            {
+                Core.Assert.That(condition, message);
+            }
+        }
     }
 
     public static class Assert

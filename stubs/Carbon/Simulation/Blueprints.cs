@@ -7,6 +7,19 @@ namespace Carbon.Simulation
 {
     public sealed class Sim
     {
+        private readonly bool mIsClient;
+
+        // A client's simulation follows the server's; the presentation runs beside the server's by default.
+        public Sim(bool isClient = false)
+        {
+            mIsClient = isClient;
+        }
+
+        public bool IsClientSim()
+        {
+            return mIsClient;
+        }
+
         // The commander that owns a simulation entity.
         public sealed class Commander
         {
@@ -101,6 +114,7 @@ namespace Carbon.Simulation
         private readonly List<EntityBlueprintElement> mElements = new List<EntityBlueprintElement>();
 
         public string Name { get; set; }
+        public string Identifier { get { return Name; } }
         public EntityBlueprintType Type { get; set; }
         public SpawnReason Reason { get; set; }
 

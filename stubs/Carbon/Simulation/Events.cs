@@ -14,6 +14,7 @@ namespace Carbon.Simulation
         public Entity<T> Entity { get; private set; }
         public EntityId EntityId { get; private set; }
         public EntityLifetimeStage LifetimeStage { get; private set; }
+        public EntityLifetimeStage CurrentStage { get { return LifetimeStage; } }
 
         public static EntityLifetimeStageEvent<T> GetEvent(Entity<T> entity, EntityId entityId, EntityLifetimeStage stage)
         {

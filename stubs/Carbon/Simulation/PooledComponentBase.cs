@@ -14,6 +14,8 @@ namespace Carbon.Simulation
         private UnityEngine.GameObject mGameObject;
 
         public Entity<K> Owner { get; private set; }
+        public Entity<K> Entity { get { return Owner; } }
+        public EntitySystem<K> EntitySystem { get { return Owner.System; } }
 
         public UnityEngine.GameObject gameObject
         {

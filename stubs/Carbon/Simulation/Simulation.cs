@@ -1,7 +1,12 @@
 // Stand-in for the simulation's types that the presentation reads (Carbon.Simulation): plain data the simulation
-// fills in. The simulation is not rebuilt; the sim controller stand-in records what the presentation asks of it.
+// fills in. The simulation is not rebuilt; the sim controller stand-in records what the presentation asks of it and
+// hands out the simulation-to-presentation event system. The requirement validator checks an entity against the
+// requirements a blueprint names (none: nothing to validate).
 using System;
+using Carbon.Attributes;
 using Carbon.Core.Entities;
+using Carbon.Core.Events;
+using Carbon.Core.Unity;
 using UnityEngine;
 
 namespace Carbon.Simulation
@@ -29,21 +34,80 @@ namespace Carbon.Simulation
         }
     }
 
-    // A target: an entity, or a point with an orientation.
-    public sealed class Target<T>
+    // A target of another world, as the simulation sends it: an entity (by handle), or a point with an orientation.
+    public struct Target
     {
-        public static Target<T> None { get; } = new Target<T> { Illegal = true };
+        public enum Type
+        {
+            None,
+            TargetPosition,
+            TargetEntity
+        }
+
+        public EntityHandle Entity;
+        public Vector3 Position;
+        public Quaternion Rotation;
+        public bool HasValue;
+    }
+
+    // A target: an entity, or a point with an orientation, seen from a start point; the none target has no value.
+    // A target's end point is where its entity is, or its point (none: NaN).
+    public struct Target<T> : IEquatable<Target<T>>
+    {
+        public static Target<T> None { get { return default; } }
 
         public Entity<T> Entity { get; private set; }
         public Transform Transform { get; private set; }
         public Vector3 Position { get; private set; }
         public Quaternion Rotation { get; private set; }
-        public bool Illegal { get; private set; }
+        public Vector3 StartPoint { get; set; }
+        public bool HasValue { get; private set; }
+        public bool Illegal { get { return !HasValue; } }
+
+        public Target.Type TargetType
+        {
+            get { return !HasValue ? Target.Type.None : Entity.IsNull ? Target.Type.TargetPosition : Target.Type.TargetEntity; }
+        }
+
+        public Vector3 EndPoint
+        {
+            get { return !HasValue ? new Vector3(float.NaN, float.NaN, float.NaN) : Entity.IsAlive ? Entity.GetPosition() : Position; }
+        }
 
         public static Target<T> Create(Vector3 position, Quaternion rotation)
         {
-            return new Target<T> { Position = position, Rotation = rotation };
+            return new Target<T> { Position = position, Rotation = rotation, HasValue = true };
         }
+
+        public static Target<T> Create(Entity<T> entity)
+        {
+            return new Target<T> { Entity = entity, Position = entity.GetPosition(), Rotation = Quaternion.identity, HasValue = true };
+        }
+
+        // The target as a point: where it ends now.
+        public Target<T> ResolveTargetPosition()
+        {
+            return HasValue ? Create(EndPoint, Rotation) : None;
+        }
+
+        public bool TryGetEntityWriteableAttribute<V>(AttributeHandle<V> handle, out V value)
+        {
+            return Entity.TryGetReadableAttribute(handle, out value);
+        }
+
+        public static implicit operator Target<T>(Vector3 position) { return Create(position, Quaternion.identity); }
+
+        public static implicit operator Target<T>(Target target)
+        {
+            return new Target<T> { Entity = target.Entity, Position = target.Position, Rotation = target.Rotation, HasValue = target.HasValue };
+        }
+
+        public static bool operator ==(Target<T> a, Target<T> b) { return a.Equals(b); }
+        public static bool operator !=(Target<T> a, Target<T> b) { return !a.Equals(b); }
+
+        public bool Equals(Target<T> other) { return HasValue == other.HasValue && Entity == other.Entity && Position == other.Position; }
+        public override bool Equals(object other) { return other is Target<T> target && Equals(target); }
+        public override int GetHashCode() { return Entity.GetHashCode(); }
     }
 
     public class HeatMapThreshold
@@ -68,10 +132,55 @@ namespace Carbon.Simulation
     public interface ISimController
     {
         SimVisibility Visibility { get; }
+        void GetSimToPresEventSystem(out IEventReceiver simToPresEventSystem);
     }
 
     public sealed class SimController : ISimController
     {
+        private readonly IEventReceiver mSimToPresEventSystem;
+
+        public SimController(IEventReceiver simToPresEventSystem)
+        {
+            mSimToPresEventSystem = simToPresEventSystem;
+        }
+
         public SimVisibility Visibility { get; } = new SimVisibility();
+
+        public void GetSimToPresEventSystem(out IEventReceiver simToPresEventSystem)
+        {
+            simToPresEventSystem = mSimToPresEventSystem;
+        }
+    }
+
+    // A condition on an entity, which blueprints name.
+    public abstract class RequirementBase
+    {
+        public abstract bool IsMet<T>(Entity<T> entity);
+    }
+
+    public sealed class RequirementValidator<T>
+    {
+        public struct Status
+        {
+            public enum Result
+            {
+                NoRequirementsToValidate,
+                Success,
+                Failure
+            }
+
+            public Result Success;
+        }
+
+        public Status GetRequirementStatus(Entity<T> entity, Reference<RequirementBase>[] requirements)
+        {
+            var result = requirements.Length == 0 ? Status.Result.NoRequirementsToValidate : Status.Result.Success;
+            foreach (var requirement in requirements)
+            {
+                if (!requirement.Value.IsMet(entity))
+                    result = Status.Result.Failure;
+            }
+            return new Status { Success = result };
+        }
     }
 }

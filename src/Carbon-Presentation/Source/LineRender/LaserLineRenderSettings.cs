@@ -29,7 +29,45 @@ namespace Carbon.Presentation.Unity
         public float HelixStrength;
         public bool UseLockCurve;
         public AnimationCurve LockCurve;
+        [Range(0f, 1f)]
+        public float LockCurveMultiplier;
+        public float DurationInSeconds;
+        public int IterationCount;
+        public AnimationCurve MagnitudeDistanceCurve;
+        public float Displacement;
+        public AnimationCurve DisplacementCurve;
+        public float WaveAmplitude;
+        public float WaveFrequencyInHertz;
+        public float WaveFrequencyVariance;
+        public AnimationCurve WaveCurve;
+        public float TurbulenceDisplacement;
+        public float TurbulenceWaveAmplitude;
+        public float TurbulenceRateInHertz;
+        public float TurbulenceRateVariance;
+        public AnimationCurve TurbulenceCurve;
+        public float CollisionSkin;
+        public LayerMask CollisionLayers;
+        public bool ColorFade;
+        public Gradient Gradient;
+        public float ColorFadeSpeed;
+        public bool AlphaFade;
+        public float AlphaFadeSpeed;
 
         #endregion // Fields
+
+        public float GetDisplacementMultiplier(float normalizedPosition)
+        {
+            return DisplacementCurve == null ? 1f : DisplacementCurve.Evaluate(normalizedPosition);
+        }
+
+        public float GetWaveMultiplier(float normalizedPosition)
+        {
+            return WaveCurve == null ? 1f : WaveCurve.Evaluate(normalizedPosition);
+        }
+
+        public float GetTurbulenceMultiplier(float normalizedPosition)
+        {
+            return TurbulenceCurve == null ? 1f : TurbulenceCurve.Evaluate(normalizedPosition);
+        }
     }
 }

@@ -8,6 +8,15 @@ namespace Carbon.Presentation.Unity
     [CreateAssetMenu(fileName = "MissileSmokeRenderSettings", menuName = "Carbon/MissileSmokeRenderSettings")]
     public class MissileLineRenderSettings : ScriptableObject
     {
+        [System.Serializable]
+        public struct LineColors
+        {
+            public Color LineColorOriginal;
+            public Color LineEdgeColorOriginal;
+            public Color LineColorR;
+            public Color LineEdgeColorR;
+        }
+
         #region Fields
 
         [Range(0, 1024)]
@@ -46,6 +55,14 @@ namespace Carbon.Presentation.Unity
         public float FadeDuration;
         public float FadeDurationRange;
         public float StopTestDelay;
+
+        public LineColors Colors;
+        public float Spawnrate;
+        public float SegmentLength;
+        public Vector3 Gravity;
+        public float RotationRate;
+        public float WindStrength;
+        public float SpreadCoeficient;
 
         #endregion // Fields
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Carbon.Attributes;
 using Carbon.Core;
@@ -58,6 +59,13 @@ namespace Carbon.Presentation.Unity.Data
             {
                 _poolSize = value;
             }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool TryGetComponents<T>(out T[] components) where T : AssetComponentAttribute
+        {
+            components = (_components ?? new Reference<AssetComponentAttribute>[0]).Select(component => component.Value).OfType<T>().ToArray();
+            return components.Length > 0;
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Carbon.Attributes;
 using Carbon.Core.Collections;
-using Carbon.Core.Containers;
 using Carbon.Core.Entities;
 using Carbon.Core.Unity;
 using Carbon.Simulation;
@@ -197,12 +196,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool CanSpawnAtPosition(FXElement fxPrefab, Vector3 spawnPosition)
         {
-            if (CameraService.IsAvailable)
-            {
-                return mCamService.GetDotInViewFrustum(GetFXElementCullingBoundsAtPoint(spawnPosition, fxPrefab));
-            }
-            
-            return true;
+            return mCamService == null || mCamService.IsInFrustum(GetFXElementCullingBoundsAtPoint(spawnPosition, fxPrefab));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -313,7 +307,7 @@ namespace Carbon.Presentation.Unity
             Transform rootBone)
         {
             FXElement spawnedFX = SpawnOffsetToTransform(assetDescriptor, prefab, rootBone, spawnOptions);
-            spawnedElements.Add(new FXElementTransformBinding { FXElement = spawnedFX, TransformBinding = rootBone.transform });
+            spawnedElements.Add(new FXElementTransformBinding(spawnedFX, rootBone.transform));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -378,9 +372,14 @@ namespace Carbon.Presentation.Unity
             }
             
             FXElement spawnedFX = mPrefabPool.SpawnInstance(prefab, true, pos, rot, spawnOptions) as FXElement;
+            if (spawnedFX == null)
+            {
+                return null;
+            }
             spawnedFX.gameObject.name = (spawnedFX.gameObject.name + "@" + assetDescriptor.AssetPath);
             spawnedFX.CreatedFromAsset = assetDescriptor;
             spawnedFX.AddSpawnedCallback(mFxDespawnedCallback);
+            mAssetHookService.OnInstanceSpawned(assetDescriptor, spawnedFX.gameObject);
             return spawnedFX;
         }
 
@@ -436,6 +435,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnFXDespawned(FXElement despawnedFX)
         {
+            mAssetHookService.OnInstanceDespawned(despawnedFX.gameObject);
             despawnedFX.TryGetComponent<FXHosted>(out var hostingProxy);
 
             if (hostingProxy != null)
@@ -458,7 +458,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DestroyAndCleanUpHostedFX(FXHostComponent fromHost, FXHostPayload hostedFXPayload)
         {
-            DestroyAndCleanUpHostedFX(fromHost, fromHost.HostedFX[hostedFXPayload]);
+            mFxSpawnerService.DestroyAndCleanUpHostedFX(fromHost, hostedFXPayload);
             fromHost.SpawnedFX[hostedFXPayload] = null;
         }
 
@@ -470,14 +470,14 @@ namespace Carbon.Presentation.Unity
             
             fxHost.SpawnedFX[binding.Payload] = newFXElement;
 
-            baseFXComponent.FXGameObject = newFXElement.gameObject;
+            baseFXComponent.FXGameObject = newFXElement?.gameObject;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DestroyAndCleanUpSpawnedFX(FXHostComponent fxHost, FXBaseComponent baseFXComponent)
         {
-            Despawn(fxHost.SpawnedFX[baseFXComponent.Attributes.BoundFX.Payload]);
-            fxHost.SpawnedFX[baseFXComponent.Attributes.BoundFX.Payload] = null;
+            Despawn(fxHost.SpawnedFX[baseFXComponent.Binding.Payload]);
+            fxHost.SpawnedFX[baseFXComponent.Binding.Payload] = null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -2,6 +2,7 @@
 
 using Carbon.Attributes;
 using Carbon.Core;
+using Carbon.Core.Collections;
 using Carbon.Simulation;
 using Carbon.Simulation.Data;
 
@@ -18,5 +19,11 @@ namespace Carbon.Presentation.Unity.Data
 
         [PropertyMetadata( true, "Default Passive Effects", "Effect", "Default passive FX. Always on unless overridden by a conditional FX." )]
         public Reference<BoundFXAttribute>[] DefaultPassiveEffects { get; set; }
+
+        [PropertyMetadata( true, "Validation Requirements", "Effect", "Requirements the entity meets for its passive FX to play (none: always)." )]
+        public Reference<RequirementBase>[] ValidationRequirements { get; set; }
+
+        [PropertyMetadata( true, "FX Bindings", "Effect", "Passive FX, bound to the entity's bones or its root transform." )]
+        public Collection<BoundFXAttribute> FXBindings { get; set; }
     }
 }

@@ -1,9 +1,7 @@
 using Carbon.Core;
 using Carbon.Core.Collections;
 using Carbon.Core.Entities;
-using Carbon.Core.LogicalDeterminism;
 using Carbon.Core.Services;
-using Carbon.Core.Timing;
 using Carbon.Core.Unity;
 using Carbon.Presentation.Unity.Data;
 using Carbon.Simulation.Data;
@@ -34,6 +32,16 @@ namespace Carbon.Presentation.Unity
         private readonly Action<Entity<Pres>> mUpdatePassiveFXDelegate;
         private readonly Action<Entity<Pres>> mUpdateFXPositionDelegate;
         private readonly Action<Entity<Pres>> mCleanupDespawnedEntitiesDelegate;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public FXProcessor(EntityMap<Sim, Pres> entityMapper)
+        {
+            mEntityMapper = entityMapper;
+            mBoundFXScratchpad = new BBIHashSet<BoundFXAttribute>();
+            mUpdatePassiveFXDelegate = UpdatePassiveFX;
+            mUpdateFXPositionDelegate = UpdateFXPosition;
+            mCleanupDespawnedEntitiesDelegate = CleanupDespawnedEntities;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void SetUp()
@@ -79,6 +87,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ResolvePassiveFX(Entity<Pres> entity, PassiveFXComponent passiveFXComponent, FXViewAttributes attributes)
         {
+            mBoundFXScratchpad.Clear();
             RequirementValidator<Pres>.Status validationStatus = mRequirementValidator.GetRequirementStatus(entity, attributes.ValidationRequirements);
             switch(validationStatus.Success)
             {
@@ -209,7 +218,7 @@ namespace Carbon.Presentation.Unity
                     {
                         var heightOffsetX = worldPosition.x - hitInfo.point.x;
                         var heightOffsetZ = worldPosition.z - hitInfo.point.z;
-                        var heightOffset = Mathf.Sqrt(heightOffsetX * heightOffsetX + heightOffsetZ * heightOffsetZ);
+                        var heightOffset = worldPosition.y - hitInfo.point.y;
 
                         // Will always update height above terrain.
                         // Use a script to drive the FX up and down, if you don't
@@ -235,7 +244,7 @@ namespace Carbon.Presentation.Unity
                     {
                         var heightOffsetX = position.x - hitInfo.point.x;
                         var heightOffsetZ = position.z - hitInfo.point.z;
-                        var heightOffset = Mathf.Sqrt(heightOffsetX * heightOffsetX + heightOffsetZ * heightOffsetZ);
+                        var heightOffset = position.y - hitInfo.point.y;
 
                         // Will always update height above terrain.
                         // Use a script to drive the FX up and down, if you don't
@@ -266,6 +275,12 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void MoveElementRelativeToTransform(FXComponent component, Transform relativeToTransform, bool relativeOrientation, ICarbonRaycaster raycaster)
         {
+            Transform fxTransform = component.Entity.CarbonTransform.UnityTransform;
+            fxTransform.position = relativeToTransform.position;
+            if (relativeOrientation)
+            {
+                fxTransform.rotation = relativeToTransform.rotation;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

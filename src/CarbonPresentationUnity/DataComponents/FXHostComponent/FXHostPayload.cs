@@ -3,7 +3,9 @@ using System.Runtime.CompilerServices;
 using Carbon.Core.Entities;
 using Carbon.Core.Pooling;
 using Carbon.Core.Unity;
-using Pres = Carbon.Presentation.Unity.Pres;
+using Carbon.Simulation;
+using Carbon.Simulation.Data;
+using Pres = Carbon.Presentation.Pres;
 
 namespace Carbon.Presentation.Unity
 {
@@ -14,6 +16,13 @@ namespace Carbon.Presentation.Unity
         public AssetContextHook ContextHookSource;
         public Entity<Pres> HostedFX;
         public int BoundIndex;
+        public BoundFXAttribute FxBinding;
+        public Target<Pres> EndPoint;
+        public float ExtraScale;
+        public UnityEngine.Color ExtraTint;
+        public UnityEngine.Vector3 AdditionalOffset;
+        public UnityEngine.Quaternion AdditionalRotation;
+        public bool IgnoreStealthVisibility;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InitializePool(PoolManager poolManager)

@@ -144,7 +144,7 @@ namespace Carbon.Presentation.Unity
             
             mStartTime = Time.time;
             
-            mImpactTarget = options.Target;
+            mImpactTarget = options.EndPoint;
             mImpactTransform = null;
             mTargetStartedAsValid = mImpactTarget.IsValid();
             if (mTargetStartedAsValid)

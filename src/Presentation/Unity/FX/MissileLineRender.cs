@@ -155,6 +155,7 @@ namespace Carbon.Presentation.Unity
             mLine.startWidth = mTrailStartWidth;
             mLine.endWidth = mTrailEndWidth;
             mIsFading = false;
+            ResetLineRendererPoints();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,3 +1,5 @@
+using System;
+using Carbon.Attributes;
 using Carbon.Core.Unity;
 using UnityEngine;
 using Carbon.Core.Entities;
@@ -92,5 +94,54 @@ namespace Carbon.Presentation.Unity
 		float GetPresEntityBoundingCircleFXScalar(Entity<Pres> entity);
 
 		#endregion // Boundaries
+
+		#region Presentation-side methods
+
+		/// <summary>
+		/// Spawns a bound FX the simulation asked for on its host, from the prefab, with the spawn parameters of the component.
+		/// </summary>
+		void Spawn(GameObject prefab, string poolLabel, Entity<Pres> entity, FXBaseComponent fxComponent);
+
+		/// <summary>
+		/// Forgets the bound FX that have been despawned since the last tick.
+		/// </summary>
+		void Tick();
+
+		/// <summary>
+		/// Despawns the bound FX (with their hosts) that the visitor picks.
+		/// </summary>
+		void Visit(Func<Entity<Pres>, FXBaseComponent, bool> despawnVisitor);
+
+		/// <summary>
+		/// Spawns the starting FX of the blueprint at the entity; returns the last one spawned, if any.
+		/// </summary>
+		FXElement Spawn(Entity<Pres> entity, EntityBlueprint entityBlueprint);
+
+		/// <summary>
+		/// Keeps the FX with the entity for as long as the entity lives.
+		/// </summary>
+		void AddPersistentFX(Entity<Pres> entity, FXElement instance);
+
+		/// <summary>
+		/// Plays the FX for the lifespan the attributes give.
+		/// </summary>
+		void AddStartLifespanFX(Entity<Pres> entity, FXElement instance, string blueprintIdentifier, EntityId entityId, StartLifespanAttributes attributes);
+
+		/// <summary>
+		/// Spawns the FX of the asset.
+		/// </summary>
+		FXElement SpawnFX(StreamableAssetDescriptor fxAssetKey);
+
+		/// <summary>
+		/// Despawns the FX, and destroys the FX entity that places it.
+		/// </summary>
+		void DespawnFX(EntitySystem<Pres> entitySystem, FXElement fxElement);
+
+		/// <summary>
+		/// The spawner the FX are spawned through.
+		/// </summary>
+		CarbonFXSpawner VfxSpawner { get; }
+
+		#endregion // Presentation-side methods
 	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Carbon engine's Collection<T> (Carbon.Core.Collections): a growable array list.
+// Stand-in for the Carbon engine's Collection<T> (Carbon.Core.Collections): a growable array list, walked by an
+// enumerator that knows the count or by an iterator.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -89,9 +90,34 @@ namespace Carbon.Core.Collections
             mItems.Clear();
         }
 
-        public List<T>.Enumerator GetEnumerator()
+        public Enumerator GetEnumerator()
         {
-            return mItems.GetEnumerator();
+            return new Enumerator(mItems);
+        }
+
+        // Walks a copy of the items, so that the collection may change meanwhile.
+        public Iterator<T> GetIterator(out Iterator<T> iterator)
+        {
+            return iterator = new Iterator<T>(mItems.ToArray());
+        }
+
+        public struct Enumerator : IEnumerator<T>
+        {
+            private List<T>.Enumerator mEnumerator;
+
+            internal Enumerator(List<T> items)
+            {
+                mEnumerator = items.GetEnumerator();
+                Count = items.Count;
+            }
+
+            public int Count { get; }
+            public T Current { get { return mEnumerator.Current; } }
+            object IEnumerator.Current { get { return Current; } }
+
+            public bool MoveNext() { return mEnumerator.MoveNext(); }
+            public void Reset() { }
+            public void Dispose() { mEnumerator.Dispose(); }
         }
 
         IEnumerator<T> IEnumerable<T>.GetEnumerator()
@@ -103,5 +129,23 @@ namespace Carbon.Core.Collections
         {
             return mItems.GetEnumerator();
         }
+    }
+
+    public struct Iterator<T> : System.IDisposable
+    {
+        private readonly T[] mItems;
+        private int mIndex;
+
+        internal Iterator(T[] items)
+        {
+            mItems = items;
+            mIndex = 0;
+        }
+
+        public bool HasCurrent { get { return mIndex < mItems.Length; } }
+        public T Current { get { return mItems[mIndex]; } }
+
+        public void MoveNext() { ++mIndex; }
+        public void Dispose() { }
     }
 }

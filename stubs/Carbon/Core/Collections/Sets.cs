@@ -1,5 +1,5 @@
 // Stand-in for the Carbon engine's keyed collections (Carbon.Core.Collections): SELRENEXHashSet is a hash set that can
-// also be read by index; KeyedCollection is the base library's.
+// also be read by index; BBIHashSet one that is also walked by an iterator; KeyedCollection is the base library's.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,6 +10,14 @@ namespace Carbon.Core.Collections
         public T this[uint index]
         {
             get { return this.ElementAt((int)index); }
+        }
+    }
+
+    public class BBIHashSet<T> : HashSet<T>
+    {
+        public Iterator<T> GetIterator(out Iterator<T> iterator)
+        {
+            return iterator = new Iterator<T>(this.ToArray());
         }
     }
 }

@@ -1,9 +1,10 @@
 // Stand-in for the Carbon engine's entities (Carbon.Core.Entities): an entity is a handle into its entity system,
 // which holds its components, its attributes (values under attribute handles) and the blueprints it was made from.
 // The engine's versions reach components under several names (Has/Get, HasComponent/GetComponent,
-// HasPooledComponent/GetPooledComponent): one implementation, with aliases. This stand-in has no fog of war:
-// every commander may read every entity.
+// HasPooledComponent/GetPooledComponent...): one implementation, with aliases. This stand-in has no fog of war:
+// every commander may read every entity. Entities of team 0 are neutral to all.
 using System;
+using Carbon.Core.Events;
 using Carbon.Simulation;
 
 namespace Carbon.Core.Entities
@@ -19,6 +20,9 @@ namespace Carbon.Core.Entities
 
         public static EntityId None { get { return default; } }
         public int Value { get { return ID; } }
+
+        // Whether the entity is this machine's own (the presentation's are).
+        public bool IsLocal { get { return true; } }
 
         public static implicit operator int(EntityId id) { return id.ID; }
         public static bool operator ==(EntityId a, EntityId b) { return a.ID == b.ID; }
@@ -44,10 +48,20 @@ namespace Carbon.Core.Entities
         }
 
         public bool IsNull { get { return System == null; } }
+
+        public int GetTeamId()
+        {
+            return (System as IEntityTeams)?.TeamOf(Id) ?? 0;
+        }
+    }
+
+    internal interface IEntityTeams
+    {
+        int TeamOf(EntityId id);
     }
 
     // A key under which an entity holds an attribute value.
-    public sealed class AttributeHandle
+    public class AttributeHandle
     {
         public string Name { get; }
 
@@ -57,6 +71,14 @@ namespace Carbon.Core.Entities
         }
 
         public override string ToString() { return Name; }
+    }
+
+    // A key under which entities hold attribute values of type V.
+    public sealed class AttributeHandle<V> : AttributeHandle
+    {
+        public AttributeHandle(string name) : base(name)
+        {
+        }
     }
 
     public readonly struct Entity<T> : IEquatable<Entity<T>>
@@ -101,9 +123,18 @@ namespace Carbon.Core.Entities
         public EntityId GetEntityID() { return ID; }
 
         public EntityId Id { get { return ID; } }
+        public EntityId Index { get { return ID; } }
         public bool IsNull { get { return mSystem == null; } }
+        public bool IsValid { get { return mSystem != null; } }
         public bool IsAlive { get { return mSystem != null && mSystem.IsAlive(this); } }
+        public bool Exists() { return IsAlive; }
         public EntitySystem<T> System { get { return mSystem; } }
+        public IEventBroadcaster EventSystem { get { return mSystem.EventBroadcaster; } }
+
+        public Unity.CarbonTransform CarbonTransform
+        {
+            get { return new Unity.CarbonTransform(GetComponent<Unity.PresentationEntityComponent>().Transform); }
+        }
 
         // Components.
         public void AddComponent<C>(C component)
@@ -137,6 +168,22 @@ namespace Carbon.Core.Entities
         public bool TryGet<C>(out C component) { return TryGetComponent(out component); }
         public bool HasPooledComponent<C>() { return HasComponent<C>(); }
         public C GetPooledComponent<C>() { return GetComponent<C>(); }
+        public C ComponentOfType<C>() { return GetComponent<C>(); }
+        public C GetComponent<K, C>(int componentID) { return GetComponent<C>(); }
+
+        // The element of the entity's blueprints of type E, as the simulation's buffs leave it (unchanged here).
+        public E GetBuffedElement<E, K>() where E : EntityBlueprintElement
+        {
+            foreach (var blueprint in mSystem.Data(this).Blueprints)
+            {
+                foreach (var element in blueprint.Elements)
+                {
+                    if (element is E found)
+                        return found;
+                }
+            }
+            return null;
+        }
 
         public bool RemoveComponent<C>()
         {
@@ -170,6 +217,10 @@ namespace Carbon.Core.Entities
             return value;
         }
 
+        public V GetReadableAttribute<V>(AttributeHandle<V> handle) { return GetReadableAttribute<V>((AttributeHandle)handle); }
+        public V GetMaybeReadableAttribute<V>(AttributeHandle<V> handle) { return GetReadableAttribute<V>((AttributeHandle)handle); }
+        public V GetWriteableAttribute<V>(AttributeHandle<V> handle) { return GetReadableAttribute<V>((AttributeHandle)handle); }
+
         public bool HasAttribute(AttributeHandle handle)
         {
             return IsAlive && mSystem.Data(this).Attributes.ContainsKey(handle);
@@ -187,6 +238,10 @@ namespace Carbon.Core.Entities
             return mSystem.GetRelationship(ID, commander.ID) == EntityRelationship.Enemy;
         }
 
+        public int GetTeamId() { return Team; }
+        public bool IsEnemyOfTeam(int team) { return Team != 0 && team != 0 && Team != team; }
+        public bool IsNeutralToTeam(int team) { return Team == 0 || team == 0; }
+
         // The blueprints the entity was made from, until the handler answers true.
         public void HandleBlueprints(Func<Entity<T>, EntityBlueprintElement, EntityBlueprint, bool> handler)
         {
@@ -198,6 +253,15 @@ namespace Carbon.Core.Entities
                         return;
                 }
             }
+        }
+
+        public void HandleBlueprints(Action<Entity<T>, EntityBlueprintElement, EntityBlueprint> handler)
+        {
+            HandleBlueprints((entity, element, blueprint) =>
+            {
+                handler(entity, element, blueprint);
+                return false;
+            });
         }
 
         public void CommitEvent<E>(E ev)

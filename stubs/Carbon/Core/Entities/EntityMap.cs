@@ -38,6 +38,8 @@ namespace Carbon.Core.Entities
         }
 
         public Entity<TPres> Map(Entity<TSim> simEntity) { return Get(simEntity.ID); }
+        public Entity<TPres> GetEntityFromID(EntityId simEntityId) { return Get(simEntityId); }
+        public C GetEntityComponent<C>(Entity<TPres> presEntity) { return presEntity.GetComponent<C>(); }
         public Entity<TPres> this[Entity<TSim> simEntity] { get { return Get(simEntity.ID); } }
         public Entity<TPres> this[EntityId simEntityId] { get { return Get(simEntityId); } }
 

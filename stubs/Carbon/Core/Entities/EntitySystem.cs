@@ -2,7 +2,7 @@
 // created from a blueprint runs, for each element of the blueprint, the initializers registered for that element's
 // type or for an attribute the element holds. Destroying an entity releases its pooled components to their pools.
 // The simulation (the host here) gives entities their team, from which relationships follow. Every entity gets its
-// place in the scene (PresentationEntityComponent) when made.
+// place in the scene (PresentationEntityComponent, with the transform's other views) when made.
 using System;
 using System.Collections.Generic;
 using Carbon.Core.Events;
@@ -11,9 +11,29 @@ using Carbon.Simulation;
 
 namespace Carbon.Core.Entities
 {
+    // The id under which an entity system finds the components of type T.
+    public static class ComponentBase<K, T>
+    {
+        public static readonly int ComponentID = typeof(T).GetHashCode();
+    }
+
+    public static class EntityCollection<T>
+    {
+        public static bool IsAlive(Entity<T> entity) { return entity.IsAlive; }
+    }
+
+    // Gives an entity back to its entity system.
+    public static class ObjectPool
+    {
+        public static void Release<T>(Entity<T> entity)
+        {
+            entity.System?.DestroyEntity(entity);
+        }
+    }
+
     public delegate void EntityInitializer<T>(Entity<T> entity, EntityBlueprintElement attributes, EntityBlueprint entityBlueprint);
 
-    public class EntitySystem<T>
+    public class EntitySystem<T> : IEntityTeams
     {
         internal sealed class EntityData
         {
@@ -62,6 +82,14 @@ namespace Carbon.Core.Entities
             var scene = new Unity.PresentationEntityComponent(entity.ToString());
             entity.AddComponent(scene);
             entity.AddComponent(new Unity.PresentationTransformComponent(scene));
+            entity.AddComponent(new Unity.UnityTransformComponent<T>(scene));
+            return entity;
+        }
+
+        public Entity<T> CreateEntity<C>(C component)
+        {
+            var entity = CreateEntity();
+            entity.AddComponent(component);
             return entity;
         }
 
@@ -86,10 +114,15 @@ namespace Carbon.Core.Entities
                 return;
             mEntities.Remove(entity.ID.ID);
             foreach (var component in data.Components.Values)
-            {
                 (component as IPooledComponent)?.Release();
+            foreach (var component in data.Components.Values)
                 (component as Unity.PresentationEntityComponent)?.Destroy();
-            }
+        }
+
+        // Releases an object of a pool; it has no entity to destroy.
+        public void ReleaseAndDestroy(IReleasable releasable)
+        {
+            releasable.Release();
         }
 
         public Entity<T> GetEntity(EntityId id)
@@ -122,6 +155,14 @@ namespace Carbon.Core.Entities
             }
         }
 
+        public void DispatchProcess(Action<Entity<T>> process)
+        {
+            ForEachActiveEntity(process);
+        }
+
+        public bool GetComponentContainsLive<C>(Entity<T> entity) { return entity.HasComponent<C>(); }
+        public C GetComponent<C>(Entity<T> entity) { return entity.GetComponent<C>(); }
+
         public void ForEachActiveEntity<A>(Action<Entity<T>, A> action, A argument, Func<Entity<T>, bool> filter)
         {
             ForEachActiveEntity(entity =>
@@ -145,6 +186,11 @@ namespace Carbon.Core.Entities
                     }
                 }
             });
+        }
+
+        int IEntityTeams.TeamOf(EntityId id)
+        {
+            return mEntities.TryGetValue(id.ID, out var data) ? data.Team : 0;
         }
 
         internal bool IsAlive(Entity<T> entity)

@@ -28,6 +28,8 @@ namespace Carbon.Core.Events
         void RemoveListener<E>(Action<E> handler);
         void AddHandlers(params Delegate[] handlers);
         void RemoveHandlers(params Delegate[] handlers);
+        void Add<E>(Action<E> handler);
+        void Remove<E>(Action<E> handler);
     }
 
     public interface IEventBroadcaster
@@ -36,6 +38,7 @@ namespace Carbon.Core.Events
         void BroadcastEvent<E>(E ev);
         void PostEvent<E>(E ev);
         void QueueEvent<E>(E ev);
+        void Post<E>(E ev);
     }
 
     public interface IEventSystem : IEventReceiver, IEventBroadcaster
@@ -124,9 +127,12 @@ namespace Carbon.Core.Events
         public void Unsubscribe<E>(Action<E> handler) { RemoveHandler(handler); }
         public void AddListener<E>(Action<E> handler) { AddHandler(handler); }
         public void RemoveListener<E>(Action<E> handler) { RemoveHandler(handler); }
+        public void Add<E>(Action<E> handler) { AddHandler(handler); }
+        public void Remove<E>(Action<E> handler) { RemoveHandler(handler); }
 
         public void BroadcastEvent<E>(E ev) { Broadcast(ev); }
         public void QueueEvent<E>(E ev) { PostEvent(ev); }
+        public void Post<E>(E ev) { PostEvent(ev); }
 
         public void Broadcast<E>(E ev)
         {

@@ -19,6 +19,22 @@ namespace Carbon.Core.Pooling
                 mPools.Add(typeof(T), pool = new ComponentPool<T>());
             return (ComponentPool<T>)pool;
         }
+
+        public StackPool<T> AcquireStackPool<T>() where T : new()
+        {
+            return new StackPool<T>(() => new T());
+        }
+    }
+
+    // An object that goes back to its pool when released.
+    public interface IReleasable
+    {
+        void Release();
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class PooledTypeAttribute : Attribute
+    {
     }
 
     public sealed class StackPool<T>

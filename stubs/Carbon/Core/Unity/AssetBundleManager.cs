@@ -43,6 +43,13 @@ namespace Carbon.Core.Unity
             return descriptor == null || descriptor.Url == null ? null : GetAsset<T>(descriptor.Url);
         }
 
+        // A component asked of a prefab asset is the prefab's.
+        public T LoadStreamableAsset<T>(StreamableAssetDescriptor descriptor, bool synchronous) where T : class
+        {
+            var asset = LoadAsset<object>(descriptor);
+            return asset as T ?? (asset as GameObject)?.GetComponent<T>();
+        }
+
         public T LoadAssetFromAssetBundle<T>(StreamableAssetDescriptor descriptor) where T : class
         {
             return LoadAsset<T>(descriptor);

@@ -1,5 +1,6 @@
 // Stand-in for the Carbon engine's world raycaster (Carbon.Core.Unity): the hit under the mouse pointer, cast from a
-// camera into the scene's colliders on the given layers. Also the engine's Unity extensions the project calls.
+// camera into the scene's colliders on the given layers, and any ray cast into them. Also the engine's Unity
+// extensions the project calls.
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -8,6 +9,8 @@ namespace Carbon.Core.Unity
     public interface ICarbonRaycaster
     {
         bool GetCurrentRaycastHit(out RaycastHit hit, int layerMask);
+        bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask);
+        int CameraRaycastPlane { get; }
     }
 
     public sealed class CarbonRaycaster : ICarbonRaycaster
@@ -23,6 +26,14 @@ namespace Carbon.Core.Unity
         {
             return Physics.Raycast(mCamera.ScreenPointToRay(Input.mousePosition), out hit, mCamera.farClipPlane, layerMask);
         }
+
+        public bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask)
+        {
+            return Physics.Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
+        }
+
+        // The layers of the plane the camera looks at (the ground).
+        public int CameraRaycastPlane { get; set; } = Physics.DefaultRaycastLayers;
     }
 
     public static class UnityExtensions

@@ -1,6 +1,7 @@
 // Stand-in for the Carbon engine's spawn pools (Carbon.Core.Unity): a pool per prefab keeps released instances
 // inactive under its pool object and hands them out again before making new ones; a release with a delay waits
-// for the delay to pass.
+// for the delay to pass. Instances of pool-aware prefabs (FX elements) are spawned from the pools its prefab pool
+// factory makes, with the spawn properties given to the manager.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -66,6 +67,10 @@ namespace Carbon.Core.Unity
     {
         internal static readonly Dictionary<GameObject, PrefabPool> sInstancePools = new Dictionary<GameObject, PrefabPool>();
         private readonly Dictionary<GameObject, PrefabPool> mPools = new Dictionary<GameObject, PrefabPool>();
+        private readonly Dictionary<Object, PrefabPoolBase> mPrefabPools = new Dictionary<Object, PrefabPoolBase>();
+
+        public IPrefabPoolFactory PrefabPoolFactory { get; set; }
+        public UnityObjectPoolAttributes.PoolsSpawnProperties SpawnProperties { get; set; }
 
         public bool Alive { get; private set; }
 
@@ -82,6 +87,27 @@ namespace Carbon.Core.Unity
         {
             foreach (var pool in mPools.Values)
                 pool.ReleaseDue();
+            foreach (var pool in mPrefabPools.Values)
+                pool.Update();
+        }
+
+        public Object SpawnInstance<T>(T prefab, bool activate, Vector3 position, Quaternion rotation, FXSpawnOptions options) where T : Object, IPoolAwareScript
+        {
+            if (!mPrefabPools.TryGetValue(prefab, out var pool))
+            {
+                mPrefabPools.Add(prefab, pool = PrefabPoolFactory.CreatePrefabPoolFor(prefab, SpawnProperties));
+                pool.Parent = transform;
+            }
+            return pool.Spawn(position, rotation, options);
+        }
+
+        public void Despawn(Component instance)
+        {
+            foreach (var pool in mPrefabPools.Values)
+            {
+                if (pool.Owns(instance))
+                    pool.Despawn(instance);
+            }
         }
 
         public PrefabPool GetPoolForPrefab(GameObject prefab)

@@ -10,10 +10,6 @@ namespace Carbon.Simulation.Data
         public string Name { get; set; }
     }
 
-    public class BoundFXAttribute
-    {
-    }
-
     public class AbilityAttributes
     {
     }

@@ -49,6 +49,12 @@ namespace Carbon.Simulation.Data
     public class ShapeAttributes : EntityBlueprintElement
     {
         public float ShapeRadius { get; set; }
+        public Carbon.Core.Numerics.Q64.Real Radius { get { return Carbon.Core.Numerics.Q64.Real.UnsafeFromFloat(ShapeRadius); } }
+    }
+
+    public struct BoundingCircle
+    {
+        public float Radius;
     }
 
     public sealed class SkeletonBindingAttributes

@@ -62,6 +62,11 @@ namespace Carbon.Core.Numerics.Q64
             this.x = x;
             this.y = y;
         }
+
+        public static explicit operator UnityEngine.Vector2(Vector2 v)
+        {
+            return new UnityEngine.Vector2((float)v.x, (float)v.y);
+        }
     }
 
     [Serializable]

@@ -1,26 +1,33 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Carbon.Attributes;
+using Carbon.Core;
 using System.Runtime.CompilerServices;
 using Carbon.Core.Collections;
 using Carbon.Core.Entities;
-using Carbon.Core.Graphs;
 using Carbon.Core.Services;
 using Carbon.Core.Unity;
 using Carbon.Simulation.Data;
 using Carbon.Simulation;
 using Carbon.Simulation.Modules.AttributeIntercepts;
+using Carbon.Presentation.Unity.Data;
 using UnityEngine;
 
 namespace Carbon.Presentation.Unity
 {
-    public class FXSpawnerService : IFXSpawnerService, IUse<LocalCommanderService>, IUse<ITeamColors>
+    public class FXSpawnerService : IFXSpawnerService, IUse<LocalCommanderService>, IUse<ITeamColors>, IUse<CarbonFXSpawner>
     {
         private CarbonFXSpawner mFXSpawner;
         private ITeamColors mTeamColors;
         private LocalCommanderService mLocalCommanderService;
 
-        private static readonly List<FXElementTransformBinding> sScratchFXSpawnList = new List<FXElementTransformBinding>(10);
+        private static readonly List<FXHostPayload> sScratchFXSpawnList = new List<FXHostPayload>(10);
         private static readonly Collection<Transform> sTransformScratch;
+
+        // The bound FX spawned for the simulation, with their hosts, and those that have since been despawned.
+        private readonly Dictionary<FXBaseComponent, Entity<Pres>> mBoundFX = new Dictionary<FXBaseComponent, Entity<Pres>>();
+        private readonly Collection<FXBaseComponent> mDespawnedBoundFX = new Collection<FXBaseComponent>();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RebindFX(Entity<Pres> presEntity)
@@ -67,7 +74,7 @@ namespace Carbon.Presentation.Unity
             var endTarget = hostedFXPayload.EndPoint.ResolveTargetPosition();
 
             TrySpawnBoundFX(fxHostEntity, fxBinding, endTarget, hostedFXPayload.ExtraScale, hostedFXPayload.ExtraTint,
-                hostedFXPayload.AdditionalOffset, hostedFXPayload.AdditionalRotation, hostedFXPayload.BoneIndexToFollow, hostedFXPayload.IgnoreStealthVisibility, hostedFXPayload.AssetContextHook);
+                hostedFXPayload.AdditionalOffset, hostedFXPayload.AdditionalRotation, hostedFXPayload.BoundIndex, hostedFXPayload.IgnoreStealthVisibility, hostedFXPayload.ContextHookSource);
 
             // Invalidate the old payload the host would have had.
             mFXSpawner.ClearPayload(hostedFXPayload);
@@ -100,22 +107,22 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TrySpawnBoundFX(Entity<Pres> forEntity, BoundFXAttribute fxBinding, FXSpawnOptions spawnOptions)
         {
-            if (spawnOptions.OverrideEndPoint != null && spawnOptions.OverrideEndPoint.HasValue)
+            if (spawnOptions.EndPoint != null && spawnOptions.EndPoint.IsValid())
             {
-                TrySpawnBoundFX(forEntity, fxBinding, spawnOptions.OverrideEndPoint, spawnOptions.ExtraScale,Color.white, Vector3.zero, Quaternion.identity, spawnOptions.BoneIndexOverride, spawnOptions.IgnoreStealthVisibility, spawnOptions.AssetContextHook);
+                TrySpawnBoundFX(forEntity, fxBinding, spawnOptions.EndPoint.Point, spawnOptions.Scale,Color.white, Vector3.zero, Quaternion.identity, spawnOptions.IsBone ? fxBinding.BoneIndex : 0, spawnOptions.IsStealthed, spawnOptions.AssetContextHook);
                 return;
             }
 
             var presModel = forEntity.ComponentOfType<CharacterDataView>();
-            TrySpawnBoundFX(forEntity, fxBinding, forEntity.GetPosition() + presModel.FXJoints[fxBinding.AnchorFx].Offset, spawnOptions.ExtraScale,
-                Color.white, Vector3.zero, Quaternion.identity, spawnOptions.BoneIndexOverride, spawnOptions.IgnoreStealthVisibility, spawnOptions.AssetContextHook);
+            TrySpawnBoundFX(forEntity, fxBinding, forEntity.GetPosition() + presModel.FXJoints[fxBinding.AnchorFx].Offset, spawnOptions.Scale,
+                Color.white, Vector3.zero, Quaternion.identity, spawnOptions.IsBone ? fxBinding.BoneIndex : 0, spawnOptions.IsStealthed, spawnOptions.AssetContextHook);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TrySpawnBoundFX(Entity<Pres> forEntity, BoundFXAttribute fxBinding, Target<Pres> endPoint, FXSpawnOptions spawnOptions)
         {
-            TrySpawnBoundFX(forEntity, fxBinding, endPoint, spawnOptions.ExtraScale, Color.white, Vector3.zero,
-                Quaternion.identity, spawnOptions.BoneIndexOverride, spawnOptions.IgnoreStealthVisibility, spawnOptions.AssetContextHook);
+            TrySpawnBoundFX(forEntity, fxBinding, endPoint, spawnOptions.Scale, Color.white, Vector3.zero,
+                Quaternion.identity, spawnOptions.IsBone ? fxBinding.BoneIndex : 0, spawnOptions.IsStealthed, spawnOptions.AssetContextHook);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -278,6 +285,107 @@ namespace Carbon.Presentation.Unity
         {
             return entity.HasAttribute(CommonAttributes.BoundingCircle) ? entity.GetReadableAttribute(CommonAttributes.BoundingCircle).Radius : 1f;
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Spawn(GameObject prefab, string poolLabel, Entity<Pres> entity, FXBaseComponent fxComponent)
+        {
+            FXHostComponent fxHost = FXHostComponent.GetOrAddTo(entity);
+            Transform hostTransform = entity.CarbonTransform.UnityTransform;
+            fxHost.BlueprintAsset = fxComponent.Binding.PrefabAssetDescriptor;
+            mFXSpawner.CreateSpawnedFX(fxHost, fxComponent, prefab.GetComponent<FXElement>(), fxComponent.Binding, hostTransform,
+                hostTransform.TransformPoint(fxComponent.LocalPositionOffset), hostTransform.rotation * fxComponent.LocalRotationOffset);
+            if (fxComponent.FXGameObject != null)
+            {
+                mBoundFX[fxComponent] = entity;
+                fxComponent.FXGameObject.GetComponent<FXElement>().AddSpawnedCallback(despawnedFX => mDespawnedBoundFX.Add(fxComponent));
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Tick()
+        {
+            foreach (FXBaseComponent fxComponent in mDespawnedBoundFX)
+            {
+                mBoundFX.Remove(fxComponent);
+            }
+            mDespawnedBoundFX.Clear();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Visit(Func<Entity<Pres>, FXBaseComponent, bool> despawnVisitor)
+        {
+            foreach (var boundFX in mBoundFX.ToArray())
+            {
+                if (despawnVisitor(boundFX.Value, boundFX.Key))
+                {
+                    mFXSpawner.DestroyAndCleanUpSpawnedFX(boundFX.Value.GetComponent<FXHostComponent>(), boundFX.Key);
+                    mBoundFX.Remove(boundFX.Key);
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public FXElement Spawn(Entity<Pres> entity, EntityBlueprint entityBlueprint)
+        {
+            if (entity.TryGetComponent(out FXViewComponent fxView))
+            {
+                return fxView.Instance;
+            }
+
+            FXElement instance = null;
+            if (entityBlueprint.Elements.OfType<FXViewAttributes>().FirstOrDefault() is FXViewAttributes attributes)
+            {
+                foreach (var effect in attributes.StartingUpEffects)
+                {
+                    instance = mFXSpawner.Spawn(effect.Value.PrefabAssetDescriptor, entity.GetPosition(), entity.CarbonTransform.UnityTransform.rotation) ?? instance;
+                }
+            }
+            return instance;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void AddPersistentFX(Entity<Pres> entity, FXElement instance)
+        {
+            instance.transform.SetParent(entity.CarbonTransform.UnityTransform, true);
+            entity.AddComponent(FXViewComponent.Reserve(instance));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void AddStartLifespanFX(Entity<Pres> entity, FXElement instance, string blueprintIdentifier, EntityId entityId, StartLifespanAttributes attributes)
+        {
+            instance.Lifetime = attributes.Lifespan;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public FXElement SpawnFX(StreamableAssetDescriptor fxAssetKey)
+        {
+            return mFXSpawner.Spawn(fxAssetKey, Vector3.zero, Quaternion.identity);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DespawnFX(EntitySystem<Pres> entitySystem, FXElement fxElement)
+        {
+            mFXSpawner.Despawn(fxElement);
+            entitySystem.DispatchProcess(entity =>
+            {
+                if (entity.TryGetComponent(out FXComponent fxComponent) && fxComponent.Element == fxElement)
+                {
+                    entitySystem.DestroyEntity(entity);
+                }
+            });
+        }
+
+        public CarbonFXSpawner VfxSpawner
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get => mFXSpawner;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUse<CarbonFXSpawner>.Bind(CarbonFXSpawner service) => mFXSpawner = service;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void IUse<CarbonFXSpawner>.Unbind(CarbonFXSpawner service) => mFXSpawner = null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void IUse<ITeamColors>.Bind(ITeamColors service) => mTeamColors = service;

@@ -37,7 +37,7 @@ namespace Carbon.Presentation.Unity
         {
             var wrapper = GameObjectWrapper.Reserve(gameObject);
             mGameObjectDataMap.Add(gameObject, wrapper);
-            foreach (var attribute in assetDescriptor.GetAttributes<TComponentAttribute>())
+            foreach (var attribute in TryGetComponents(assetDescriptor, out var componentAttributes) ? componentAttributes : Array.Empty<TComponentAttribute>())
             {
                 var component = PooledAssetData<TComponentInstanceData>.Reserve();
                 component.Attribute = attribute;

@@ -19,6 +19,7 @@ namespace Carbon.Presentation.Unity
         public Color AdditionalTint { get; private set; }
         public Vector3 LocalPositionOffset { get; private set; }
         public Quaternion LocalRotationOffset { get; private set; }
+        public GameObject FXGameObject;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static FXBaseComponent Reserve(BoundFXAttribute binding, Target<Pres> endPoint, float additionalScale, Color additionalTint,
@@ -44,6 +45,7 @@ namespace Carbon.Presentation.Unity
             AdditionalTint = default;
             LocalPositionOffset = default;
             LocalRotationOffset = default;
+            FXGameObject = default;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Carbon.Core.Collections;
 using Carbon.Core.Unity;
@@ -12,9 +13,12 @@ namespace Carbon.Presentation.Unity
         public const int kDefaultPassiveFXIndex = -1;
 
         public readonly Collection<BoundFXAttribute> ActiveFX = new Collection<BoundFXAttribute>(kExpectedPassiveFXCount);
+        public readonly Collection<PassiveFXElement> PassiveFXElements = new Collection<PassiveFXElement>(kExpectedPassiveFXCount);
+        public readonly Dictionary<FXViewAttributes, int> BindingIndices = new Dictionary<FXViewAttributes, int>();
         public FXViewAttributes Attributes { get; private set; }
+        public FXViewAttributes[] AllAttributes { get; private set; }
         
-        public int CurrentFXIndex;
+        public int CurrentFXIndex = kDefaultPassiveFXIndex;
 
         public const int kExpectedPassiveFXCount = 5;
         
@@ -23,7 +27,15 @@ namespace Carbon.Presentation.Unity
         {
             PassiveFXComponent component = Reserve();
             component.Attributes = attributes;
+            component.AllAttributes = new[] { attributes };
+            component.BindingIndices[attributes] = component.CurrentFXIndex;
             return component;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Collection<PassiveFXElement> GetPassiveFXElements(FXViewAttributes attributes)
+        {
+            return PassiveFXElements;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -32,6 +44,9 @@ namespace Carbon.Presentation.Unity
             ActiveFX.Clear();
             CurrentFXIndex = kDefaultPassiveFXIndex;
             Attributes = default;
+            PassiveFXElements.Clear();
+            BindingIndices.Clear();
+            AllAttributes = default;
         }
     }
 }

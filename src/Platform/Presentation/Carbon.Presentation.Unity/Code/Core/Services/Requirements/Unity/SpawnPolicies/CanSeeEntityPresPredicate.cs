@@ -29,14 +29,14 @@ namespace Carbon.Presentation.Unity
         public bool Invoke(Entity<Pres> entity, float sightRange)
         {
             Real entityRadius = Real.Zero;
-            var shapeAttributes = entity.GetBuffedElement<ShapeAttributes, Pres>();
+            var shapeAttributes = this.mSpottable.GetBuffedElement<ShapeAttributes, Pres>();
             
             if (shapeAttributes != null)
             {
                 entityRadius = shapeAttributes.Radius; 
             }
             
-            Entity<Pres> sightReceiver = entity;
+            Entity<Pres> sightReceiver = this.mSpottable;
             var entityCircle = new Circle(UnityVectorHelper.PresVector3ToSimVector2(sightReceiver.GetComponent<Pres, TransformComponent>(ComponentBase<Pres, TransformComponent>.ComponentID).Transform.position), entityRadius);
             
             return DistancePresChecks.EdgeToEdge.InRange2D(entity, entityCircle, sightRange);

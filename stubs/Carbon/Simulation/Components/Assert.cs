@@ -1,5 +1,8 @@
-// Stand-in for the Carbon engine's Unity-side assertions (Carbon.Core.Unity): a fatal one throws, a warning logs.
-namespace Carbon.Core.Unity
+// Stand-in for the Carbon engine's component assertions (Carbon.Simulation.Components): a fatal one throws, a warning
+// logs. The files that assert this way all use this namespace; the one that asserts Unity's way does not.
+using Carbon.Core;
+
+namespace Carbon.Simulation.Components
 {
     public static class Assert
     {
