@@ -1,17 +1,24 @@
 // The scene Unity would load for the presentation: the UI event system, a canvas with the tactical map's frustum
 // indicators, the main camera with its Cinemachine brain and LOD controller, the gameplay camera rig, the ground, the
-// asset holders with the tank model prefab, the attribute database with the FX pool's settings, and the GameObject that
+// asset holders with the tank model prefab, the attribute database (the FX pool's settings, the game's attributes with
+// the damage view's FX, and the session audio's blueprints), the audio settings and the map, and the GameObject that
 // holds PresentationBootstrap with the settings the scene serializes into it. Then the asset bundles with the FX
-// prefabs (a spark, a glow that plays until it is stopped, a laser and a missile trail) are loaded.
+// prefabs (a spark, a glow that plays until it is stopped, a laser, a missile trail, smoke and fire) are loaded.
+using System;
+using System.IO;
 using Carbon.Attributes;
+using Carbon.Audio.Unity;
 using Carbon.Core.Collections;
 using Carbon.Core.Data;
+using Carbon.Core.Grid;
+using Carbon.Core.Map;
 using Carbon.Core.Numerics;
 using Carbon.Core.Unity;
 using Carbon.Core.Unity.Data;
 using Carbon.Presentation.Data;
 using Carbon.Presentation.Unity;
 using Carbon.Presentation.Unity.Data;
+using Carbon.Simulation;
 using Carbon.Simulation.Data;
 using Carbon.Simulation.ModelViewTypes;
 using Carbon.UI;
@@ -39,6 +46,10 @@ namespace UnityPlayer
         public StreamableAssetDescriptor GlowFX { get; private set; }
         public StreamableAssetDescriptor LaserFX { get; private set; }
         public StreamableAssetDescriptor MissileTrailFX { get; private set; }
+        public StreamableAssetDescriptor SmokeFX { get; private set; }
+        public StreamableAssetDescriptor FireFX { get; private set; }
+        public GameAttributes GameAttributes { get; private set; }
+        public GlobalAudioAttributes GlobalAudio { get; private set; }
 
         public static Scene Load()
         {
@@ -134,6 +145,27 @@ namespace UnityPlayer
             scene.FXPool.SpawnProperties.MaxInstances = 64;
             scene.FXPool.SpawnProperties.SpawnPolicies = new SpawnPolicySet { MaxInstancesLimitPolicies = new Reference<SpawnLimitExceededPolicy>[] { new FXPolicyRecycleOldestInstances() } };
             attributeDatabase.Add("Pools/FX", scene.FXPool);
+            scene.SmokeFX = new StreamableAssetDescriptor("FX/Smoke", StreamableAssetDescriptor.eAssetClass.VFX);
+            scene.FireFX = new StreamableAssetDescriptor("FX/Fire", StreamableAssetDescriptor.eAssetClass.VFX);
+            scene.GameAttributes = new GameAttributes
+            {
+                DamageViewLowSmokeColorFXBindings = DamageFX(scene.SmokeFX, 1f),
+                DamageViewHighSmokeColorFXBindings = DamageFX(scene.SmokeFX, 2f),
+                DamageViewFireBasicFXBinding = DamageFX(scene.FireFX, 0f),
+                DamageViewFireIntenseFXBinding = DamageFX(scene.FireFX, 1f),
+                DamageViewFireIntensePhysicalAndSmokeFXBinding = DamageFX(scene.FireFX, 2f)
+            };
+            attributeDatabase.Add("Game", scene.GameAttributes);
+            scene.GlobalAudio = new GlobalAudioAttributes
+            {
+                MusicEntityBlueprint = AudioBlueprint("Music", true),
+                AmbienceEntityBlueprint = AudioBlueprint("Ambience", false),
+                NISEntityBlueprint = AudioBlueprint("NIS", false),
+                OpsEntityBlueprint = AudioBlueprint("Ops", false)
+            };
+            attributeDatabase.Add("Audio/Global", scene.GlobalAudio);
+            var audioSettings = new AudioServiceSettings { ControlSourceDefinitionsPath = Path.Combine(AppContext.BaseDirectory, "Audio", "AudioParameterControlSources.csv") };
+            var gameMap = new RTSGameMap(new GridRect(-100, -100, 200, 200));
 
             var presentation = new GameObject("Presentation");
             presentation.SetActive(false);
@@ -147,6 +179,8 @@ namespace UnityPlayer
             SerializedFields.Set(scene.Bootstrap, "m_ResourceMaterialAssetHolder", materialAssets);
             SerializedFields.Set(scene.Bootstrap, "m_BlueprintAssetHolder", blueprintAssets);
             SerializedFields.Set(scene.Bootstrap, "m_AttributeDatabase", attributeDatabase);
+            SerializedFields.Set(scene.Bootstrap, "m_AudioServiceSettings", audioSettings);
+            SerializedFields.Set(scene.Bootstrap, "m_GameMap", gameMap);
             presentation.SetActive(true);
 
             var bundles = scene.Bootstrap.Services.Get<AssetBundleManager>();
@@ -177,6 +211,8 @@ namespace UnityPlayer
                 SpreadCoeficient = 4f
             });
             scene.MissileTrailFX = FXAsset(bundles, "FX/MissileTrail", missileTrail);
+            bundles.AddAsset(scene.SmokeFX.Url, FXPrefab("Smoke", 0f));
+            bundles.AddAsset(scene.FireFX.Url, FXPrefab("Fire", 0f));
             return scene;
         }
 
@@ -203,6 +239,18 @@ namespace UnityPlayer
             foreach (var component in components)
                 prefab.AddComponent(component);
             return prefab;
+        }
+
+        // An FX the damage view binds to its entity, grey when the team has no colour.
+        private static BoundFXAttribute DamageFX(StreamableAssetDescriptor asset, float height)
+        {
+            return new BoundFXAttribute { PrefabAssetDescriptor = asset, LocalPositionOffset = new Vector3(0f, height, 0f), TeamColoringMethod = FxTeamColoringMethod.UnassignedTeamColorDefaultToGreyTeam };
+        }
+
+        // A session's audio object: an entity with an audio view only.
+        private static EntityBlueprint AudioBlueprint(string name, bool useMusicAudioObject)
+        {
+            return new EntityBlueprint { Name = name }.Add(new AudioViewAttributes { UseMusicAudioObject = useMusicAudioObject });
         }
 
         private static StreamableAssetDescriptor FXAsset(AssetBundleManager bundles, string path, GameObject prefab)

@@ -1,10 +1,8 @@
 using Carbon.Audio;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
-using Carbon.Core.Optimization;
 using System.Runtime.CompilerServices;
 using Carbon.Audio.Unity;
-using Carbon.Audio.Unity.Data;
 using Carbon.Audio.Unity.StimulusResponse;
 using Carbon.Simulation;
 using Carbon.Simulation.Data;

@@ -4,13 +4,14 @@ using Carbon.Audio;
 using Carbon.Presentation.Unity.Data;
 using Carbon.Simulation;
 using UnityEngine;
-using Pool = Carbon.Core.Collections.Pool;
 
 namespace Carbon.Presentation.Unity
 {
     public sealed class DamageViewComponent : PooledComponentBase<Pres, DamageViewComponent>
     {
         public Entity<Pres> ActiveDamageFX;
+        public bool SmokeThresholdReached;
+        public bool FireThresholdReached;
 
         public DamageViewAttributes Attrs
         {
@@ -33,6 +34,8 @@ namespace Carbon.Presentation.Unity
         {
             Attrs = null;
             ActiveDamageFX = null;
+            SmokeThresholdReached = false;
+            FireThresholdReached = false;
         }
     }
 }

@@ -90,6 +90,23 @@ namespace Carbon.Presentation.Unity
             MaxDistance     = maxDistance;
         }
 
+        // A control source controls the channel of its parameter, as far as its maximum distance.
+        public WwiseShortID ChannelAudioID => Parameter;
+        public Carbon.Core.Numerics.Q64.Real ControlRadius => Carbon.Core.Numerics.Q64.Real.UnsafeFromFloat(MaxDistance);
+
+        // The value it controls its parameter with: its range.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public float NextControlValue()
+        {
+            return MaxDistance - MinDistance;
+        }
+
+        // A loaded definition has nothing to resolve.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void OnLoad()
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static implicit operator AudioParameterControlSourceDefinition(Carbon.Presentation.Unity.Data.AudioParameterControlSourceAttributes attributes)
         {

@@ -6,7 +6,8 @@ namespace Carbon.Presentation.Unity
     /// <summary>
     /// The attributes presentation entities hold: the LOD token of their model, whether their identity and progress
     /// are known (can be read), the FX they host (the host reads as the clump of its attached FX, the FX bound to it,
-    /// and the host whose team colour may be dirty), and the colour an FX pointed at them takes.
+    /// and the host whose team colour may be dirty), the colour an FX pointed at them takes, and the faction that owns
+    /// them.
     /// </summary>
     public static class PresAttributes
     {
@@ -16,6 +17,15 @@ namespace Carbon.Presentation.Unity
         public static readonly AttributeHandle<FXHostComponent> BoundFX = AttachedFXClump;
         public static readonly AttributeHandle<FXHostComponent> TeamColorFXHost = AttachedFXClump;
         public static readonly AttributeHandle<FXColorComponent> ActiveFXColor = new AttributeHandle<FXColorComponent>(nameof(ActiveFXColor));
+        public static readonly AttributeHandle<Entity<Pres>> OwningFaction = new AttributeHandle<Entity<Pres>>(nameof(OwningFaction));
+    }
+
+    /// <summary>
+    /// The attributes a model's entity holds: its health, as the simulation gives it.
+    /// </summary>
+    public static class ModelAttributes
+    {
+        public static readonly AttributeHandle<Carbon.Simulation.HealthComponent> Health = new AttributeHandle<Carbon.Simulation.HealthComponent>(nameof(Health));
     }
 
     /// <summary>

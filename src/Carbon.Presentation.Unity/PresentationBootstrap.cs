@@ -1,8 +1,11 @@
 using System.Linq;
 using Carbon.Attributes;
+using Carbon.Audio.Unity;
+using Carbon.Audio.Unity.StimulusResponse;
 using Carbon.Core.Collections;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
+using Carbon.Core.Map;
 using Carbon.Core.Metrics;
 using Carbon.Core.Pooling;
 using Carbon.Core.Rendering;
@@ -37,6 +40,8 @@ namespace Carbon.Presentation.Unity
         [SerializeField] private ResourceMaterialAssetHolder m_ResourceMaterialAssetHolder;
         [SerializeField] private BlueprintAssetHolder m_BlueprintAssetHolder;
         [SerializeField] private AttributeDatabase m_AttributeDatabase;
+        [SerializeField] private AudioServiceSettings m_AudioServiceSettings;
+        [SerializeField] private RTSGameMap m_GameMap;
 
         private readonly ServiceContainer mServices = new ServiceContainer();
         private readonly UpdateRegistry mUpdateRegistry = new UpdateRegistry();
@@ -44,6 +49,9 @@ namespace Carbon.Presentation.Unity
         private CameraService mCameraService;
         private GameplayInputService mGameplayInputService;
         private CarbonProfilerLoggerView mProfilerLoggerView;
+        private DebugAudioParamaterControlSourceService mControlSourceDebugView;
+        private AudioParameterControlSourceService mControlSourceService;
+        private readonly Collection<AudioParameterControlSource> mControlSources = new Collection<AudioParameterControlSource>();
 
         public AsynchronousEventSystem SimToPresEventSystem { get; private set; }
         public SynchronousEventSystem PresEventSystem { get; private set; }
@@ -73,9 +81,24 @@ namespace Carbon.Presentation.Unity
             var fxSpawnerService = mServices.Add(new FXSpawnerService());
             mServices.Add(new FXSpawnEventHandler());
             mServices.Add(new RequirementValidator<Pres>());
+
+            var audioService = mServices.Add(new AudioService());
+            mServices.Add(new StimulusResponseService());
+            mServices.Add(m_AudioServiceSettings);
+            mServices.Add(m_GameMap);
+            mServices.Add(new WwiseNameService());
+            mServices.Add(new AudioParameterControlSourceReader());
+            mControlSourceService = mServices.Add(new AudioParameterControlSourceService());
+            mServices.Add(new AudioViewController());
+            mServices.Add(m_AttributeDatabase.Query<GlobalAudioAttributes>().First());
+            mServices.Add(new EntityMaker<Pres, PresCreationPayload>(EntitySystem));
+            mServices.Add(new SessionAudioService());
+            mServices.Add(new SessionNISService());
+            mServices.Add(new UnityDebugDraw());
+            PresPool.Current = new PresPool();
             var commandScheduler = mServices.Add(new CommandScheduler(SimToPresEventSystem));
-            var gameAttributes = mServices.Add(new GameAttributes());
-            mServices.Add(new LocalCommanderService());
+            var gameAttributes = mServices.Add(m_AttributeDatabase.Query<GameAttributes>().First());
+            ClientPres.RoutedInputService = mServices.Add(new LocalCommanderService());
             var sightService = mServices.Add(new SightService());
             mServices.Add(new ResolutionSettings());
             mServices.Add(new SimController(SimToPresEventSystem));
@@ -92,12 +115,17 @@ namespace Carbon.Presentation.Unity
             gameObject.AddComponent<DebuggerHost>();
             mProfilerLoggerView = mServices.Add(new CarbonProfilerLoggerView());
             DebuggerHost.Register(new DebuggerEntry(mProfilerLoggerView));
+            mControlSourceDebugView = mServices.Add(new DebugAudioParamaterControlSourceService());
+            DebuggerHost.Register(new DebuggerEntry(mControlSourceDebugView));
             mServices.Add(new CameraVisualizer());
 
             mProcessors.Add(new ModelViewProcessor(EntityMap));
             mProcessors.Add(new LODProcessor(EntityMap, PresEventSystem, commandScheduler, m_LODGroupController));
             mProcessors.Add(new SightViewProcessor(EntityMap, commandScheduler, gameAttributes, sightService));
             mProcessors.Add(new FXProcessor(EntityMap));
+            mProcessors.Add(new AudioViewProcessor());
+            mProcessors.Add(new SessionMusicProcessor());
+            mProcessors.Add(new DamageViewProcessor(EntityMap, gameAttributes, commandScheduler, mServices.Get<CarbonFXSpawner>()));
             foreach (var processor in mProcessors)
             {
                 mServices.Add(processor);
@@ -110,6 +138,9 @@ namespace Carbon.Presentation.Unity
             EntitySystem.RegisterInitializer(AttributeTypes.AbilityPowerNetworkProvider, PowerGridProviderViewInitializer.CreateInitializer(bundleManager));
             EntitySystem.RegisterInitializer<SightViewAttributes>(SightViewInitializer.CreateInitializer(spawnPoolManager, bundleManager, PresEventSystem, m_SightViewEasingAttributes));
             EntitySystem.RegisterInitializer<FXViewAttributes>(FXViewInitializer.CreateInitializer(fxSpawnerService));
+            EntitySystem.RegisterInitializer<AudioParameterAttributes>(AudioParameterInitializer.CreateInitializer(audioService));
+            EntitySystem.RegisterInitializer<AudioViewAttributes>(AudioViewInitializer.CreateInitializer(audioService, PresEventSystem));
+            EntitySystem.RegisterInitializer<DamageViewAttributes>(DamageViewInitializer.Initializer);
 
             mServices.BindAll();
 
@@ -128,6 +159,9 @@ namespace Carbon.Presentation.Unity
             mCameraService.GameplayCameraRig.UpdateRig();
             mGameplayInputService.Tick();
             PresEventSystem.DispatchEvents();
+            mControlSources.Clear();
+            mControlSourceService.DeactivateExpiredControlSourcesInChannel(default, mControlSourceService.GetControlSources(mControlSources));
+            mControlSourceService.UpdateControlSourcePositions();
 
             foreach (var processor in mProcessors)
             {
@@ -144,9 +178,11 @@ namespace Carbon.Presentation.Unity
             }
 
             DebuggerHost.Unregister(new DebuggerEntry(mProfilerLoggerView));
+            DebuggerHost.Unregister(new DebuggerEntry(mControlSourceDebugView));
             mServices.UnbindAll();
             ModelView.ShutdownPooledComponentID();
             FXHostPayload.ShutdownPool();
+            PresPool.Current = null;
         }
     }
 }

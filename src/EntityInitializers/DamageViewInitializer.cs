@@ -13,6 +13,8 @@ namespace Carbon.Presentation.Unity
             if (attributes.TryGetAttributesAs(out Data.DamageViewAttributes viewAttributes))
             {
                 entity.AddOrUpdateComponent(DamageViewComponent.Reserve(viewAttributes));
+                entity.AddOrUpdateComponent(CharacterDataView.Reserve());
+                entity.AddOrUpdateComponent(PresModel.Reserve());
             }
         }
     }

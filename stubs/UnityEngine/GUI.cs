@@ -1,6 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle). The player loop runs the OnGUI pass each frame
 // after rendering; each pass records the labels, buttons and textures drawn. The host clicks a button by its text
-// with Click, and the button returns true the next time it is drawn.
+// with Click, and the button returns true the next time it is drawn (a toggle flips). Text fields keep their text.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -61,6 +61,20 @@ namespace UnityEngine
         {
             Drawn.Add(text);
         }
+
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
+        {
+            Drawn.Add(text);
+            return sClicks.Remove(text) ? !value : value;
+        }
+
+        public static string TextField(string text, params GUILayoutOption[] options)
+        {
+            return text;
+        }
+
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
+        public static void EndScrollView() { }
 
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
         {

@@ -19,6 +19,10 @@ namespace UnityEngine
             this.height = height;
         }
 
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
+        {
+        }
+
         public float xMin { get { return Math.Min(x, x + width); } }
         public float xMax { get { return Math.Max(x, x + width); } }
         public float yMin { get { return Math.Min(y, y + height); } }

@@ -36,6 +36,17 @@ namespace Carbon.Presentation.Unity.Data
 
     public abstract float ProvideValue(Entity<Pres> presEntity, AudioViewController audioViewController);
 
+    // Gives the component its provider from the attributes, and files the attributes' parameter block.
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public static void Initialize(IAudioRtpcProviderComponent component, IAudioParameterProviderAttributes attributes, Entity<Pres> entity, Carbon.Core.Collections.Collection<AudioParameterAttributes> parameterAttributes)
+    {
+      ((IAttributesComponent)component).SetAttributes(attributes);
+      if (attributes is AudioParameterAttributes parameterBlock)
+      {
+        parameterAttributes.Add(parameterBlock);
+      }
+    }
+
     public enum BlendType
     {
       Overwrite,

@@ -6,6 +6,9 @@ using LitJson;
 using System;
 using System.Runtime.CompilerServices;
 using Carbon.Core.Utility;
+using Carbon.Core.Collections;
+using Carbon.Core.Entities;
+using System.Linq;
 
 namespace Carbon.Presentation.Unity.Data
 {
@@ -41,6 +44,20 @@ namespace Carbon.Presentation.Unity.Data
     [JsonIgnore(JsonIgnore.Behavior.Serialization)]
     [DirectCopyOnMigration]
     public AudioViewRuntimeAttributes RuntimeAttributes { get => mRuntimeAttributes; private set => mRuntimeAttributes = value; }
+
+    // The members of the audio view component's version: the entity's id and view, set by the initializer, its
+    // parameter blocks, the control sources of its blocks, and the provider attributes it adds components for.
+    public string EntityId { get; set; }
+    public Entity<Pres> View { get; set; }
+    public Collection<AudioParameterAttributes> AudioParameters => new Collection<AudioParameterAttributes>((Parameters ?? new Reference<AudioParameterAttributes>[0]).Select(parameters => parameters.Value).Append(UniqueParameters).Where(parameters => parameters != null));
+    public Collection<AudioParameterControlSourceAttributes> AudioParameterControlSourceAttributes => new Collection<AudioParameterControlSourceAttributes>(AudioParameters.SelectMany(parameters => parameters.ControlSources ?? new Reference<AudioParameterControlSourceAttributes>[0]).Select(controlSource => controlSource.Value));
+    public Collection<IAudioParameterProviderAttributes> AudioStateModifierAttributes { get; set; } = new Collection<IAudioParameterProviderAttributes>();
+    public AudioRtpcPlayerProviderAttributes AudioRtpcPlayerAttributes { get; set; } = new AudioParameterAttributes();
+    public AudioRtpcAbilityProviderAttributes AudioRtpcAbilityProviderAttributes { get; set; } = new AudioParameterAttributes();
+    public Collection<AudioRtpcEntityProviderAttributes> AudioRtpcEntityProviderAttributes { get; set; } = new Collection<AudioRtpcEntityProviderAttributes>();
+    public Collection<AudioRtpcWorldProviderAttributes> AudioRtpcWorldProviderAttributes { get; set; } = new Collection<AudioRtpcWorldProviderAttributes>();
+    public AudioSwitchPlayerProviderAttributes AudioSwitchPlayerProviderAttributes { get; set; }
+    public Collection<AudioSwitchEntityProviderAttributes> AudioSwitchEntityProviderAttributes { get; set; } = new Collection<AudioSwitchEntityProviderAttributes>();
 
     #endregion Properties
     

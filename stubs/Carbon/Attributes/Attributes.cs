@@ -24,6 +24,16 @@ namespace Carbon.Attributes
     {
     }
 
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class DirectCopyOnMigrationAttribute : Attribute
+    {
+    }
+
+    // Data that gives a value for a context.
+    public abstract class ValueProviderBase<TValue, TContext> : ObjectBase
+    {
+    }
+
     public interface IPostProcessed
     {
         void OnLoad(IAttributeDatabase attributeDB);
@@ -171,6 +181,8 @@ namespace Carbon.Attributes
         {
             Value = value;
         }
+
+        public bool IsEmpty { get { return Value == 0; } }
 
         public bool Equals(Suid other) { return Value == other.Value; }
         public override bool Equals(object other) { return other is Suid s && Equals(s); }

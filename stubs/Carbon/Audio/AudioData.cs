@@ -9,7 +9,8 @@ namespace Carbon.Audio
         Switch,
         State,
         Rtpc,
-        EVENTS = Event
+        EVENTS = Event,
+        RTPC = Rtpc
     }
 
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]

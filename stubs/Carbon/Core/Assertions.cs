@@ -30,6 +30,17 @@ namespace Carbon.Core
             Assert.That(condition);
         }
 
+        public static void State(bool condition, string message)
+        {
+            Assert.That(condition, message);
+        }
+
+        // The call it checks did not fail.
+        public static void NonError(bool succeeded)
+        {
+            Assert.That(succeeded, "The call failed");
+        }
+
         public static void Argument(bool condition)
         {
             if (!condition)
@@ -83,6 +94,11 @@ namespace Carbon.Core
         public static bool IsNull(this object value)
         {
             return value == null || (value is UnityEngine.Object unityObject && unityObject == null);
+        }
+
+        public static bool IsNull<T>(this Entity<T> entity)
+        {
+            return entity.IsNull;
         }
     }
 }

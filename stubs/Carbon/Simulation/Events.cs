@@ -15,6 +15,7 @@ namespace Carbon.Simulation
         public EntityId EntityId { get; private set; }
         public EntityLifetimeStage LifetimeStage { get; private set; }
         public EntityLifetimeStage CurrentStage { get { return LifetimeStage; } }
+        public EntityLifetimeStage NewStage { get { return LifetimeStage; } }
 
         public static EntityLifetimeStageEvent<T> GetEvent(Entity<T> entity, EntityId entityId, EntityLifetimeStage stage)
         {
@@ -29,6 +30,7 @@ namespace Carbon.Simulation
     public sealed class EntityDeletedEvent<T> : SynchronousEvent<EntityDeletedEvent<T>>
     {
         public Entity<T> DeletedEntity { get; private set; }
+        public Entity<T> Entity { get { return DeletedEntity; } }
 
         public static EntityDeletedEvent<T> GetEvent(Entity<T> deletedEntity)
         {

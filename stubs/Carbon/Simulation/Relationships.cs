@@ -19,7 +19,8 @@ namespace Carbon.Simulation
         SHUTTING_DOWN,
         DESTROYING,
         Destroying,
-        Releasing
+        Releasing,
+        Persisting
     }
 
     public enum PlayerManagerState

@@ -132,6 +132,7 @@ namespace Carbon.Simulation
     public interface ISimController
     {
         SimVisibility Visibility { get; }
+        IEventReceiver EventSystem { get; }
         void GetSimToPresEventSystem(out IEventReceiver simToPresEventSystem);
     }
 
@@ -145,11 +146,50 @@ namespace Carbon.Simulation
         }
 
         public SimVisibility Visibility { get; } = new SimVisibility();
+        public IEventReceiver EventSystem { get { return mSimToPresEventSystem; } }
 
         public void GetSimToPresEventSystem(out IEventReceiver simToPresEventSystem)
         {
             simToPresEventSystem = mSimToPresEventSystem;
         }
+    }
+
+    // The simulation spreads its entities' work over its frame buckets.
+    public static class Simulation
+    {
+        public const int SimulationTotalFrameBuckets = 4;
+    }
+
+    // A game starts and ends (posted on the presentation event system).
+    public sealed class GameStartEvent
+    {
+    }
+
+    public sealed class GameOverEvent
+    {
+    }
+
+    // A transaction the simulation applied; an attribute change of an entity is one.
+    public class TransactionAppliedEvent
+    {
+        public T Cast<T>() where T : TransactionAppliedEvent { return this as T; }
+    }
+
+    public sealed class AttributeAppliedEvent : TransactionAppliedEvent
+    {
+        public sealed class AttributeChange
+        {
+            public float Delta { get; set; }
+        }
+
+        public Entity<Sim> SimEntity { get; set; }
+        public AttributeChange AdjustedAttributeChangedEvent { get; } = new AttributeChange();
+    }
+
+    public sealed class HealthComponent
+    {
+        public float Health { get; set; }
+        public float MaxHealth { get; set; }
     }
 
     // A condition on an entity, which blueprints name.

@@ -23,6 +23,7 @@ namespace Carbon.Presentation.Unity
         public readonly Dictionary<object, FXElement> SpawnedFX = new Dictionary<object, FXElement>();
         public StreamableAssetDescriptor BlueprintAsset;
         public bool TeamColorDirty;
+        public readonly Collection<FXHostPayload> PhysicalFXs = new Collection<FXHostPayload>();
 
         private const int kNumExpectedHostedFX = 20;
 

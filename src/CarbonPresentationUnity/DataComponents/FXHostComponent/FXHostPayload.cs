@@ -23,6 +23,7 @@ namespace Carbon.Presentation.Unity
         public UnityEngine.Vector3 AdditionalOffset;
         public UnityEngine.Quaternion AdditionalRotation;
         public bool IgnoreStealthVisibility;
+        public Entity<Sim> AttachedToEntity;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InitializePool(PoolManager poolManager)

@@ -8,6 +8,8 @@ using Carbon.Core.Services;
 using Carbon.Presentation;
 using Carbon.Simulation;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -139,7 +141,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TryRequestNISSFX(WwiseShortID eventID, AudioEventHandle handle)
         {
-            Entity<Pres> music = mMusicService.Music;
+            Entity<Pres> music = mMusicService.MusicEntity;
             PostSFXEvent(music, eventID, handle);
         }
 
@@ -223,7 +225,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StopAllNISSFX()
         {
-            mAudioService.StopAll(mMusicService.Music.AudioObject());
+            mAudioService.StopAll(mMusicService.MusicEntity.AudioObject());
         }
 
         /// <summary>
@@ -325,7 +327,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Entity<Pres> GetLocalCommander()
         {
-            return mMusicService.Music;
+            return mMusicService.MusicEntity;
         }
         #endregion
 
@@ -433,6 +435,131 @@ namespace Carbon.Presentation.Unity
             }
 
             return total;
+        }
+        #endregion
+
+        #region Audio Views and Event Handles
+
+        /// <summary>
+        /// The RTPCs the audio views set from their entities' state.
+        /// </summary>
+        public AudioRtpcDefinition ReactionLevel { get; } = new AudioRtpcDefinition("reaction_level");
+        public AudioRtpcDefinition BulletImpact { get; } = new AudioRtpcDefinition("bullet_impact");
+        public AudioRtpcDefinition BulletPenetration { get; } = new AudioRtpcDefinition("bullet_penetration");
+        public AudioRtpcDefinition Distance { get; } = new AudioRtpcDefinition("distance");
+        public AudioRtpcDefinition Weight { get; } = new AudioRtpcDefinition("weight");
+        public AudioRtpcDefinition Size { get; } = new AudioRtpcDefinition("size");
+
+        /// <summary>
+        /// The sound bank of the music object.
+        /// </summary>
+        public WwiseShortID MusicSoundBankKey { get; } = WwiseShortID.HashString("Music");
+
+        public IAudioService AudioService
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get => mAudioService;
+        }
+
+        private readonly Collection<AudioEventHandle> mCallbacks = new Collection<AudioEventHandle>(kExpectedMaxCallbacks);
+        private readonly Collection<KeyValuePair<WwiseShortID, IAudioObject>> mQueuedStops = new Collection<KeyValuePair<WwiseShortID, IAudioObject>>(kExpectedMaxCallbacks);
+
+        public struct FactionQuery
+        {
+            public bool Success;
+            public WwiseShortID SoundBank;
+        }
+
+        /// <summary>
+        /// Every entity's audio is tagged by its faction: the sound bank of the faction's name (no faction: the entity's).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static FactionQuery GetIsInTagFaction(Entity<Pres> entity, Entity<Pres> faction)
+        {
+            return new FactionQuery { Success = true, SoundBank = WwiseShortID.HashString(faction.IsNull ? entity.Name : faction.Name) };
+        }
+
+        /// <summary>
+        /// No faction of this game is a victim faction, whose members' audio is not their own.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static FactionQuery GetIsInVictimFaction(Entity<Pres> entity, Entity<Pres> faction)
+        {
+            return new FactionQuery { Success = false };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void AddCallback(AudioEventHandle handle)
+        {
+            mCallbacks.Add(handle);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RemoveCallback(AudioEventHandle handle)
+        {
+            mCallbacks.Remove(handle);
+        }
+
+        /// <summary>
+        /// Plays the event on the handle's entity, the handle hearing of it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RequestAudioEvent(WwiseShortID eventID, AudioEventHandle handle)
+        {
+            TryRequestSFX(handle.Entity, eventID, handle);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ReleaseAudioEvent(WwiseShortID eventID, AudioEventHandle handle)
+        {
+            TryReleaseAudioHandle(handle.Entity, handle);
+        }
+
+        /// <summary>
+        /// Forgets the handles bound to the entity.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UnsubscribeFromEvents(Entity<Pres> entity)
+        {
+            for (int i = mCallbacks.Count - 1; i >= 0; --i)
+            {
+                if (mCallbacks[i].Entity == entity)
+                {
+                    mCallbacks.RemoveAt(i);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Stops a looping event if it plays on the object, else queues the stop until the queued events are dropped.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void StopLoopingAudioIfUsedOrQueue(WwiseShortID playingID, IAudioObject audioObject, float delay, string reason)
+        {
+            if (audioObject.PlayingIDs.Contains(playingID))
+            {
+                mAudioService.StopPlayingID(playingID, audioObject);
+                return;
+            }
+
+            mQueuedStops.Add(new KeyValuePair<WwiseShortID, IAudioObject>(playingID, audioObject));
+        }
+
+        /// <summary>
+        /// Stops the queued loops that play by now, and drops the queue.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DropQueuedEvents()
+        {
+            foreach (var queuedStop in mQueuedStops)
+            {
+                if (queuedStop.Value.PlayingIDs.Contains(queuedStop.Key))
+                {
+                    mAudioService.StopPlayingID(queuedStop.Key, queuedStop.Value);
+                }
+            }
+
+            mQueuedStops.Clear();
         }
         #endregion
 

@@ -8,11 +8,8 @@ using Carbon.Core.Collections;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
 using Carbon.Core.Logging;
-using Carbon.Core.Optimization;
 using Carbon.Core.Services;
-using Carbon.Presentation.Combat;
 using Carbon.Presentation.Unity.Data;
-using Carbon.Presentation.Unity.StimulusResponse;
 using Carbon.Simulation;
 using UnityEngine;
 using Logger = Carbon.Core.Logging.Logger;
@@ -41,8 +38,15 @@ namespace Carbon.Presentation.Unity {
         private AudioViewController mAudioViewController;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public AudioViewProcessor() {
+            mProcessReceiversAction = ProcessReceivers;
+            mProcessAudioViewAction = ProcessAudioView;
+            mSetAudioObjectIsOnScreenAction = SetAudioObjectIsOnScreen;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool EntityIsActiveThisFrameBucket(Entity<Pres> entity) {
-            var frameBucket = entity.GetComponent<FrameBucketComponent>();
+            var frameBucket = entity.GetComponent<AudioViewComponent>();
             if (frameBucket == null) {
                 return false;
             }
@@ -257,7 +261,7 @@ namespace Carbon.Presentation.Unity {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnEntityLifetimeStageEvent(EntityLifetimeStageEvent<Pres> ev) {
-            if (ev.NewStage != EntityLifetimeStageEvent<Pres>.LifetimeStage.Persisting) {
+            if (ev.NewStage != EntityLifetimeStage.Persisting) {
                 return;
             }
 
@@ -332,10 +336,10 @@ namespace Carbon.Presentation.Unity {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnEntitiesInCameraFrustumChangedEvent(EntitiesInCameraFrustumChangedEvent ev) {
-            var count = ev.FrustumEnteredEntities.Count;
+            var count = ev.EntitiesAdded.Count;
 
             for (var i = 0; i < count; i++) {
-                var entity = ev.FrustumEnteredEntities[i];
+                var entity = ev.EntitiesAdded[i];
                 if (!mEntityAudioObjects.TryGetValue(entity, out var audioObject) || audioObject == null) {
                     continue;
                 }
@@ -343,9 +347,9 @@ namespace Carbon.Presentation.Unity {
                 audioObject.IsVisible = true;
             }
 
-            count = ev.FrustumLeftEntities.Count;
+            count = ev.EntitiesRemoved.Count;
             for (var i = 0; i < count; i++) {
-                var entity = ev.FrustumLeftEntities[i];
+                var entity = ev.EntitiesRemoved[i];
                 if (!mEntityAudioObjects.TryGetValue(entity, out var audioObject) || audioObject == null) {
                     continue;
                 }

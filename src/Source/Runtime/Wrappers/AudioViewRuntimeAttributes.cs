@@ -2,7 +2,6 @@
 
 using Carbon.Core.Collections;
 using Carbon.Presentation.Unity.Data;
-using Carbon.Presentation.Views;
 using Carbon.Simulation;
 
 #endregion
@@ -24,6 +23,16 @@ namespace Carbon.Presentation.Unity
 		public Collection<AudioParameterControlSourceAttributes> ControlSources       { get; private set; }
 
 		public int ThreatLevel { get; private set; }
+
+		// Built from the view attributes: the threat level of their parameter blocks.
+		public AudioViewRuntimeAttributes(AudioViewAttributes audioViewAttributes)
+		{
+			BuildParameterLists(audioViewAttributes);
+			foreach (AudioParameterAttributes parameters in sParameterAttributesScratchPad)
+			{
+				ThreatLevel = System.Math.Max(ThreatLevel, parameters.ThreatLevel);
+			}
+		}
 		
 		private void BuildParameterLists(AudioViewAttributes audioViewAttributes)
 		{

@@ -24,6 +24,15 @@ namespace Carbon.Presentation.Unity
         private AudioViewController mAudioViewController;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public DamageViewProcessor(EntityMap<Sim, Pres> entityMapper, GameAttributes gameAttributes, ICommandScheduler commandScheduler, CarbonFXSpawner fxSpawner)
+        {
+            mEntityMapper = entityMapper;
+            mGameAttributes = gameAttributes;
+            mCommandScheduler = commandScheduler;
+            mFXSpawner = fxSpawner;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void AttachHandlers(IEventReceiver simToPresEventSystem, IEventReceiver presEventSystem)
         {
             simToPresEventSystem.AddHandlers(TransactionAppliedEventHandler);
@@ -57,7 +66,7 @@ namespace Carbon.Presentation.Unity
 
             var presEntity = mEntityMapper.GetPresEntity(attributeAppliedEvent.SimEntity);
 
-            if (!presEntity.TryGetReadableAttribute(ModelAttributes.DamageView, out DamageViewComponent damageView)
+            if (!presEntity.TryGetComponent(out DamageViewComponent damageView)
                 || !presEntity.TryGetReadableAttribute(ModelAttributes.Health, out HealthComponent healthComponent))
             {
                 return;
@@ -78,7 +87,7 @@ namespace Carbon.Presentation.Unity
             float lastDamagePercentage, float currentDamagePercentage, float damageThresholdPercentage)
         {
             // Start emitting effects from threshold
-            if (lastDamagePercentage >= damageThresholdPercentage || currentDamagePercentage < damageThresholdPercentage)
+            if (currentDamagePercentage < damageThresholdPercentage)
             {
                 return;
             }
@@ -95,11 +104,11 @@ namespace Carbon.Presentation.Unity
                 damageTierChanged = true;
                 damageView.SmokeThresholdReached = true;
 
-                mAudioViewController.PlayAudioEvent(Audio.Unity.HexAudioEvents.EntityDamaged, presEntity.GetPosition());
+                mAudioViewController.TryRequestOneShotSFX(Audio.Unity.HexAudioEvents.EntityDamaged, presEntity.GetPosition(), new AudioEventHandle());
             }
 
             // Emit Fire FX at 50% damage
-            var damage = 1.0f - (currentDamagePercentage - damageThresholdPercentage) /
+            var damage = (currentDamagePercentage - damageThresholdPercentage) /
                 (1.0f - damageThresholdPercentage);
 
             if (damage > 0.5f && !damageView.FireThresholdReached)
@@ -111,8 +120,8 @@ namespace Carbon.Presentation.Unity
                 damageTierChanged = true;
                 damageView.FireThresholdReached = true;
 
-                mAudioViewController.PlayAudioEvent(Audio.Unity.HexAudioEvents.EntityFireStart,
-                    presEntity.GetPosition());
+                mAudioViewController.TryRequestOneShotSFX(Audio.Unity.HexAudioEvents.EntityFireStart,
+                    presEntity.GetPosition(), new AudioEventHandle());
             }
 
             if (!damageTierChanged)
@@ -158,10 +167,8 @@ namespace Carbon.Presentation.Unity
                 }
 
                 mAudioViewController
-                    .PlayAudioEventRTPC(Audio.Unity.HexAudioEvents.UI_MAIN_SCREEN_ATTACK_NOTIFICATION,
-                        soundRTPC, Audio.Unity.HexAudioEvents.UI_MAIN_SCREEN_ATTACK_NOTIFICATION,
-                        childPresEntity.GetPosition(), childPresEntity.Id.ToString(),
-                        nearRange, farRange, outOfRangeVolume);
+                    .TryRequestOneShotSFX(Audio.Unity.HexAudioEvents.UI_MAIN_SCREEN_ATTACK_NOTIFICATION,
+                        childPresEntity.GetPosition(), new AudioEventHandle());
             }
         }
 

@@ -241,6 +241,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateCameraFrustrumForEntity(Entity<Pres> entity)
         {
+            AddEntityInCameraFrustum(entity);
             var commanderOk = mLocalCommanderService.TryGetLocalCommander(out var localCommander);
 
             if (commanderOk && entity.CanBeReadBy(localCommander))
@@ -312,6 +313,8 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnEntitiesInCameraFrustumChanged()
         {
+            mPresentationEventSystem.Broadcast(mEntitiesInCameraFrustum.GetEntitiesInCameraFrustumChangedEvent());
+            mEntitiesInCameraFrustum.ClearChangedEntities();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

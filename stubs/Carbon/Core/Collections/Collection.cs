@@ -14,9 +14,35 @@ namespace Carbon.Core.Collections
             mItems = new List<T>();
         }
 
+        public Collection(IEnumerable<T> items)
+        {
+            mItems = new List<T>(items);
+        }
+
         public Collection(int capacity)
         {
             mItems = new List<T>(capacity);
+        }
+
+        public int Capacity
+        {
+            get { return mItems.Capacity; }
+        }
+
+        public void SetCapacityMinimum(int capacity)
+        {
+            if (mItems.Capacity < capacity)
+                mItems.Capacity = capacity;
+        }
+
+        public void AddUninitializedCapacity(int count)
+        {
+            SetCapacityMinimum(mItems.Count + count);
+        }
+
+        public void Append(IEnumerable<T> items)
+        {
+            mItems.AddRange(items);
         }
 
         public static Collection<T> Null

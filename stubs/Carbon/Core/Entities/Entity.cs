@@ -145,7 +145,7 @@ namespace Carbon.Core.Entities
 
         public bool TryGetComponent<C>(out C component)
         {
-            if (IsAlive)
+            if (mSystem != null && mSystem.IsReadable(this))
             {
                 foreach (var item in mSystem.Data(this).Components.Values)
                 {
@@ -169,6 +169,9 @@ namespace Carbon.Core.Entities
         public bool HasPooledComponent<C>() { return HasComponent<C>(); }
         public C GetPooledComponent<C>() { return GetComponent<C>(); }
         public C ComponentOfType<C>() { return GetComponent<C>(); }
+
+        // What the views show of the entity: its view data component, else its name.
+        public ViewData ViewData { get { return GetComponent<ViewData>() ?? new ViewData { Name = Name }; } }
         public C GetComponent<K, C>(int componentID) { return GetComponent<C>(); }
 
         // The element of the entity's blueprints of type E, as the simulation's buffs leave it (unchanged here).
@@ -183,6 +186,70 @@ namespace Carbon.Core.Entities
                 }
             }
             return null;
+        }
+
+        // A component made for the entity, given the attributes it is made from.
+        public C Add<C>(object attributes = null, bool reserve = false) where C : class
+        {
+            var component = (C)Activator.CreateInstance(typeof(C), true);
+            AddComponent(component);
+            (component as IAttributesComponent)?.SetAttributes(attributes);
+            return component;
+        }
+
+        public C AddOrUpdateComponent<C>(C component)
+        {
+            AddComponent(component);
+            return component;
+        }
+
+        public bool Remove<C>() { return RemoveComponent<C>(); }
+
+        public bool Remove(Type componentType)
+        {
+            if (!IsAlive || !mSystem.Data(this).Components.TryGetValue(componentType, out var component))
+                return false;
+            mSystem.Data(this).Components.Remove(componentType);
+            (component as IPooledComponent)?.Release();
+            return true;
+        }
+
+        public System.Collections.Generic.List<I> GetComponentsByInterface<I>()
+        {
+            var found = new System.Collections.Generic.List<I>();
+            if (IsAlive)
+            {
+                foreach (var component in mSystem.Data(this).Components.Values)
+                {
+                    if (component is I item)
+                        found.Add(item);
+                }
+            }
+            return found;
+        }
+
+        // Entities of this stand-in have no child entities.
+        public Collections.Collection<Entity<T>> Children { get { return new Collections.Collection<Entity<T>>(); } }
+
+        public string Name
+        {
+            get { return IsAlive && mSystem.Data(this).Blueprints.Count > 0 && mSystem.Data(this).Blueprints[0].Name != null ? mSystem.Data(this).Blueprints[0].Name : ToString(); }
+        }
+
+        public EntityTransform Transform
+        {
+            get
+            {
+                var position = EntityTransformExtensions.GetPosition(this);
+                return new EntityTransform(new FixedVector(Numerics.Q64.Real.UnsafeFromFloat(position.x), Numerics.Q64.Real.UnsafeFromFloat(position.y), Numerics.Q64.Real.UnsafeFromFloat(position.z)));
+            }
+        }
+
+        // A disabled entity's place in the scene is inactive.
+        public void SetEnabled(bool enabled)
+        {
+            if (TryGetComponent(out Unity.PresentationEntityComponent scene))
+                scene.Transform.gameObject.SetActive(enabled);
         }
 
         public bool RemoveComponent<C>()
@@ -279,6 +346,27 @@ namespace Carbon.Core.Entities
         {
             return IsNull ? $"Entity<{typeof(T).Name}>(null)" : $"Entity<{typeof(T).Name}>({ID})";
         }
+    }
+
+    public class ViewData
+    {
+        public string Name { get; set; }
+    }
+
+    public readonly struct EntityTransform
+    {
+        public EntityTransform(FixedVector position)
+        {
+            Position = position;
+        }
+
+        public FixedVector Position { get; }
+    }
+
+    // A component that takes the attributes it is made from.
+    public interface IAttributesComponent
+    {
+        void SetAttributes(object attributes);
     }
 
     // A component handed out by a pool: it learns its owner when attached and goes back to its pool when released.

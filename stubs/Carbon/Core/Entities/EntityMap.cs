@@ -39,6 +39,7 @@ namespace Carbon.Core.Entities
 
         public Entity<TPres> Map(Entity<TSim> simEntity) { return Get(simEntity.ID); }
         public Entity<TPres> GetEntityFromID(EntityId simEntityId) { return Get(simEntityId); }
+        public Entity<TPres> GetPresEntity(Entity<TSim> simEntity) { return Get(simEntity.ID); }
         public C GetEntityComponent<C>(Entity<TPres> presEntity) { return presEntity.GetComponent<C>(); }
         public Entity<TPres> this[Entity<TSim> simEntity] { get { return Get(simEntity.ID); } }
         public Entity<TPres> this[EntityId simEntityId] { get { return Get(simEntityId); } }

@@ -31,6 +31,26 @@ namespace Carbon.Core.Entities
         }
     }
 
+    // Makes entities of blueprints, with what their maker hands it.
+    public interface IEntityMaker<T, TPayload>
+    {
+        Entity<T> SetUpEntity(EntityBlueprint blueprint, TPayload payload);
+        void TearDownEntity(Entity<T> entity);
+    }
+
+    public sealed class EntityMaker<T, TPayload> : IEntityMaker<T, TPayload>
+    {
+        private readonly EntitySystem<T> mEntitySystem;
+
+        public EntityMaker(EntitySystem<T> entitySystem)
+        {
+            mEntitySystem = entitySystem;
+        }
+
+        public Entity<T> SetUpEntity(EntityBlueprint blueprint, TPayload payload) { return mEntitySystem.CreateEntity(blueprint); }
+        public void TearDownEntity(Entity<T> entity) { mEntitySystem.DestroyEntity(entity); }
+    }
+
     public delegate void EntityInitializer<T>(Entity<T> entity, EntityBlueprintElement attributes, EntityBlueprint entityBlueprint);
 
     public class EntitySystem<T> : IEntityTeams
@@ -44,6 +64,7 @@ namespace Carbon.Core.Entities
         }
 
         private readonly SortedDictionary<int, EntityData> mEntities = new SortedDictionary<int, EntityData>();
+        private readonly Dictionary<int, EntityData> mReleasing = new Dictionary<int, EntityData>();
         private readonly List<KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>> mInitializers = new List<KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>>();
         private readonly HashSet<Type> mPooledComponentTypes = new HashSet<Type>();
         private int mNextID = 1;
@@ -58,6 +79,28 @@ namespace Carbon.Core.Entities
         public int EntityCount
         {
             get { return mEntities.Count; }
+        }
+
+        public sealed class EntityArray
+        {
+            internal EntityArray(Entity<T>[] entities)
+            {
+                BoundsSafeAndUnsafeArray = entities;
+            }
+
+            public Entity<T>[] BoundsSafeAndUnsafeArray { get; }
+        }
+
+        // The live entities, in order.
+        public EntityArray Entities
+        {
+            get
+            {
+                var entities = new List<Entity<T>>();
+                foreach (var id in mEntities.Keys)
+                    entities.Add(new Entity<T>(this, id));
+                return new EntityArray(entities.ToArray());
+            }
         }
 
         public void RegisterInitializer<TElement>(EntityInitializer<T> initializer) where TElement : EntityBlueprintElement
@@ -113,10 +156,12 @@ namespace Carbon.Core.Entities
             if (!mEntities.TryGetValue(entity.ID.ID, out var data))
                 return;
             mEntities.Remove(entity.ID.ID);
-            foreach (var component in data.Components.Values)
+            mReleasing[entity.ID.ID] = data;
+            foreach (var component in new List<object>(data.Components.Values))
                 (component as IPooledComponent)?.Release();
             foreach (var component in data.Components.Values)
                 (component as Unity.PresentationEntityComponent)?.Destroy();
+            mReleasing.Remove(entity.ID.ID);
         }
 
         // Releases an object of a pool; it has no entity to destroy.
@@ -198,9 +243,15 @@ namespace Carbon.Core.Entities
             return mEntities.ContainsKey(entity.ID.ID);
         }
 
+        // An entity's components stay readable while it is being destroyed.
+        internal bool IsReadable(Entity<T> entity)
+        {
+            return mEntities.ContainsKey(entity.ID.ID) || mReleasing.ContainsKey(entity.ID.ID);
+        }
+
         internal EntityData Data(Entity<T> entity)
         {
-            return mEntities[entity.ID.ID];
+            return mEntities.TryGetValue(entity.ID.ID, out var data) ? data : mReleasing[entity.ID.ID];
         }
     }
 }

@@ -134,12 +134,16 @@ namespace Carbon.Core.Events
         public void QueueEvent<E>(E ev) { PostEvent(ev); }
         public void Post<E>(E ev) { PostEvent(ev); }
 
+        // To the handlers of the event's type and of the types it derives from.
         public void Broadcast<E>(E ev)
         {
-            if (mHandlers.TryGetValue(ev.GetType(), out var handlers))
+            for (var type = ev.GetType(); type != null && type != typeof(object); type = type.BaseType)
             {
-                foreach (var handler in handlers.ToArray())
-                    handler.Value(ev);
+                if (mHandlers.TryGetValue(type, out var handlers))
+                {
+                    foreach (var handler in handlers.ToArray())
+                        handler.Value(ev);
+                }
             }
             (ev as EventBase)?.Release();
         }

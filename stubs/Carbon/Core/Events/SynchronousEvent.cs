@@ -1,5 +1,5 @@
 // Stand-in for the Carbon engine's pooled events (Carbon.Core.Events): an event is taken from its type's pool
-// with GetEvent() (Reserve() and GetFromPool() in other versions), filled in, dispatched, then released back to the
+// with GetEvent() (Reserve(), GetFromPool(), GetInstance() and Get<T>() in other versions), filled in, dispatched, then released back to the
 // pool. An event about a component being attached names the entity it was attached to.
 using System;
 using System.Collections.Generic;
@@ -37,6 +37,16 @@ namespace Carbon.Core.Events
         public static T GetFromPool()
         {
             return GetEvent();
+        }
+
+        public static T GetInstance()
+        {
+            return GetEvent();
+        }
+
+        protected static E Get<E>() where E : SynchronousEvent<E>
+        {
+            return SynchronousEvent<E>.GetEvent();
         }
 
         internal override void Release()

@@ -84,3 +84,60 @@ namespace Carbon.Core.Pooling
         }
     }
 }
+
+namespace Carbon.Core.Pooling
+{
+    // A pool of objects made by its builder; borrowed objects are active until released and removed.
+    public sealed class ObjectPool<T> where T : class
+    {
+        private readonly List<T> mActive = new List<T>();
+        private readonly Stack<T> mFree = new Stack<T>();
+        private Func<T> mBuilder;
+
+        public ObjectPool(int capacity = 0)
+        {
+            mActive.Capacity = capacity;
+        }
+
+        public int ActiveCount { get { return mActive.Count; } }
+
+        public void Init()
+        {
+            mActive.Clear();
+            mFree.Clear();
+        }
+
+        public void SetUp(Func<T> builder = null, Action<T> onBorrow = null, Action<T> onRelease = null)
+        {
+            mBuilder = builder ?? (() => (T)Activator.CreateInstance(typeof(T), true));
+        }
+
+        public void TearDown()
+        {
+            Init();
+        }
+
+        public T BorrowObject()
+        {
+            var item = mFree.Count > 0 ? mFree.Pop() : (mBuilder ?? (() => (T)Activator.CreateInstance(typeof(T), true)))();
+            mActive.Add(item);
+            return item;
+        }
+
+        public void ReleaseAndRemove(T item)
+        {
+            if (!mActive.Remove(item))
+                return;
+            (item as IReleasable)?.Release();
+            mFree.Push(item);
+        }
+
+        public List<T> GetActiveObjects() { return new List<T>(mActive); }
+
+        public void GetActiveObjects(Collections.Collection<T> into)
+        {
+            foreach (var item in mActive)
+                into.Add(item);
+        }
+    }
+}

@@ -149,12 +149,15 @@ namespace Carbon.Core.Unity
             return new Carbon.Core.Numerics.Q64.Vector2(Carbon.Core.Numerics.Q64.Real.UnsafeFromFloat(position.x), Carbon.Core.Numerics.Q64.Real.UnsafeFromFloat(position.z));
         }
     }
+}
 
+namespace Carbon.Core.Entities
+{
     public static class EntityTransformExtensions
     {
         public static Vector3 GetPosition<T>(this Entity<T> entity)
         {
-            return entity.TryGetComponent(out PresentationEntityComponent scene) ? scene.Transform.position : Vector3.zero;
+            return entity.TryGetComponent(out Unity.PresentationEntityComponent scene) ? scene.Transform.position : Vector3.zero;
         }
     }
 }

@@ -83,5 +83,16 @@ namespace Carbon.Simulation.Data
 
         public GameDataAttributes GameData { get; } = new GameDataAttributes();
         public Dictionary<EntityId, EntityRelationship> PlayerEntities { get; } = new Dictionary<EntityId, EntityRelationship>();
+
+        // The damage view: the health share lost past which an entity smokes, then burns, and the FX and audio of it.
+        public float? DamageViewHealthThresholdPercentage { get; set; } = 0.5f;
+        public BoundFXAttribute DamageViewLowSmokeColorFXBindings { get; set; }
+        public BoundFXAttribute DamageViewHighSmokeColorFXBindings { get; set; }
+        public BoundFXAttribute DamageViewFireBasicFXBinding { get; set; }
+        public BoundFXAttribute DamageViewFireIntenseFXBinding { get; set; }
+        public BoundFXAttribute DamageViewFireIntensePhysicalAndSmokeFXBinding { get; set; }
+        public float DamageViewOutOfRangeVolume { get; set; }
+        public float NearRange { get; set; }
+        public float FarRange { get; set; }
     }
 }

@@ -62,5 +62,8 @@ namespace Carbon.Presentation.Unity
             set { BackingField_AudioTagMap = value; }
         }
         TagMapAttributes BackingField_AudioTagMap = null;
+
+        [PropertyMetadata(true, "Music Stimulus Update Rate", "Audio", "Seconds between the music update stimuli")]
+        public Carbon.Core.Numerics.Q64.Real MusicStimulusUpdateRate { get; set; } = Carbon.Core.Numerics.Q64.Real.One;
     }
 }

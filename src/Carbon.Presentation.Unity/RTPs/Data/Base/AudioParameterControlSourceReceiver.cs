@@ -47,5 +47,16 @@ namespace Carbon.Presentation.Unity.Data
                 m_Type = value;
             }
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override float ProvideValue(Carbon.Core.Entities.Entity<Pres> presEntity, AudioViewController audioViewController)
+        {
+            return 0f;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void SetupComponent(Carbon.Core.Entities.Entity<Pres> entityPres)
+        {
+        }
     }
 }

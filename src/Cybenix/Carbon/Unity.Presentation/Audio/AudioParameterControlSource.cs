@@ -8,6 +8,7 @@ using Carbon.Core.Pooling;
 using Carbon.Presentation.Unity.Data;
 using UnityEngine;
 using Rect = Carbon.Core.Numerics.Q64.Rect;
+using Vector3 = UnityEngine.Vector3;
 
 namespace Carbon.Presentation.Unity
 {
@@ -27,6 +28,12 @@ namespace Carbon.Presentation.Unity
         public long StartTime { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
         public Rect SpatialGridRect { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
         public ActiveState State { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+
+        // The playing event the source was made for (none: Null), whether it stands at a place of its own (it has no
+        // audio object), and its parameter (none: null).
+        public Carbon.Audio.WwiseShortID PlayingID { get; set; }
+        public bool IsAmbient => this.AudioObject == null;
+        public Carbon.Audio.WwiseShortID? ProNullParameter => this.Definition.Parameter == Carbon.Audio.WwiseShortID.Null ? (Carbon.Audio.WwiseShortID?)null : this.Definition.Parameter;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Init(IAudioObject audioObject, AudioParameterControlSourceDefinition definition)
@@ -51,7 +58,7 @@ namespace Carbon.Presentation.Unity
         public void Release()
         {
             this.State = ActiveState.Released;
-            this.Definition = null;
+            this.Definition = default;
             this.AudioObject = null;
         }
 

@@ -31,8 +31,8 @@ namespace Carbon.Presentation.Unity
         const int kChannelSpatialGridCellCapacity = 8;
 
         string mControlSourceFilename;
-        readonly ObjectPool<AudioParameterControlSource> mControlSourcePool;
-        ObjectPool<ControlSourceChannel> mControlSourceChannelPool;
+        readonly ObjectPool<AudioParameterControlSource> mControlSourcePool = new ObjectPool<AudioParameterControlSource>(kControlSourcePoolCapacity);
+        ObjectPool<ControlSourceChannel> mControlSourceChannelPool = new ObjectPool<ControlSourceChannel>(kActiveControlSourceChannelsCapacity);
         Dictionary<WwiseShortID, ControlSourceChannel> mControlSourceChannels;
         Collection<AudioParameterControlSource> mControlSourceScratchpad;
         readonly AudioParameterControlSource[] mControlSourceArrayScratchpad;
@@ -93,7 +93,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public FindControlSourcesResult FindControlSourcesWithinRangeOfReceiver(Entity<Pres> receiverEntity, AudioParameterControlSourceReceiver receiver, Collection<AudioParameterControlSource> nearbySources)
         {
-            if (this.mControlSourceChannels.TryGetValue(receiver.RequestedChannelID, out var channel))
+            if (this.mControlSourceChannels.TryGetValue(receiver.ParameterIn, out var channel))
             {
                 Vector3 receiverPos = (Vector3)(FixedVector)receiverEntity.Transform.Position;
 
@@ -157,14 +157,15 @@ namespace Carbon.Presentation.Unity
                 if (controlSource.State != AudioParameterControlSource.ActiveState.Active)
                     continue;
 
-                controlSource.Definition.NextControlValue();
+                if (controlSource.Definition.Duration >= 0f && (Carbon.Core.Numerics.GameTime.ElapsedFrames - controlSource.StartTime) * Time.deltaTime >= controlSource.Definition.Duration)
+                    controlSource.State = AudioParameterControlSource.ActiveState.Inactive;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ControlSourceChannel ControlSourceChannelBuilder()
         {
-            return new ControlSourceChannel();
+            return new ControlSourceChannel(AudioParameterControlSourceSpatialGrid.Create(this.mGridRect, kChannelSpatialGridCellCapacity));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -334,6 +335,13 @@ namespace Carbon.Presentation.Unity
         {
             public readonly Collection<AudioParameterControlSource> ActiveControlSources;
             public readonly AudioParameterControlSourceSpatialGrid SpatialGrid;
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public ControlSourceChannel(AudioParameterControlSourceSpatialGrid spatialGrid)
+            {
+                this.ActiveControlSources = new Collection<AudioParameterControlSource>(kPerChannelActiveControlSourcesCapacity);
+                this.SpatialGrid = spatialGrid;
+            }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void Init()

@@ -4,8 +4,9 @@ using Carbon.Core.Numerics;
 using Carbon.Core.Numerics.Q64;
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using Carbon.Core.Numerics.Helpers;
 using Rect = Carbon.Core.Numerics.Q64.Rect;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 
 namespace Carbon.Presentation.Unity
 {

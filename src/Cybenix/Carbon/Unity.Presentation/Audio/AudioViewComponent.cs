@@ -22,14 +22,19 @@ namespace Carbon.Presentation.Unity
         static Collection<AudioParameterAttributes> sParameterAttributesScratchPad = new Collection<AudioParameterAttributes>(kInitialParameterListSize);
         static Collection<AudioParameterProviderBase> sAllParametersScratchPad = new Collection<AudioParameterProviderBase>(kInitialParameterListSize);
 
-        public readonly Collection<AudioParameterControlSource> ControlSources;
+        public readonly Collection<AudioParameterControlSource> ControlSources = new Collection<AudioParameterControlSource>(kNumInitialControlSources);
 
-        public Collection<AudioRtpcProviderBase> RtpcProviders { [MethodImpl(MethodImplOptions.NoInlining)] get; }
-        public Collection<AudioSwitchProviderBase> SwitchProviders { [MethodImpl(MethodImplOptions.NoInlining)] get; }
-        public Collection<AudioParameterControlSourceAttributes> ControlSourceAttributes { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public Collection<AudioRtpcProviderBase> RtpcProviders { [MethodImpl(MethodImplOptions.NoInlining)] get; } = new Collection<AudioRtpcProviderBase>(kInitialRtpcListSize);
+        public Collection<AudioSwitchProviderBase> SwitchProviders { [MethodImpl(MethodImplOptions.NoInlining)] get; } = new Collection<AudioSwitchProviderBase>(kInitialSwitchListSize);
+        public Collection<AudioParameterControlSourceAttributes> ControlSourceAttributes { [MethodImpl(MethodImplOptions.NoInlining)] get; } = new Collection<AudioParameterControlSourceAttributes>(kNumInitialControlSources);
         public AudioViewAttributes ViewAttributes { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
         public IAudioObject AudioObject { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
         public int FrameBucket { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
+
+        // The RTPCs of the entity's faction the audio view sets (none: not set).
+        public AudioRtpcDefinition FriendlyRtpc { get; set; }
+        public AudioRtpcDefinition DialogueTeamRtpc { get; set; }
+        public AudioRtpcDefinition IsLethalRtpc { get; set; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static AudioViewComponent Reserve(AudioViewAttributes attrs)
@@ -46,6 +51,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnPoolObjectReleased()
         {
+            this.Entity.EventSystem.Broadcast(AudioViewRemovedEvent.GetEvent(this.Entity));
             this.ViewAttributes = null;
             this.AudioObject    = null;
             this.FrameBucket    = 0;

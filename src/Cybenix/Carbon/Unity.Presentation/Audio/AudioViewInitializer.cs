@@ -19,8 +19,9 @@ namespace Carbon.Presentation.Unity
                 audioViewAttrs.EntityId = entity.Id.ToString();
                 audioViewAttrs.View = entity;
 
-                var audioComp = entity.Add<AudioViewComponent>();
+                var audioComp = entity.AddOrUpdateComponent(AudioViewComponent.Reserve(audioViewAttrs));
                 audioComp.SetupComponent(audioService.CreateAudioObject(entity), entity);
+                eventSystem.PostEvent(AudioViewAddedEvent.GetEvent(entity, entity.CarbonTransform.UnityTransform, audioViewAttrs.UseMusicAudioObject));
             }
             else
             {

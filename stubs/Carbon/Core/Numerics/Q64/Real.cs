@@ -67,6 +67,11 @@ namespace Carbon.Core.Numerics.Q64
         {
             return new UnityEngine.Vector2((float)v.x, (float)v.y);
         }
+
+        public static implicit operator Vector2(UnityEngine.Vector2 v)
+        {
+            return new Vector2(Real.UnsafeFromFloat(v.x), Real.UnsafeFromFloat(v.y));
+        }
     }
 
     [Serializable]
@@ -121,6 +126,25 @@ namespace Carbon.Core.Numerics.Q64
             Y = y;
             Width = width;
             Height = height;
+        }
+
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
+        {
+        }
+
+        public Real XMax { get { return X + Width; } }
+        public Real YMax { get { return Y + Height; } }
+
+        public bool Contains(Real x, Real y) { return x >= X && x <= XMax && y >= Y && y <= YMax; }
+
+        public bool IsSubsetOf(Rect other) { return X >= other.X && Y >= other.Y && XMax <= other.XMax && YMax <= other.YMax; }
+
+        // The part both rectangles cover (empty: none).
+        public Rect Intersection(Rect other)
+        {
+            var x = Math.Max(X, other.X);
+            var y = Math.Max(Y, other.Y);
+            return new Rect(x, y, Math.Max(Math.Min(XMax, other.XMax) - x, Real.Zero), Math.Max(Math.Min(YMax, other.YMax) - y, Real.Zero));
         }
     }
 }

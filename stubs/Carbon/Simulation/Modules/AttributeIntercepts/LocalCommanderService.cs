@@ -7,6 +7,7 @@ namespace Carbon.Simulation.Modules.AttributeIntercepts
     public sealed class LocalCommanderService
     {
         public EntityHandle LocalCommanderEntity { get; set; }
+        public EntityHandle PlayerEntity { get { return LocalCommanderEntity; } }
 
         public bool TryGetLocalCommander(out EntityHandle localCommander)
         {

@@ -16,6 +16,12 @@ public sealed class TriggeredSFXAttribute
 
 	private TargetType target;
 
+	// The event played when the trigger begins (its event), the one played when it ends, and whether the sound outlives
+	// its entity's kill.
+	public WwiseObjectIDWrapper Begin => eventID;
+	public WwiseObjectIDWrapper End { get; set; }
+	public bool ShouldPersistAfterKill { get; set; }
+
 	[PropertyMetadata(true, "Triggered Audio", "Triggered Behaviour", "Audio Event to trigger")]
 	[AudioAssetType(AudioAssetTypes.EVENTS)]
 	public WwiseObjectIDWrapper Event

@@ -13,6 +13,6 @@ namespace Carbon.Presentation.Unity
             public Vector3 Offset;
         }
 
-        public FXJoint[] FXJoints = new FXJoint[0];
+        public FXJoint[] FXJoints = { new FXJoint() };
     }
 }

@@ -133,7 +133,7 @@ namespace Carbon.Presentation.Unity
             var localCommander = mLocalCommanderService.LocalCommanderEntity;
             var presModel = forEntity.ComponentOfType<PresModel>();
 
-            if (!endPoint.HasValue || !endPoint.Entity.IsAlive)
+            if (!endPoint.HasValue || endPoint.TargetType == Target.Type.TargetEntity && !endPoint.Entity.IsAlive)
             {
                 return;
             }

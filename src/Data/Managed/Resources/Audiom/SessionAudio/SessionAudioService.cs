@@ -25,6 +25,7 @@ namespace Carbon.Presentation.Unity
         AudioViewController mAudioViewController;
         IEntityMaker<Pres, PresCreationPayload> mEntityMaker;
         public Entity<Pres> AmbienceEntity { get; private set; }
+        public Entity<Pres> MusicEntity => mMusicEntity;
         IEventReceiver mSimEventSystem;
 
 

@@ -10,7 +10,7 @@ namespace Carbon.Presentation.Unity.Data
             Entity<Pres> weapon = WeaponHelper.GetLeadingWeapon(entity);
             var threatLevel = 0;
 
-            if (weapon.IsValid())
+            if (weapon.IsValid)
             {
                 AudioViewComponent weaponViewComponent = weapon.GetComponent<Pres, AudioViewComponent>(ComponentBase<Pres, AudioViewComponent>.ComponentID);
                 if (weaponViewComponent != null)

@@ -5,10 +5,11 @@ using Carbon.Core.Entities;
 using Carbon.Core.Numerics;
 using Carbon.Core.Services;
 using Carbon.Presentation.Speech;
+using Q64 = Carbon.Core.Numerics.Q64;
 
 namespace Carbon.Presentation.Unity
 {
-    public class SessionMusicProcessor : PresentationProcessorBase, IUse<GlobalAudioAttributes>, IUse<StimulusResponseService>
+    public class SessionMusicProcessor : PresentationProcessor, IUse<GlobalAudioAttributes>, IUse<StimulusResponseService>
     {
         private readonly Q64.Real kMinUpdateRate = Q64.Real.One;
 
