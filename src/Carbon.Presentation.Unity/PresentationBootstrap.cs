@@ -126,6 +126,8 @@ namespace Carbon.Presentation.Unity
             mProcessors.Add(new AudioViewProcessor());
             mProcessors.Add(new SessionMusicProcessor());
             mProcessors.Add(new DamageViewProcessor(EntityMap, gameAttributes, commandScheduler, mServices.Get<CarbonFXSpawner>()));
+            mProcessors.Add(new ProjectileViewProcessor(EntityMap));
+            mProcessors.Add(new InteractableViewProcessor());
             foreach (var processor in mProcessors)
             {
                 mServices.Add(processor);
@@ -141,6 +143,10 @@ namespace Carbon.Presentation.Unity
             EntitySystem.RegisterInitializer<AudioParameterAttributes>(AudioParameterInitializer.CreateInitializer(audioService));
             EntitySystem.RegisterInitializer<AudioViewAttributes>(AudioViewInitializer.CreateInitializer(audioService, PresEventSystem));
             EntitySystem.RegisterInitializer<DamageViewAttributes>(DamageViewInitializer.Initializer);
+            EntitySystem.RegisterManager(new ProjectileService());
+            EntitySystem.RegisterInitializer<ProjectileAttributes>(ProjectileViewInitializer.Initializer);
+            EntitySystem.RegisterInitializer<InteractionViewAttributes>(InteractableViewInitializer.CreateInitializer(PresEventSystem));
+            EntitySystem.RegisterInitializer<SelectableViewAttributes>(SelectableViewInitializer.CreateInitializer(PresEventSystem));
 
             mServices.BindAll();
 

@@ -11,7 +11,16 @@ namespace LitJson
             Serialization
         }
 
+        public enum Type
+        {
+            All
+        }
+
         public JsonIgnore(Behavior behavior)
+        {
+        }
+
+        public JsonIgnore(Type type)
         {
         }
     }

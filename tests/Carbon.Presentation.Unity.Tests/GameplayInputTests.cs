@@ -20,12 +20,9 @@ namespace Carbon.Presentation.Unity.Tests
         [Fact]
         public void ThePointerFindsTheWorldPointAndTheEntityUnderIt()
         {
-            var entity = Bootstrap.EntitySystem.CreateEntity();
-            var unit = new GameObject("Unit", typeof(BoxCollider));
-            unit.layer = Layers.kEntityLayer;
-            unit.transform.position = new Vector3(0f, 1f, 0f);
-            unit.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
-            unit.AddComponent<InteractableViewComponent>().Initialize(entity, new InteractionViewAttributes());
+            var entity = Spawn(out _, new InteractionViewAttributes());
+            SceneTransform(entity).position = new Vector3(0f, 1f, 0f);
+            SceneTransform(entity).GetComponentInChildren<BoxCollider>().size = new Vector3(2f, 2f, 2f);
 
             Device.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
             RunFrames(2);

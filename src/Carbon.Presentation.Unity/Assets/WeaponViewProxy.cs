@@ -35,6 +35,11 @@ namespace Carbon.Presentation.Unity {
         /// The team colour
         /// </summary>
         public readonly int TeamColour;
+
+        /// <summary>
+        /// The projectile view fired by the weapon
+        /// </summary>
+        public ProjectileViewComponent Projectile;
         
         /// <summary>
         /// Creates a proxy from the given parameters

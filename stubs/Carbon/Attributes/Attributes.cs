@@ -24,11 +24,6 @@ namespace Carbon.Attributes
     {
     }
 
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
-    public sealed class DirectCopyOnMigrationAttribute : Attribute
-    {
-    }
-
     // Data that gives a value for a context.
     public abstract class ValueProviderBase<TValue, TContext> : ObjectBase
     {
@@ -47,6 +42,14 @@ namespace Carbon.Attributes
 
     // An object of the attribute database.
     public abstract class ObjectBase
+    {
+        private readonly Guid mID = Guid.NewGuid();
+
+        public Guid GetID() { return mID; }
+    }
+
+    // Checks the objects of type T that the database loads.
+    public abstract class AttributeValidatorBase<T>
     {
     }
 
@@ -187,5 +190,13 @@ namespace Carbon.Attributes
         public bool Equals(Suid other) { return Value == other.Value; }
         public override bool Equals(object other) { return other is Suid s && Equals(s); }
         public override int GetHashCode() { return Value.GetHashCode(); }
+    }
+}
+
+namespace Carbon.Core.Utility
+{
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class DirectCopyOnMigrationAttribute : Attribute
+    {
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Carbon engine's small value types and attributes in Carbon.Core: IntVector2, Name (an interned
-// name) and the PropertyMetadata attribute that the editor reads.
+// name) and the PropertyMetadata and RestrictedEnumView attributes that the editor reads.
 using System;
 
 namespace Carbon.Core
@@ -46,5 +46,20 @@ namespace Carbon.Core
         }
 
         public string Description { get; set; }
+    }
+
+    // The editor shows an enum property less the values named.
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class RestrictedEnumViewAttribute : Attribute
+    {
+        public enum RestrictionType
+        {
+            DisallowedValues,
+            Blacklist
+        }
+
+        public RestrictedEnumViewAttribute(RestrictionType restriction, Type enumType, params object[] values)
+        {
+        }
     }
 }

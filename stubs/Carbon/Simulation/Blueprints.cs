@@ -123,6 +123,16 @@ namespace Carbon.Simulation
             get { return mElements; }
         }
 
+        public T GetElement<T>() where T : EntityBlueprintElement
+        {
+            foreach (var element in mElements)
+            {
+                if (element is T found)
+                    return found;
+            }
+            return null;
+        }
+
         public EntityBlueprint Add(EntityBlueprintElement element)
         {
             element.Blueprint = this;

@@ -1,6 +1,6 @@
 // Stand-in for the Carbon engine's pooled components (Carbon.Simulation): Reserve takes an instance from the type's
 // pool (GetFromPool and ReserveFromPool are the other versions' names for it); when its entity is destroyed or the
-// component removed, OnPoolObjectReleased runs and the instance goes back to the pool. A pooled component may carry
+// component removed, OnPoolObjectReleased runs and the instance goes back to the pool, once however often it is released. A pooled component may carry
 // a GameObject of its own, made when first asked for.
 using System;
 using System.Collections.Generic;
@@ -12,6 +12,7 @@ namespace Carbon.Simulation
     {
         private static readonly Stack<T> sPool = new Stack<T>();
         private UnityEngine.GameObject mGameObject;
+        private bool mReleased;
 
         public Entity<K> Owner { get; private set; }
         public Entity<K> Entity { get { return Owner; } }
@@ -24,7 +25,9 @@ namespace Carbon.Simulation
 
         public static T Reserve()
         {
-            return sPool.Count > 0 ? sPool.Pop() : (T)Activator.CreateInstance(typeof(T), true);
+            var component = sPool.Count > 0 ? sPool.Pop() : (T)Activator.CreateInstance(typeof(T), true);
+            component.mReleased = false;
+            return component;
         }
 
         public static T GetFromPool() { return Reserve(); }
@@ -39,11 +42,20 @@ namespace Carbon.Simulation
             Owner = ((EntitySystem<K>)entitySystem).GetEntity(owner);
         }
 
-        void IPooledComponent.Release()
+        // Gives the component back to its pool, once.
+        public void Release()
         {
+            if (mReleased)
+                return;
+            mReleased = true;
             OnPoolObjectReleased();
             Owner = Entity<K>.Null;
             sPool.Push((T)this);
+        }
+
+        void IPooledComponent.Release()
+        {
+            Release();
         }
     }
 }

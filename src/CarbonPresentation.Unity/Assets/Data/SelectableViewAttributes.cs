@@ -30,5 +30,8 @@ namespace Carbon.Presentation.Unity.Data
         [ValueRange( MinValue = 0.0 )]
         public float ActionStateLifetime { get; set; }
         #endregion Action State Config
+
+        [PropertyMetadata( true, "Display Marker On Web", "Selection", "Whether the selection marker is displayed on the web rather than by a selectable view." )]
+        public bool DisplayMarkerOnWeb { get; set; }
     }
 }

@@ -13,7 +13,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Initializer(Entity<Pres> entity, EntityBlueprintElement attributes, EntityBlueprint entityBlueprint, IEventBroadcaster eventBroadcaster)
         {
-            if (attributes is InteractionAttributes interactionAttributes)
+            if (attributes is InteractionViewAttributes interactionAttributes)
             {                
                 var interactableView = InteractableViewFactory.Create(entity, interactionAttributes);
                 entity.AttachComponent(interactableView);

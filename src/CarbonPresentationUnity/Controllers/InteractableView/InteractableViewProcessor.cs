@@ -1,7 +1,5 @@
-using Carbon.Core.Controllers;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
-using Carbon.Core.LogicalDeterminism;
 using Carbon.Core.Unity;
 using Carbon.Presentation.Unity.Data;
 using Carbon.Simulation;

@@ -1,7 +1,5 @@
-using Carbon.Core.Controllers;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
-using Carbon.Core.LogicalDeterminism;
 using Carbon.Core.Services;
 using Carbon.Core.Unity;
 using Carbon.Presentation.Unity.Data;
@@ -28,6 +26,12 @@ namespace Carbon.Presentation.Unity
 
         private IFXSpawnerService mFxSpawnerService;
         private AudioViewController mAudioViewController;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ProjectileViewProcessor(EntityMap<Sim, Pres> entityMapper)
+        {
+            mEntityMapper = entityMapper;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void IUse<AudioViewController>.Bind(AudioViewController service)
@@ -85,7 +89,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProjectileTargetChangedEventHandler(ProjectileTargetChangedEvent<Sim> ev)
         {
-            var entity = ev.Entity;
+            var entity = mEntityMapper[ev.Entity];
             if(EntitySystem.GetComponentContainsLive<ProjectileViewComponent>(entity))
             {
                 ProjectileService mProjectileService = EntitySystem.GetManager<ProjectileService>();
@@ -100,7 +104,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProjectileCreatedEventHandler(ProjectileCreatedEvent<Sim> ev)
         {
-            var entity = ev.Entity;
+            var entity = mEntityMapper[ev.Entity];
             if(EntitySystem.GetComponentContainsLive<ProjectileViewComponent>(entity))
             {
                 var projectile = EntitySystem.GetComponent<ProjectileViewComponent>(entity);
@@ -111,7 +115,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProjectileCollidedEventHandler(ProjectileCollidedEvent<Sim> ev)
         {
-            var entity = ev.Entity;
+            var entity = mEntityMapper[ev.Entity];
             if (EntitySystem.GetComponentContainsLive<ProjectileViewComponent>(entity))
             {
                 var projectile = EntitySystem.GetComponent<ProjectileViewComponent>(entity);
@@ -122,7 +126,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProjectileArrivedEventHandler(ProjectileArrivedEvent<Sim> ev)
         {
-            var entity = ev.Entity;
+            var entity = mEntityMapper[ev.Entity];
             if (EntitySystem.GetComponentContainsLive<ProjectileViewComponent>(entity))
             {
                 var projectile = EntitySystem.GetComponent<ProjectileViewComponent>(entity);
@@ -137,7 +141,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DetonateProjectileEventHandler(DetonateProjectileEvent<Sim> ev)
         {
-            var entity = ev.Entity;
+            var entity = mEntityMapper[ev.Entity];
             if(EntitySystem.GetComponentContainsLive<ProjectileViewComponent>(entity))
             {
                 var projectile = EntitySystem.GetComponent<ProjectileViewComponent>(entity);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Runtime.CompilerServices;
 using Carbon.Core.Pooling;
+using Carbon.Core.Unity;
 using Carbon.Presentation.Unity.Data;
 using Carbon.Simulation;
 
@@ -28,6 +29,16 @@ namespace Carbon.Presentation.Unity
         {
             DespawnSelectionCircle();
             Attributes = default;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DespawnSelectionCircle()
+        {
+            if (mSelectionCircle != null)
+            {
+                GameObjectFactory.Destroy(mSelectionCircle.gameObject);
+                mSelectionCircle = null;
+            }
         }
     }
 }

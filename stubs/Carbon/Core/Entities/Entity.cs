@@ -143,6 +143,15 @@ namespace Carbon.Core.Entities
             (component as IPooledComponent)?.OnAttached(mSystem, ID);
         }
 
+        public void AttachComponent<C>(C component) { AddComponent(component); }
+
+        // Runs when the entity is destroyed, before its components are released.
+        public event Action OnDestroyed
+        {
+            add { mSystem.Data(this).Destroyed += value; }
+            remove { mSystem.Data(this).Destroyed -= value; }
+        }
+
         public bool TryGetComponent<C>(out C component)
         {
             if (mSystem != null && mSystem.IsReadable(this))

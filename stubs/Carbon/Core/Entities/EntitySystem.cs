@@ -1,6 +1,6 @@
 // Stand-in for the Carbon engine's entity system (Carbon.Core.Entities): it creates and destroys entities. An entity
 // created from a blueprint runs, for each element of the blueprint, the initializers registered for that element's
-// type or for an attribute the element holds. Destroying an entity releases its pooled components to their pools.
+// type or for an attribute the element holds. Destroying an entity runs its OnDestroyed handlers, then releases its pooled components to their pools.
 // The simulation (the host here) gives entities their team, from which relationships follow. Every entity gets its
 // place in the scene (PresentationEntityComponent, with the transform's other views) when made.
 using System;
@@ -15,6 +15,11 @@ namespace Carbon.Core.Entities
     public static class ComponentBase<K, T>
     {
         public static readonly int ComponentID = typeof(T).GetHashCode();
+    }
+
+    // The id of the components of type C in the world K.
+    public struct ComponentID<K, C>
+    {
     }
 
     public static class EntityCollection<T>
@@ -61,12 +66,14 @@ namespace Carbon.Core.Entities
             public readonly Dictionary<AttributeHandle, object> Attributes = new Dictionary<AttributeHandle, object>();
             public readonly List<EntityBlueprint> Blueprints = new List<EntityBlueprint>();
             public int Team;
+            public Action Destroyed;
         }
 
         private readonly SortedDictionary<int, EntityData> mEntities = new SortedDictionary<int, EntityData>();
         private readonly Dictionary<int, EntityData> mReleasing = new Dictionary<int, EntityData>();
         private readonly List<KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>> mInitializers = new List<KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>>();
         private readonly HashSet<Type> mPooledComponentTypes = new HashSet<Type>();
+        private readonly Dictionary<Type, object> mManagers = new Dictionary<Type, object>();
         private int mNextID = 1;
 
         public EntitySystem(IEventBroadcaster eventBroadcaster = null)
@@ -113,6 +120,17 @@ namespace Carbon.Core.Entities
             mInitializers.Add(new KeyValuePair<Func<EntityBlueprintElement, bool>, EntityInitializer<T>>(element => element.Has(attribute), initializer));
         }
 
+        // The world's managers, one of each type, that its systems ask for.
+        public void RegisterManager<M>(M manager)
+        {
+            mManagers[typeof(M)] = manager;
+        }
+
+        public M GetManager<M>()
+        {
+            return (M)mManagers[typeof(M)];
+        }
+
         public void RegisterPool<C>(ComponentPool<C> pool)
         {
             mPooledComponentTypes.Add(typeof(C));
@@ -157,6 +175,7 @@ namespace Carbon.Core.Entities
                 return;
             mEntities.Remove(entity.ID.ID);
             mReleasing[entity.ID.ID] = data;
+            data.Destroyed?.Invoke();
             foreach (var component in new List<object>(data.Components.Values))
                 (component as IPooledComponent)?.Release();
             foreach (var component in data.Components.Values)
@@ -205,7 +224,8 @@ namespace Carbon.Core.Entities
             ForEachActiveEntity(process);
         }
 
-        public bool GetComponentContainsLive<C>(Entity<T> entity) { return entity.HasComponent<C>(); }
+        // A component that is a destroyed engine object is no longer live.
+        public bool GetComponentContainsLive<C>(Entity<T> entity) { return entity.TryGetComponent(out C component) && !(component is UnityEngine.Object engineObject && engineObject == null); }
         public C GetComponent<C>(Entity<T> entity) { return entity.GetComponent<C>(); }
 
         public void ForEachActiveEntity<A>(Action<Entity<T>, A> action, A argument, Func<Entity<T>, bool> filter)

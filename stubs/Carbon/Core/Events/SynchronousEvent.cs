@@ -62,6 +62,12 @@ namespace Carbon.Core.Events
         {
         }
 
+        // What a released event's entity is reset to.
+        protected static EntityHandle InvalidEntity
+        {
+            get { return default; }
+        }
+
         protected static void AssertValid(object value)
         {
             Assert.That(value != null, $"{typeof(T).Name}: a value is missing");

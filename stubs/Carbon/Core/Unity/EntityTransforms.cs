@@ -130,6 +130,12 @@ namespace Carbon.Core.Unity
             rotation = Quaternion.LookRotation(new Vector3(matrix[0, 2], matrix[1, 2], matrix[2, 2]), new Vector3(matrix[0, 1], matrix[1, 1], matrix[2, 1]));
         }
 
+        // A point given in the transform's space, in the world's.
+        public static Vector3 ToWorld(this Transform transform, Vector3 localPoint)
+        {
+            return transform.TransformPoint(localPoint);
+        }
+
         public static Vector3 x0z(this Vector3 vector)
         {
             return new Vector3(vector.x, 0f, vector.z);

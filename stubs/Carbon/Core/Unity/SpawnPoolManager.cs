@@ -135,6 +135,15 @@ namespace Carbon.Core.Unity
         }
     }
 
+    // Makes and destroys the engine's GameObjects.
+    public static class GameObjectFactory
+    {
+        public static void Destroy(GameObject instance)
+        {
+            Object.Destroy(instance);
+        }
+    }
+
     public static class PooledGameObjectExtensions
     {
         // Back to the pool the instance was spawned from; an instance of no pool is destroyed.

@@ -14,6 +14,11 @@ namespace Carbon.Simulation.Data
     {
     }
 
+    public enum AbilityTriggerEventID
+    {
+        Invalid
+    }
+
     public interface IAbilityTargetingRequester
     {
     }
