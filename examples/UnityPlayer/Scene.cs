@@ -161,7 +161,7 @@ namespace UnityPlayer
                 MusicEntityBlueprint = AudioBlueprint("Music", true),
                 AmbienceEntityBlueprint = AudioBlueprint("Ambience", false),
                 NISEntityBlueprint = AudioBlueprint("NIS", false),
-                OpsEntityBlueprint = AudioBlueprint("Ops", false)
+                OpsEntityBlueprint = AudioBlueprint("Ops", false).Add(new SpeechViewAttributes())
             };
             attributeDatabase.Add("Audio/Global", scene.GlobalAudio);
             var audioSettings = new AudioServiceSettings { ControlSourceDefinitionsPath = Path.Combine(AppContext.BaseDirectory, "Audio", "AudioParameterControlSources.csv") };

@@ -1,7 +1,6 @@
 using Carbon.Audio;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
-using Carbon.Core.Optimization;
 using System.Runtime.CompilerServices;
 using Carbon.Audio.Unity;
 using Carbon.Audio.Unity.Data;

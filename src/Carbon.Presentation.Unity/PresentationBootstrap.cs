@@ -84,6 +84,7 @@ namespace Carbon.Presentation.Unity
 
             var audioService = mServices.Add(new AudioService());
             mServices.Add(new StimulusResponseService());
+            mServices.Add(new SpeechService());
             mServices.Add(m_AudioServiceSettings);
             mServices.Add(m_GameMap);
             mServices.Add(new WwiseNameService());
@@ -94,6 +95,7 @@ namespace Carbon.Presentation.Unity
             mServices.Add(new EntityMaker<Pres, PresCreationPayload>(EntitySystem));
             mServices.Add(new SessionAudioService());
             mServices.Add(new SessionNISService());
+            mServices.Add(new SessionSpeechService());
             mServices.Add(new UnityDebugDraw());
             PresPool.Current = new PresPool();
             var commandScheduler = mServices.Add(new CommandScheduler(SimToPresEventSystem));
@@ -128,6 +130,7 @@ namespace Carbon.Presentation.Unity
             mProcessors.Add(new DamageViewProcessor(EntityMap, gameAttributes, commandScheduler, mServices.Get<CarbonFXSpawner>()));
             mProcessors.Add(new ProjectileViewProcessor(EntityMap));
             mProcessors.Add(new InteractableViewProcessor());
+            mProcessors.Add(new SpeechViewProcessor());
             foreach (var processor in mProcessors)
             {
                 mServices.Add(processor);
@@ -147,6 +150,7 @@ namespace Carbon.Presentation.Unity
             EntitySystem.RegisterInitializer<ProjectileAttributes>(ProjectileViewInitializer.Initializer);
             EntitySystem.RegisterInitializer<InteractionViewAttributes>(InteractableViewInitializer.CreateInitializer(PresEventSystem));
             EntitySystem.RegisterInitializer<SelectableViewAttributes>(SelectableViewInitializer.CreateInitializer(PresEventSystem));
+            EntitySystem.RegisterInitializer<SpeechViewAttributes>(SpeechViewInitializer.Initializer);
 
             mServices.BindAll();
 

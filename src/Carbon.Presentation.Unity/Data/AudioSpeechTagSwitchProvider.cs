@@ -28,14 +28,14 @@ namespace Carbon.Presentation.Unity.Data
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override WwiseShortID ProvideValue(Entity<Pres> entityPres, AudioViewController audioViewController)
     {
-      AudioTag speechTag = GetSpeechTag(entityPres, Tag);
+      AudioTag speechTag = GetSpeechTag(entityPres, Tag.HandleID);
       return speechTag.HandleID;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private AudioTag GetSpeechTag(Entity<Pres> entity, WwiseShortID tagKey)
     {
-      if (!entity.TryGetAttribute<SpeechViewController>(AttributeHandle.GetAttributeHandleWithIdentifier(Pres.SpeechComponent.ID), out SpeechViewController speechViewController))
+      if (!entity.TryGetComponent(out SpeechViewComponent speechViewController))
       {
         throw new Exception(entity.Name.ToString() + " SpeechViewController not found.");
       }

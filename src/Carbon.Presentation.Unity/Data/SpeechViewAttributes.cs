@@ -5,7 +5,6 @@ using Carbon.Simulation;
 using System.Runtime.CompilerServices;
 using Carbon.Simulation.Data;
 using Carbon.Core.Numerics.Q64;
-using Carbon.Core.Tables;
 
 namespace Carbon.Presentation.Unity.Data
 {

@@ -45,6 +45,8 @@ namespace Carbon.Attributes
     {
         private readonly Guid mID = Guid.NewGuid();
 
+        public string Name { get; set; }
+
         public Guid GetID() { return mID; }
     }
 
@@ -70,6 +72,10 @@ namespace Carbon.Attributes
     public sealed class Reference<T> where T : class
     {
         private readonly T mValue;
+
+        public Reference()
+        {
+        }
 
         public Reference(Locator<T> locator)
         {

@@ -10,6 +10,7 @@ namespace Carbon.Audio
         State,
         Rtpc,
         EVENTS = Event,
+        GameEvent = Event,
         RTPC = Rtpc
     }
 

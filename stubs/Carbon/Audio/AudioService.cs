@@ -2,8 +2,9 @@
 // that records what the presentation asks of it. It makes an audio object per entity (a component that the
 // presentation registers under the entity's transform); posting an event on an object starts a playing id on it,
 // which stays until it is stopped; the callback handed in with a post hears that it was requested and started, and
-// that it ended or was released. An object keeps the RTPC values, switches and sound banks set on it. Ids are the
-// 32-bit FNV-1 hashes of the lower-cased names, as Wwise's short ids are.
+// that it ended or was released. An object keeps the RTPC values, switches and sound banks set on it. A speaker's
+// speech line (its request's criteria) stays until it is cancelled or replaced; a speech object keeps the speech tag
+// set on it. Ids are the 32-bit FNV-1 hashes of the lower-cased names, as Wwise's short ids are.
 using System;
 using System.Collections.Generic;
 using Carbon.Core.Entities;
@@ -22,6 +23,8 @@ namespace Carbon.Audio
 
         public static WwiseShortID Null { get { return default; } }
         public static WwiseShortID Invalid { get { return default; } }
+
+        public static WwiseShortID Create(string name) { return HashString(name); }
 
         public static WwiseShortID HashString(string name)
         {
@@ -47,6 +50,18 @@ namespace Carbon.Audio
     // Tags of audio events and objects.
     public class AudioTagCollection : List<WwiseShortID>
     {
+        public static AudioTagCollection Create(params WwiseShortID[] tags)
+        {
+            var collection = new AudioTagCollection();
+            collection.AddRange(tags);
+            return collection;
+        }
+    }
+
+    // The tag of an audio event, by its name.
+    public static class WwiseEventTag
+    {
+        public static WwiseShortID Create(string name) { return WwiseShortID.HashString(name); }
     }
 
     public readonly struct AudioTag
@@ -57,6 +72,28 @@ namespace Carbon.Audio
         {
             ID = id;
         }
+
+        public WwiseShortID HandleID { get { return ID; } }
+        public WwiseShortID Value { get { return ID; } }
+    }
+
+    // A tag's value as a context holds it.
+    public readonly struct AudioTagValue
+    {
+        public readonly WwiseShortID ID;
+
+        public AudioTagValue(WwiseShortID id)
+        {
+            ID = id;
+        }
+    }
+
+    // The tags the sound banks define, by value.
+    public sealed class AudioTagDatabase
+    {
+        public static AudioTagDatabase Instance { get; } = new AudioTagDatabase();
+
+        public AudioTag Retrieve(AudioTagValue value) { return new AudioTag(value.ID); }
     }
 
     // The state of the sound banks' switches.
@@ -132,7 +169,7 @@ namespace Carbon.Audio.Unity
         bool IsVisible { get; set; }
         AudioSwitchContainer SwitchContainer { get; }
         WwiseShortID SwitchValue { get; }
-        IEnumerable<WwiseShortID> PlayingIDs { get; }
+        WwiseShortID[] PlayingIDs { get; }
         AudioObjectAttributes Attributes { get; }
         string FriendlyName { get; set; }
         string Profile { get; set; }
@@ -152,7 +189,7 @@ namespace Carbon.Audio.Unity
         public bool IsVisible { get; set; }
         public AudioSwitchContainer SwitchContainer { get; } = new AudioSwitchContainer();
         public WwiseShortID SwitchValue { get; private set; }
-        public IEnumerable<WwiseShortID> PlayingIDs { get { return new List<WwiseShortID>(mPlayingEvents.Keys); } }
+        public WwiseShortID[] PlayingIDs { get { return new List<WwiseShortID>(mPlayingEvents.Keys).ToArray(); } }
         public AudioObjectAttributes Attributes { get; } = new AudioObjectAttributes();
         public string FriendlyName { get; set; }
         public string Profile { get; set; }
@@ -220,12 +257,69 @@ namespace Carbon.Audio.Unity
         void ReleaseAudioHandle(IAudioEventCallback callback, IAudioObject audioObject);
         void SubscribeToSoundBank(WwiseShortID soundBank, IAudioObject audioObject);
         AudioInfoGetterBuilder CreateInfoGetter();
+        SpeechService.SpeechRequestResult RequestSpeech(SpeechService.SpeechRequestCriteriaBase criteria, EntityHandle speaker, SpeechService speechService);
+        void CancelSpeech(EntityHandle speaker);
+    }
+
+    // Picks the lines speakers speak; a speaker speaking a line performs its stimulus response.
+    public sealed class SpeechService
+    {
+        internal readonly HashSet<EntityHandle> mSpeakers = new HashSet<EntityHandle>();
+
+        public abstract class SpeechRequestCriteriaBase
+        {
+            protected SpeechRequestCriteriaBase(AudioTagCollection eventTags)
+            {
+                EventTags = eventTags;
+            }
+
+            public AudioTagCollection EventTags { get; }
+            public IAudioEventCallback Callback { get; set; }
+        }
+
+        // A line chosen by its event's tags and the speech file's.
+        public sealed class SpeechRequestCriteria : SpeechRequestCriteriaBase
+        {
+            public SpeechRequestCriteria(AudioTagCollection eventTags, AudioTagCollection fileTags) : base(eventTags)
+            {
+                FileTags = fileTags;
+            }
+
+            public AudioTagCollection FileTags { get; }
+        }
+
+        // A line given by its speech file.
+        public sealed class SpeechFildIDRequestCriteria : SpeechRequestCriteriaBase
+        {
+            public SpeechFildIDRequestCriteria(AudioTagCollection eventTags, WwiseShortID fileID) : base(eventTags)
+            {
+                FileID = fileID;
+            }
+
+            public WwiseShortID FileID { get; }
+        }
+
+        public readonly struct SpeechRequestResult
+        {
+            public SpeechRequestResult(bool success)
+            {
+                Success = success;
+            }
+
+            public bool Success { get; }
+        }
+
+        public bool IsEntityPerformingStimulusResponse(EntityHandle entity)
+        {
+            return mSpeakers.Contains(entity);
+        }
     }
 
     public sealed class AudioService : IAudioService
     {
         private readonly Dictionary<EntityHandle, AudioObject> mEntityObjects = new Dictionary<EntityHandle, AudioObject>();
         private readonly AudioObject mOneShotObject;
+        private readonly Dictionary<EntityHandle, SpeechService> mSpeechServices = new Dictionary<EntityHandle, SpeechService>();
         private uint mNextPlayingID = 1;
 
         public AudioService()
@@ -331,6 +425,28 @@ namespace Carbon.Audio.Unity
 
         public AudioInfoGetterBuilder CreateInfoGetter() { return new AudioInfoGetterBuilder(this); }
 
+        // The line each speaker speaks, until it is cancelled.
+        public Dictionary<EntityHandle, SpeechService.SpeechRequestCriteriaBase> Speech { get; } = new Dictionary<EntityHandle, SpeechService.SpeechRequestCriteriaBase>();
+
+        // No entity, no line.
+        public SpeechService.SpeechRequestResult RequestSpeech(SpeechService.SpeechRequestCriteriaBase criteria, EntityHandle speaker, SpeechService speechService)
+        {
+            if (speaker.IsNull)
+                return new SpeechService.SpeechRequestResult(false);
+            CancelSpeech(speaker);
+            Speech[speaker] = criteria;
+            mSpeechServices[speaker] = speechService;
+            speechService.mSpeakers.Add(speaker);
+            return new SpeechService.SpeechRequestResult(true);
+        }
+
+        public void CancelSpeech(EntityHandle speaker)
+        {
+            if (mSpeechServices.Remove(speaker, out var speechService))
+                speechService.mSpeakers.Remove(speaker);
+            Speech.Remove(speaker);
+        }
+
         internal void GetCategoryInfo(WwiseShortID categoryID, out AudioEventCategoryInfo info)
         {
             var objects = new List<IAudioObject>();
@@ -428,5 +544,20 @@ namespace Carbon.Audio.Unity
     // The audio layer's map of audio tags to the RTPCs they drive.
     public sealed class TagMapAttributes : Carbon.Attributes.ObjectBase
     {
+    }
+}
+
+namespace Carbon.Audio.Unity.Data
+{
+    // A speaker's voice in the scene: it keeps the speech tag set on it. Its lines play through the audio service, so it
+    // has no playing ids of its own and nothing of its own to stop.
+    public sealed class SpeechObject : MonoBehaviour
+    {
+        public WwiseShortID SpeechTag { get; private set; }
+        public WwiseShortID[] PlayingIDs { get; } = new WwiseShortID[0];
+
+        public void SetSpeechTag(WwiseShortID tag) { SpeechTag = tag; }
+
+        public void StopSpeech() { }
     }
 }

@@ -48,6 +48,14 @@ namespace Carbon.Core
         public string Description { get; set; }
     }
 
+    // How a set of values is checked against another: none, any or all of them.
+    public enum EqualityCheckType
+    {
+        None,
+        Any,
+        All
+    }
+
     // The editor shows an enum property less the values named.
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public sealed class RestrictedEnumViewAttribute : Attribute

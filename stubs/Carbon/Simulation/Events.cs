@@ -237,4 +237,62 @@ namespace Carbon.Simulation
     public sealed class InventoryTransactionHandlingModeChangedEvent : SynchronousEvent<InventoryTransactionHandlingModeChangedEvent>
     {
     }
+
+    // The simulation's speech: a speaker speaks an event's line in an audio space, stops, takes a speech tag, or
+    // speaks a speech file.
+    public sealed class TriggerSpeechActionEvent : SynchronousEvent<TriggerSpeechActionEvent>
+    {
+        public Entity<Sim> Speaker { get; private set; }
+        public Entity<Sim> AudioSpace { get; private set; }
+        public string EventTag { get; private set; }
+
+        public static TriggerSpeechActionEvent GetEvent(Entity<Sim> speaker, Entity<Sim> audioSpace, string eventTag)
+        {
+            var ev = GetEvent();
+            ev.Speaker = speaker;
+            ev.AudioSpace = audioSpace;
+            ev.EventTag = eventTag;
+            return ev;
+        }
+    }
+
+    public sealed class CancelSpeechEvent : SynchronousEvent<CancelSpeechEvent>
+    {
+        public Entity<Sim> Speaker { get; private set; }
+
+        public static CancelSpeechEvent GetEvent(Entity<Sim> speaker)
+        {
+            var ev = GetEvent();
+            ev.Speaker = speaker;
+            return ev;
+        }
+    }
+
+    public sealed class SetSpeechTagEvent : SynchronousEvent<SetSpeechTagEvent>
+    {
+        public Entity<Sim> Speaker { get; private set; }
+        public string AudioSwitchGroup { get; private set; }
+
+        public static SetSpeechTagEvent GetEvent(Entity<Sim> speaker, string audioSwitchGroup)
+        {
+            var ev = GetEvent();
+            ev.Speaker = speaker;
+            ev.AudioSwitchGroup = audioSwitchGroup;
+            return ev;
+        }
+    }
+
+    public sealed class TriggerSpeechFileIDEvent : SynchronousEvent<TriggerSpeechFileIDEvent>
+    {
+        public Entity<Sim> Speaker { get; private set; }
+        public Carbon.Audio.WwiseShortID FileID { get; private set; }
+
+        public static TriggerSpeechFileIDEvent GetEvent(Entity<Sim> speaker, Carbon.Audio.WwiseShortID fileID)
+        {
+            var ev = GetEvent();
+            ev.Speaker = speaker;
+            ev.FileID = fileID;
+            return ev;
+        }
+    }
 }

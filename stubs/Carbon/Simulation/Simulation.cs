@@ -95,6 +95,20 @@ namespace Carbon.Simulation
             return Entity.TryGetReadableAttribute(handle, out value);
         }
 
+        public bool UseTargetEntity { get { return HasValue && !Entity.IsNull; } }
+        public Entity<T> TargetEntity { get { return Entity; } }
+        public Carbon.Core.Numerics.Q64.Vector3 TargetPosition { get { return Position; } }
+
+        // The engine lets null stand for the none target.
+        public sealed class NullTarget
+        {
+            private NullTarget()
+            {
+            }
+        }
+
+        public static implicit operator Target<T>(NullTarget nullTarget) { return None; }
+
         public static implicit operator Target<T>(Vector3 position) { return Create(position, Quaternion.identity); }
 
         public static implicit operator Target<T>(Target target)

@@ -31,6 +31,10 @@ namespace Carbon.Presentation.Unity
         /// Max number of control sources we expect to be on entities at any given time.
         /// </summary>
         private const int kExpectedMaxControlSources = 8;
+        /// <summary>
+        /// How far (in metres) a speaker's speech is heard.
+        /// </summary>
+        private const float kSpeechAudibleDistance = 30f;
 
         private AudioTagCollection mControlSourceQuery = new AudioTagCollection
         {
@@ -123,7 +127,7 @@ namespace Carbon.Presentation.Unity
         /// <param name="eventID"></param>
         /// <param name="handle"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void TryRequestSFX(Entity<Pres> entity, WwiseShortID eventID, AudioEventHandle handle)
+        public void TryRequestSFX(Entity<Pres> entity, WwiseShortID eventID, AudioEventHandle handle = null)
         {
             if (CanTrySFXEventOnEntity(entity, eventID) == false)
             {
@@ -480,12 +484,35 @@ namespace Carbon.Presentation.Unity
         }
 
         /// <summary>
-        /// No faction of this game is a victim faction, whose members' audio is not their own.
+        /// A victim faction (marked by its VictimComponent) is one whose members' audio is not their own.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static FactionQuery GetIsInVictimFaction(Entity<Pres> entity, Entity<Pres> faction)
         {
-            return new FactionQuery { Success = false };
+            return new FactionQuery { Success = faction.HasComponent<VictimComponent>() };
+        }
+
+        public struct SpeechQuery
+        {
+            public bool Success;
+            public float VictimScore;
+        }
+
+        /// <summary>
+        /// A speaker's speech is audible to a listener within kSpeechAudibleDistance of it, if the speaker has a voice (an
+        /// audio view); the closer, the more the listener is its victim: the score runs from 1 at the speaker to 0 at the
+        /// edge.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static SpeechQuery GetIsSpeechAudible(Entity<Pres> listener, Entity<Pres> speaker, out SpeechQuery victimResult)
+        {
+            var distance = Vector3.Distance(listener.GetPosition(), speaker.GetPosition());
+            victimResult = new SpeechQuery
+            {
+                Success = speaker.HasComponent<AudioViewComponent>() && distance <= kSpeechAudibleDistance,
+                VictimScore = 1f - distance / kSpeechAudibleDistance
+            };
+            return victimResult;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using Carbon.Audio;
 using Carbon.Audio.Unity;
 using Carbon.Audio.Unity.Data;
 using Carbon.Presentation.Unity.Data;
@@ -29,8 +30,18 @@ namespace Carbon.Presentation.Unity
         {
             var instance = Reserve();
             instance.ViewAttributes = attributes;
+            instance.SpeechObject = new GameObject(nameof(SpeechObject)).AddComponent<SpeechObject>();
 
             return instance;
+        }
+
+        /// <summary>
+        /// The speaker's speech tag: the one the simulation set on its speech object; none set, the key's own tag.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public AudioTag GetSpeechTag(WwiseShortID tagKey)
+        {
+            return new AudioTag(SpeechObject.SpeechTag != WwiseShortID.Null ? SpeechObject.SpeechTag : tagKey);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,7 +7,6 @@ using Carbon.Audio.Unity.StimulusResponse;
 using Carbon.Core;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
-using Carbon.Core.Optimization;
 using Carbon.Core.Services;
 using Carbon.Presentation.Unity.Data;
 using Carbon.Simulation;
@@ -103,11 +102,11 @@ namespace Carbon.Presentation.Unity
                                 if (isVictimFaction && 
                                     victimResult.VictimScore > speechVictimThreshold)
                                 {
-                                    ReceiverInterruptEvent.GetEvent(presEntity, stimulusResponseRequestTokenAttachment);
+                                    mPresEventSystem.PostEvent(ReceiverInterruptEvent.GetEvent(presEntity, stimulusResponseRequestTokenAttachment));
                                 }
                                 else
                                 {
-                                    ReceiverReactEvent.GetEvent(presEntity, stimulusResponseRequestTokenAttachment);
+                                    mPresEventSystem.PostEvent(ReceiverReactEvent.GetEvent(presEntity, stimulusResponseRequestTokenAttachment));
                                 }
                             }
                         }
@@ -237,7 +236,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnSpeechFileIDRequestEvent(SpeechFileIDRequestEvent ev)
         {
-            RequestSpeechByFileID(ev.Tags, ev.FileID, ev.Speaker, ev.Callback);
+            RequestSpeechByFileID(ev.EventTags, ev.FileID, ev.Speaker);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,5 +1,6 @@
 // Stand-in for the Carbon engine's Collection<T> (Carbon.Core.Collections): a growable array list, walked by an
 // enumerator that knows the count or by an iterator.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -27,6 +28,19 @@ namespace Carbon.Core.Collections
         public int Capacity
         {
             get { return mItems.Capacity; }
+            set { mItems.Capacity = Math.Max(value, mItems.Count); }
+        }
+
+        public int Length
+        {
+            get { return mItems.Count; }
+        }
+
+        // The target holds this collection's items, in order, and no others.
+        public void CopyTo(Collection<T> target)
+        {
+            target.mItems.Clear();
+            target.mItems.AddRange(mItems);
         }
 
         public void SetCapacityMinimum(int capacity)

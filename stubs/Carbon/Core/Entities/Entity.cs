@@ -145,6 +145,13 @@ namespace Carbon.Core.Entities
 
         public void AttachComponent<C>(C component) { AddComponent(component); }
 
+        // An attachment is a component the entity holds for others to find.
+        public A SetOrUpdateAttachment<A>(A attachment)
+        {
+            AddComponent(attachment);
+            return attachment;
+        }
+
         // Runs when the entity is destroyed, before its components are released.
         public event Action OnDestroyed
         {
@@ -239,6 +246,8 @@ namespace Carbon.Core.Entities
 
         // Entities of this stand-in have no child entities.
         public Collections.Collection<Entity<T>> Children { get { return new Collections.Collection<Entity<T>>(); } }
+
+        public string name { get { return Name; } }
 
         public string Name
         {

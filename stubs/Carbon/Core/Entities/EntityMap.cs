@@ -1,6 +1,6 @@
 // Stand-in for the Carbon engine's EntityMap (Carbon.Core.Entities): maps each simulation entity to the presentation
 // entity that shows it, by entity or by the simulation entity's id. It also holds the simulation's singletons
-// (the player manager...) for those that ask for them, and counts the systems registered as its users.
+// (the player manager...) for those that ask for them, names the local player's entity, and counts the systems registered as its users.
 using System;
 using System.Collections.Generic;
 
@@ -38,6 +38,15 @@ namespace Carbon.Core.Entities
         }
 
         public Entity<TPres> Map(Entity<TSim> simEntity) { return Get(simEntity.ID); }
+        public Entity<TPres> MapSimToPresentation(Entity<TSim> simEntity) { return Get(simEntity.ID); }
+
+        // The local player's presentation entity, which the simulation (the host here) names.
+        public sealed class PlayerEntityMap
+        {
+            public Entity<TPres> PlayerEntity { get; set; }
+        }
+
+        public PlayerEntityMap PlayerMap { get; } = new PlayerEntityMap();
         public Entity<TPres> GetEntityFromID(EntityId simEntityId) { return Get(simEntityId); }
         public Entity<TPres> GetPresEntity(Entity<TSim> simEntity) { return Get(simEntity.ID); }
         public C GetEntityComponent<C>(Entity<TPres> presEntity) { return presEntity.GetComponent<C>(); }

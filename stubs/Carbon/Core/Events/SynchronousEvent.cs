@@ -44,6 +44,11 @@ namespace Carbon.Core.Events
             return GetEvent();
         }
 
+        protected static T Get()
+        {
+            return GetEvent();
+        }
+
         protected static E Get<E>() where E : SynchronousEvent<E>
         {
             return SynchronousEvent<E>.GetEvent();

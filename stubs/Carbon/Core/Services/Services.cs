@@ -1,6 +1,6 @@
 // Stand-in for the Carbon engine's service framework (Carbon.Core.Services): services declare what they use
 // with IUse<T>; the container binds each to every registered service assignable to T, sets up the ISetUp
-// services, and undoes both in reverse order, then disposes them. The update registry ticks the IUpdate services each frame.
+// services (a dependent subsystem's parts are added to it through a service context), and undoes both in reverse order, then disposes them. The update registry ticks the IUpdate services each frame.
 using System;
 using System.Collections.Generic;
 
@@ -47,6 +47,30 @@ namespace Carbon.Core.Services
         {
             foreach (var update in mUpdates.ToArray())
                 update.Update();
+        }
+    }
+
+    // A part with parts of its own that use services: it adds them to the context, which binds them with it.
+    public interface IDependentSubsystem
+    {
+        void AddSubsystemDependents(ServiceContext context);
+    }
+
+    public sealed class ServiceContext
+    {
+        private readonly ServiceContainer mContainer;
+
+        public ServiceContext(ServiceContainer container)
+        {
+            mContainer = container;
+        }
+
+        public void AddSubsystemDependent(object dependent)
+        {
+            if (dependent == null)
+                return;
+            mContainer.Add(dependent);
+            (dependent as IDependentSubsystem)?.AddSubsystemDependents(this);
         }
     }
 

@@ -118,6 +118,15 @@ namespace Carbon.Core.Unity
         public Transform Transform { get; set; }
     }
 
+    public static class ScreenHelper
+    {
+        // A point a camera's view-projection matrix gives is on screen within the unit square.
+        public static bool IsOnScreen(Vector3 viewportPoint)
+        {
+            return Mathf.Abs(viewportPoint.x) <= 1f && Mathf.Abs(viewportPoint.y) <= 1f;
+        }
+    }
+
     public static class UnityTransformExtensions
     {
         public static void GetTranslation(this Matrix4x4 matrix, out Vector3 translation)
@@ -149,6 +158,12 @@ namespace Carbon.Core.Unity
 
     public static class UnityVectorHelper
     {
+        // A simulation position in the presentation's world.
+        public static Vector3 SimVector3ToPresVector3(this Carbon.Core.Numerics.Q64.Vector3 position)
+        {
+            return position.ToVector3();
+        }
+
         // The ground position (x, z) of a presentation position.
         public static Carbon.Core.Numerics.Q64.Vector2 PresVector3ToSimVector2(Vector3 position)
         {

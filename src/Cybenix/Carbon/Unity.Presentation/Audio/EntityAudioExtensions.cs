@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Carbon.Presentation.Unity
 {
     /// <summary>
-    /// What the audio reads of a presentation entity: its audio object, the transform that presents it, and the faction
-    /// that owns it (which the simulation gives it as an attribute; none: the null entity).
+    /// What the audio reads of a presentation entity: its audio object, the transform that presents it, the faction that
+    /// owns it and the character that speaks for it (which the simulation gives it as attributes; none: the null entity).
     /// </summary>
     public static class EntityAudioExtensions
     {
@@ -27,6 +27,18 @@ namespace Carbon.Presentation.Unity
         public static Entity<Pres> GetOwningFaction(this Entity<Pres> entity)
         {
             return entity.GetReadableAttribute(PresAttributes.OwningFaction);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Entity<Pres> GetPlayerCharacter(this Entity<Pres> entity)
+        {
+            return entity.GetReadableAttribute(PresAttributes.PlayerCharacter);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Entity<Pres> GetFocusedCharacterEntity(this Entity<Pres> entity)
+        {
+            return entity.GetReadableAttribute(PresAttributes.PlayerCharacter);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

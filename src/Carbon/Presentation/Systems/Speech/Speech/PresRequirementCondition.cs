@@ -1,5 +1,4 @@
 using Carbon.Audio.Unity.StimulusResponse;
-using Carbon.Core.Diagnostics;
 using Carbon.Core.Services;
 using Carbon.Simulation;
 using System.Runtime.CompilerServices;

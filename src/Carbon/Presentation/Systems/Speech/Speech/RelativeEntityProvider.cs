@@ -22,6 +22,13 @@ namespace Carbon.Presentation.Speech
 		private readonly ContextSlot mContextSlot;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
+		public RelativeEntityProvider(ContextSlot slot, RelationType relationType)
+		{
+			mContextSlot = slot;
+			mRelationType = relationType;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Entity<Pres> Get(Stimulus stimulus)
 		{
 			return default(Entity<Pres>);

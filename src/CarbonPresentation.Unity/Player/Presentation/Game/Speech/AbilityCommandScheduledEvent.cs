@@ -11,7 +11,7 @@ namespace Game.Presentation
     {
         public AbilityAttributes Attributes { get; private set; }
         public Target<Pres> AbilityTarget { get; private set; }
-        public readonly Collection<Entity<Pres>> Casters;
+        public readonly Collection<Entity<Pres>> Casters = new Collection<Entity<Pres>>();
 
         public static AbilityCommandScheduledEvent GetEvent( AbilityAttributes abilityAttributes,
                                                                  Target<Pres> target, Collection<Entity<Pres>> casters )

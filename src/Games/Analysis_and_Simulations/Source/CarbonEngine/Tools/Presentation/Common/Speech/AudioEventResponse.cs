@@ -68,7 +68,7 @@ namespace Carbon.Presentation.Speech
 
                 context.Add(providedEntity);
 
-                return providedEntity.IsValid() ? ConditionHelpers.EvaluateConditions(Conditions, stim) : 0;
+                return providedEntity.IsValid ? ConditionHelpers.EvaluateConditions(Conditions, stim) : 0;
             }
             finally
             {
