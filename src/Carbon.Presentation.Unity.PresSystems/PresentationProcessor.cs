@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
 using Carbon.Core.Services;
@@ -12,9 +13,32 @@ namespace Carbon.Presentation.Unity
     {
         protected EntitySystem<Pres> mEntitySystem;
 
+        private readonly List<object> mOwnedServices = new List<object>();
+
         protected EntitySystem<Pres> EntitySystem
         {
             get { return mEntitySystem; }
+        }
+
+        /// <summary>
+        /// The services the processor took from the service world when set up; it holds them while it lives.
+        /// </summary>
+        protected IReadOnlyList<object> OwnedServices
+        {
+            get { return mOwnedServices; }
+        }
+
+        /// <summary>
+        /// The services of the world the processor runs in.
+        /// </summary>
+        protected static ServiceContainer Services
+        {
+            get { return ServiceWorld.Current; }
+        }
+
+        protected void Own(object service)
+        {
+            mOwnedServices.Add(service);
         }
 
         public virtual void AttachHandlers(IEventReceiver simToPresEventSystem, IEventReceiver presEventSystem)

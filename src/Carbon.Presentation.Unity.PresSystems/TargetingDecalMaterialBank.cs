@@ -16,7 +16,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Material GetTargetingDecalMaterialForShape(ShapeMaterialController materialController)
         {
-            return Get(materialController.DecalShaderName);
+            return Get(materialController.ShaderName);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

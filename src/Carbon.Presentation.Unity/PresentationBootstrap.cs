@@ -103,7 +103,9 @@ namespace Carbon.Presentation.Unity
             ClientPres.RoutedInputService = mServices.Add(new LocalCommanderService());
             var sightService = mServices.Add(new SightService());
             mServices.Add(new ResolutionSettings());
-            mServices.Add(new SimController(SimToPresEventSystem));
+            var simController = mServices.Add(new SimController(SimToPresEventSystem));
+            var gridMapViewService = mServices.Add(new GridMapViewService());
+            mServices.Add(new SimToPresGlobalIDFactory());
             mServices.Add(new CarbonRaycaster(m_CameraServiceSettings.CinemachineBrain.OutputCamera) { CameraRaycastPlane = 1 << Layers.kTerrainLayer });
             mServices.Add(new CarbonProfilerLoggerService());
 
@@ -120,6 +122,10 @@ namespace Carbon.Presentation.Unity
             mControlSourceDebugView = mServices.Add(new DebugAudioParamaterControlSourceService());
             DebuggerHost.Register(new DebuggerEntry(mControlSourceDebugView));
             mServices.Add(new CameraVisualizer());
+            var shapeMaterialControllers = mServices.Add(new ShapeMaterialControllers());
+            var decalMaterialBank = mServices.Add(new TargetingDecalMaterialBank());
+            decalMaterialBank.AddMaterials(shapeMaterialControllers.RequiredShaders());
+            decalMaterialBank.AddMaterials(new[] { Shaders.PlayerTargetedAbilityRange, Shaders.NullAbilityTargeting, Shaders.PlacementFeedback });
 
             mProcessors.Add(new ModelViewProcessor(EntityMap));
             mProcessors.Add(new LODProcessor(EntityMap, PresEventSystem, commandScheduler, m_LODGroupController));
@@ -131,6 +137,8 @@ namespace Carbon.Presentation.Unity
             mProcessors.Add(new ProjectileViewProcessor(EntityMap));
             mProcessors.Add(new InteractableViewProcessor());
             mProcessors.Add(new SpeechViewProcessor());
+            mProcessors.Add(new AbilityViewCollectionProcessor(PresEventSystem, simController, EntityMap));
+            mProcessors.Add(new ProductionViewProcessor(EntityMap, commandScheduler, PresEventSystem));
             foreach (var processor in mProcessors)
             {
                 mServices.Add(processor);
@@ -139,6 +147,7 @@ namespace Carbon.Presentation.Unity
             var poolManager = new PoolManager();
             ModelView.InitializePooledComponentID(EntitySystem, poolManager);
             FXHostPayload.InitializePool(poolManager);
+            AbilityViewCollectionComponent.InitializePooledComponentID(EntitySystem, poolManager);
             EntitySystem.RegisterInitializer(AttributeTypes.ModelView, ModelViewInitializer.CreateInitializer(spawnPoolManager, bundleManager, PresEventSystem));
             EntitySystem.RegisterInitializer(AttributeTypes.AbilityPowerNetworkProvider, PowerGridProviderViewInitializer.CreateInitializer(bundleManager));
             EntitySystem.RegisterInitializer<SightViewAttributes>(SightViewInitializer.CreateInitializer(spawnPoolManager, bundleManager, PresEventSystem, m_SightViewEasingAttributes));
@@ -151,8 +160,10 @@ namespace Carbon.Presentation.Unity
             EntitySystem.RegisterInitializer<InteractionViewAttributes>(InteractableViewInitializer.CreateInitializer(PresEventSystem));
             EntitySystem.RegisterInitializer<SelectableViewAttributes>(SelectableViewInitializer.CreateInitializer(PresEventSystem));
             EntitySystem.RegisterInitializer<SpeechViewAttributes>(SpeechViewInitializer.Initializer);
+            EntitySystem.RegisterInitializer<AbilityCollectionAttributes>(AbilityViewCollectionInitializer.Initializer);
 
             mServices.BindAll();
+            AbilityPresHelpers.Init(gridMapViewService, mServices.Get<RequirementValidator<Pres>>());
 
             foreach (var processor in mProcessors)
             {
@@ -190,7 +201,9 @@ namespace Carbon.Presentation.Unity
             DebuggerHost.Unregister(new DebuggerEntry(mProfilerLoggerView));
             DebuggerHost.Unregister(new DebuggerEntry(mControlSourceDebugView));
             mServices.UnbindAll();
+            AbilityPresHelpers.Shutdown();
             ModelView.ShutdownPooledComponentID();
+            AbilityViewCollectionComponent.ShutdownPooledComponentID();
             FXHostPayload.ShutdownPool();
             PresPool.Current = null;
         }

@@ -16,6 +16,8 @@ namespace LitJson
             All
         }
 
+        public const Type IncludeNone = Type.All;
+
         public JsonIgnore(Behavior behavior)
         {
         }

@@ -63,6 +63,14 @@ namespace UnityEngine
                 mProperties[property.Key] = property.Value;
         }
 
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+            name = shader.name;
+        }
+
+        public Shader shader { get; set; }
+
         public Material(string name, params string[] propertyNames)
         {
             this.name = name;

@@ -140,5 +140,16 @@ namespace UnityEngine.Assertions
             if (value == null)
                 throw new InvalidOperationException(message);
         }
+
+        public static void IsTrue(bool condition, string message)
+        {
+            if (!condition)
+                throw new InvalidOperationException(message);
+        }
+
+        public static void IsFalse(bool condition, string message)
+        {
+            IsTrue(!condition, message);
+        }
     }
 }

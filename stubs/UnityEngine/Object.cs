@@ -97,9 +97,10 @@ namespace UnityEngine
             return clone;
         }
 
-        private static GameObject Clone(GameObject original, Transform parent)
+        // The copy is named as Unity names it: its root gets "(Clone)", its children keep their names.
+        private static GameObject Clone(GameObject original, Transform parent, bool isRoot = true)
         {
-            var clone = new GameObject(original.name + "(Clone)");
+            var clone = new GameObject(isRoot ? original.name + "(Clone)" : original.name);
             clone.SetActive(false);
             clone.layer = original.layer;
             clone.transform.SetParent(parent, false);
@@ -122,7 +123,7 @@ namespace UnityEngine
                     ((Behaviour)copy).enabled = behaviour.enabled;
             }
             for (var i = 0; i < original.transform.childCount; ++i)
-                Clone(original.transform.GetChild(i).gameObject, clone.transform);
+                Clone(original.transform.GetChild(i).gameObject, clone.transform, false);
             clone.SetActive(original.activeSelf);
             return clone;
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop, which the host drives: each frame advances Time, runs every active
+// Stand-in for Unity's player loop, which the host drives: each frame advances Time, runs the invokes due, every active
 // MonoBehaviour (Awake, OnEnable, Start, Update, then LateUpdate), updates the canvases, renders the enabled cameras, runs the OnGUI pass
 // and ends the input frame; Shutdown destroys the scene, which runs OnDisable and OnDestroy, and resets the devices.
 using System.Collections.Generic;
@@ -8,6 +8,13 @@ namespace UnityEngine
     public static class PlayerLoop
     {
         private static readonly List<GameObject> sObjects = new List<GameObject>();
+        private static readonly List<KeyValuePair<float, System.Action>> sInvokes = new List<KeyValuePair<float, System.Action>>();
+
+        // A call due at a time of the game (a behaviour's Invoke): it runs when a frame reaches it.
+        public static void Schedule(System.Action call, float time)
+        {
+            sInvokes.Add(new KeyValuePair<float, System.Action>(time, call));
+        }
 
         public static IEnumerable<GameObject> RootObjects
         {
@@ -31,6 +38,11 @@ namespace UnityEngine
             Time.time += deltaTime;
             Time.unscaledTime += deltaTime;
             Time.realtimeSinceStartup += deltaTime;
+            foreach (var invoke in sInvokes.FindAll(pair => pair.Key <= Time.time))
+            {
+                sInvokes.Remove(invoke);
+                invoke.Value();
+            }
             var behaviours = new List<MonoBehaviour>();
             foreach (var gameObject in sObjects.ToArray())
                 behaviours.AddRange(gameObject.GetComponents<MonoBehaviour>());
@@ -62,6 +74,7 @@ namespace UnityEngine
             foreach (var root in RootObjects)
                 Object.Destroy(root);
             sObjects.Clear();
+            sInvokes.Clear();
             Input.Reset();
             Cursor.Reset();
             Screen.Reset();

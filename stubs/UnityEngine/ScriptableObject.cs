@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ScriptableObject (an asset holding data) and Shader's property ids.
+// Stand-in for UnityEngine.ScriptableObject (an asset holding data) and Shader (found by name) and its property ids.
 namespace UnityEngine
 {
     public class ScriptableObject : Object
@@ -9,8 +9,14 @@ namespace UnityEngine
         }
     }
 
-    public static class Shader
+    // A shader, found by its name (the stand-in draws nothing, so every name finds one).
+    public class Shader : Object
     {
+        public static Shader Find(string name)
+        {
+            return new Shader { name = name };
+        }
+
         public static int PropertyToID(string name)
         {
             return Animator.StringToHash(name);

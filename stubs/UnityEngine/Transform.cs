@@ -11,6 +11,9 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
+        // Kept for what reads it; the stand-in draws nothing, so points are not scaled.
+        public Vector3 localScale { get; set; } = Vector3.one;
+
         public Transform parent
         {
             get { return mParent; }

@@ -4,6 +4,7 @@ using Carbon.Simulation;
 using Carbon.Simulation.Data;
 using Carbon.Simulation.ModelViewTypes;
 using UnityEngine;
+using UnityPlayer;
 using Xunit;
 
 namespace Carbon.Presentation.Unity.Tests
@@ -46,6 +47,22 @@ namespace Carbon.Presentation.Unity.Tests
             Delete(tank);
             Assert.False(instance.activeSelf);
             Assert.Equal(1, despawned);
+        }
+
+        [Fact]
+        public void AModelsAttachmentsSpawnFromTheModelsPoolsWhenItStarts()
+        {
+            var antenna = Scene.Prefab("Antenna");
+            var attachment = new RuntimeAttachPrefab.AttachmentPrefab { AttachmentName = "Antenna", AttachPoint = "Turret", AttachAtStart = true };
+            attachment.PrefabToAttach = new Carbon.Attributes.StreamableAssetDescriptor("Models/Antenna") { Asset = antenna };
+            mScene.TankPrefab.AddComponent<RuntimeAttachPrefab>().Attachments = new[] { attachment };
+            var tank = SpawnTank(out _);
+
+            RunFrames(2);
+            var turret = tank.GetPooledComponent<ModelView>().ModelInstance.transform.GetChild(1);
+            Assert.Equal("Turret", turret.name);
+            Assert.Equal("Antenna(Clone)", turret.GetChild(0).name);
+            Assert.True(turret.GetChild(0).gameObject.activeInHierarchy);
         }
 
         [Fact]

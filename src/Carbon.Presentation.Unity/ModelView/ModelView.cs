@@ -513,6 +513,12 @@ namespace Carbon.Presentation.Unity
             // Update Base Visual Properties.
             AnimationController = ModelInstance.GetComponentInChildren<Animator>();
 
+            // The model's attachments spawn from its pools.
+            foreach (var attachPrefab in ModelInstance.GetComponentsInChildren<RuntimeAttachPrefab>(true))
+            {
+                attachPrefab.SpawnPool = mSpawnPoolManager;
+            }
+
             // Update Visual State.
             if (OverriddenMaterial != null)
             {

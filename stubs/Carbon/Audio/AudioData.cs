@@ -17,7 +17,7 @@ namespace Carbon.Audio
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public sealed class AudioAssetTypeAttribute : Attribute
     {
-        public AudioAssetTypeAttribute(AudioAssetTypes type)
+        public AudioAssetTypeAttribute(AudioAssetTypes type = AudioAssetTypes.Event)
         {
         }
     }

@@ -1,4 +1,5 @@
-// Stand-in for the Carbon engine's assertion helpers (Carbon.Core): a failed check throws.
+// Stand-in for the Carbon engine's assertion helpers (Carbon.Core): a failed check throws; and the null test of objects
+// and entities (Carbon.Core.Entities).
 using System;
 using System.Runtime.CompilerServices;
 using Carbon.Core.Entities;
@@ -87,7 +88,10 @@ namespace Carbon.Core
                 throw new ArgumentNullException(name);
         }
     }
+}
 
+namespace Carbon.Core.Entities
+{
     public static class ObjectExtensions
     {
         // True for null, and for a Unity object that has been destroyed.
@@ -99,6 +103,13 @@ namespace Carbon.Core
         public static bool IsNull<T>(this Entity<T> entity)
         {
             return entity.IsNull;
+        }
+
+        // The GameObject's component of type T, if it has one.
+        public static bool TryGet<T>(this UnityEngine.GameObject gameObject, out T component)
+        {
+            component = gameObject.GetComponent<T>();
+            return !component.IsNull();
         }
     }
 }

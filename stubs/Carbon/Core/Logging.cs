@@ -28,6 +28,14 @@ namespace Carbon.Core.Logging
         }
     }
 
+    public static class Log
+    {
+        public static void Error(string message)
+        {
+            Logger.Error(message);
+        }
+    }
+
     public static class CarbonLogger
     {
         public static readonly HashSet<LogTag> sEnabledDebugTags = new HashSet<LogTag>();

@@ -116,11 +116,24 @@ namespace Carbon.Simulation
         public string Name { get; set; }
         public string Identifier { get { return Name; } }
         public EntityBlueprintType Type { get; set; }
+
+        // The simulation entity that stands for the blueprint's view.
+        public Core.Entities.EntityId ViewBlueprintID { get; set; }
+
+        // The blueprint's elements, as component blueprints.
+        public EntityBlueprint Components { get { return this; } }
+        public T GetComponentBlueprint<T>() where T : EntityBlueprintElement { return GetElement<T>(); }
         public SpawnReason Reason { get; set; }
 
         public IReadOnlyList<EntityBlueprintElement> Elements
         {
             get { return mElements; }
+        }
+
+        public bool TryGet<T>(out T element) where T : EntityBlueprintElement
+        {
+            element = GetElement<T>();
+            return element != null;
         }
 
         public T GetElement<T>() where T : EntityBlueprintElement

@@ -1,5 +1,6 @@
 // Stand-in for the simulation's command scheduler (Carbon.Simulation): it knows the local player's commander entity and
-// hands game-time events (the simulation's events, delivered as the frame runs them) to the handlers attached to it.
+// hands game-time events (the simulation's events, delivered as the frame runs them) to the handlers attached to it,
+// and records the commands issued to it.
 using System;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
@@ -12,6 +13,7 @@ namespace Carbon.Simulation
         EntityId CommanderEntityId { get; }
         void AttachEventHandlerToGameTime(Delegate handler);
         void DetachEventHandlerFromGameTime(Delegate handler);
+        void Issue(object command);
     }
 
     public sealed class CommandScheduler : ICommandScheduler
@@ -38,6 +40,14 @@ namespace Carbon.Simulation
         public void DetachEventHandlerFromGameTime(Delegate handler)
         {
             mGameTimeEvents.RemoveHandlers(handler);
+        }
+
+        // The commands issued to the simulation, in order.
+        public System.Collections.Generic.List<object> IssuedCommands { get; } = new System.Collections.Generic.List<object>();
+
+        public void Issue(object command)
+        {
+            IssuedCommands.Add(command);
         }
     }
 }

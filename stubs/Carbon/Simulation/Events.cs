@@ -15,14 +15,22 @@ namespace Carbon.Simulation
         public EntityId EntityId { get; private set; }
         public EntityLifetimeStage LifetimeStage { get; private set; }
         public EntityLifetimeStage CurrentStage { get { return LifetimeStage; } }
+        public EntityLifetimeStage Stage { get { return LifetimeStage; } }
         public EntityLifetimeStage NewStage { get { return LifetimeStage; } }
 
-        public static EntityLifetimeStageEvent<T> GetEvent(Entity<T> entity, EntityId entityId, EntityLifetimeStage stage)
+        // The simulation entity's id and type, and its parent's id.
+        public EntityId EntityID { get { return EntityId; } }
+        public EntityTypeID EntityType { get; private set; }
+        public EntityId ParentID { get; private set; }
+
+        public static EntityLifetimeStageEvent<T> GetEvent(Entity<T> entity, EntityId entityId, EntityLifetimeStage stage, EntityTypeID entityType = default, EntityId parentID = default)
         {
             var ev = GetEvent();
             ev.Entity = entity;
             ev.EntityId = entityId;
             ev.LifetimeStage = stage;
+            ev.EntityType = entityType;
+            ev.ParentID = parentID;
             return ev;
         }
     }
@@ -43,11 +51,13 @@ namespace Carbon.Simulation
     public sealed class EntitySuspensionStateChangedEvent<T> : SynchronousEvent<EntitySuspensionStateChangedEvent<T>>
     {
         public Entity<T> Entity { get; private set; }
+        public bool IsSuspended { get; private set; }
 
-        public static EntitySuspensionStateChangedEvent<T> GetEvent(Entity<T> entity)
+        public static EntitySuspensionStateChangedEvent<T> GetEvent(Entity<T> entity, bool isSuspended = false)
         {
             var ev = GetEvent();
             ev.Entity = entity;
+            ev.IsSuspended = isSuspended;
             return ev;
         }
     }

@@ -20,7 +20,11 @@ namespace Carbon.Simulation
         DESTROYING,
         Destroying,
         Releasing,
-        Persisting
+        Persisting,
+        Setup,
+        Opening,
+        Closing,
+        Teardown
     }
 
     public enum PlayerManagerState

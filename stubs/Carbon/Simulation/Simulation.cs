@@ -1,7 +1,7 @@
 // Stand-in for the simulation's types that the presentation reads (Carbon.Simulation): plain data the simulation
 // fills in. The simulation is not rebuilt; the sim controller stand-in records what the presentation asks of it and
 // hands out the simulation-to-presentation event system. The requirement validator checks an entity against the
-// requirements a blueprint names (none: nothing to validate).
+// requirements a blueprint names (none: nothing to validate), or an ability's (the reason of the first it fails).
 using System;
 using Carbon.Attributes;
 using Carbon.Core.Entities;
@@ -56,7 +56,8 @@ namespace Carbon.Simulation
     {
         public static Target<T> None { get { return default; } }
 
-        public Entity<T> Entity { get; private set; }
+        public Entity<T> Entity { get; set; }
+        public SelectType Type { get; set; }
         public Transform Transform { get; private set; }
         public Vector3 Position { get; private set; }
         public Quaternion Rotation { get; private set; }
@@ -78,6 +79,25 @@ namespace Carbon.Simulation
         {
             return new Target<T> { Position = position, Rotation = rotation, HasValue = true };
         }
+
+        // A point (and the map cell it lies in), or an entity at a point, of a kind, owned by an owner.
+        public Target(Position position, Core.Grid.GridCellID gridCellID = default)
+        {
+            this = Create(position.Point, Quaternion.identity);
+            GridCellID = gridCellID;
+            Type = SelectType.Position;
+        }
+
+        public Target(Position position, Entity<T> entity, SelectType type, Ownership ownership, bool fromMap = false)
+        {
+            this = Create(position.Point, Quaternion.identity);
+            Entity = entity;
+            Type = type;
+            Ownership = ownership;
+        }
+
+        public Core.Grid.GridCellID GridCellID { get; private set; }
+        public Ownership Ownership { get; private set; }
 
         public static Target<T> Create(Entity<T> entity)
         {
@@ -150,7 +170,7 @@ namespace Carbon.Simulation
         void GetSimToPresEventSystem(out IEventReceiver simToPresEventSystem);
     }
 
-    public sealed class SimController : ISimController
+    public sealed class SimController : ISimController, IFrameController
     {
         private readonly IEventReceiver mSimToPresEventSystem;
 
@@ -161,6 +181,9 @@ namespace Carbon.Simulation
 
         public SimVisibility Visibility { get; } = new SimVisibility();
         public IEventReceiver EventSystem { get { return mSimToPresEventSystem; } }
+
+        // The simulation plays a frame with each of the presentation's.
+        public Carbon.Core.Sequencing.SimFrameNumber SimFrameNumber { get { return new Carbon.Core.Sequencing.SimFrameNumber(Time.frameCount); } }
 
         public void GetSimToPresEventSystem(out IEventReceiver simToPresEventSystem)
         {
@@ -206,14 +229,40 @@ namespace Carbon.Simulation
         public float MaxHealth { get; set; }
     }
 
-    // A condition on an entity, which blueprints name.
+    // A condition on an entity, which blueprints name; unmet, it fails for its reason.
     public abstract class RequirementBase
     {
         public abstract bool IsMet<T>(Entity<T> entity);
+
+        public virtual FailureID FailureID { get { return FailureID.Blocked; } }
     }
 
     public sealed class RequirementValidator<T>
     {
+        public RequirementValidator()
+        {
+            Instance = this;
+        }
+
+        // The validator of the running world.
+        public static RequirementValidator<T> Instance { get; private set; }
+
+        // The reason of the first requirement the entity fails, or success.
+        public FailureID ValidateAttributesForEntity(Entity<T> entity, Entity<T> issuingCommander, Data.GameAttributes gameAttributes, Reference<RequirementBase>[] requirements, Core.Collections.Collection<Data.InventoryCostData> costs)
+        {
+            foreach (var requirement in requirements)
+            {
+                if (!requirement.Value.IsMet(entity))
+                    return requirement.Value.FailureID;
+            }
+            return FailureID.Success;
+        }
+
+        public FailureID ValidateActivationRequirements(Entity<T> entity, Target<T> target, Reference<RequirementBase>[] requirements)
+        {
+            return ValidateAttributesForEntity(entity, Entity<T>.Null, null, requirements, null);
+        }
+
         public struct Status
         {
             public enum Result

@@ -18,5 +18,13 @@ namespace Carbon.Presentation.Unity.Data
 
         [PropertyMetadata( true, "Presentation Data", "Presentation", "Presentation data to be triggered for the specified event ID" )]
         public PresDataContainer PresData { get; set; }
+
+        /// <summary>
+        /// Once the data is loaded: the event's id as a number.
+        /// </summary>
+        public void OnPostLoad()
+        {
+            EventIDInt = EventID.ToInt32(null);
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace Carbon.Presentation.Unity
 {
     /// <summary>
     /// Creates the interactable object of an entity: a collider on the entity layer under the entity's view, linked to
-    /// the entity by its interactable view.
+    /// the entity by its interactable view and its entity reference.
     /// </summary>
     public static class InteractableViewFactory
     {
@@ -19,6 +19,7 @@ namespace Carbon.Presentation.Unity
             gameObject.layer = Layers.kEntityLayer;
             gameObject.transform.SetParent(entity.GetComponent<PresentationEntityComponent>().Transform, false);
 
+            gameObject.AddComponent<EntityGameObjectReferenceComponent>().gameObjectEntity = entity;
             var interactableView = gameObject.AddComponent<InteractableViewComponent>();
             interactableView.Initialize(entity, attributes);
             return interactableView;

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
-using Carbon.Core.Containers;
 using Carbon.Core.Entities;
 using Carbon.Core.Pooling;
 using Carbon.Simulation;

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using Carbon.Core.Collections;
-using Carbon.Core.Containers;
 using Carbon.Core.Pooling;
 using Carbon.Simulation.Data;
 using UnityEngine.Assertions;
@@ -26,11 +25,15 @@ namespace Carbon.Presentation.Unity
 
         public int QueueSize;
 
-        public readonly Collection<ProductionItemView> ProductionSlotsViewCollection;
+        public readonly Collection<ProductionItemView> ProductionSlotsViewCollection = new Collection<ProductionItemView>();
 
-        public readonly Collection<ProductionItemView> ProductionQueueViewCollection;
+        public readonly ProductionItemViews ProductionQueueViewCollection = new ProductionItemViews();
 
         public Tag QueueTag;
+
+        public ProductionItemViews Items => ProductionQueueViewCollection;
+
+        public Tag Tag => QueueTag;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ProductionQueueView Reserve(int activeSlots, int queueSize, Tag queueTag)

@@ -1,12 +1,13 @@
 // Stand-in for the Carbon engine's Collection<T> (Carbon.Core.Collections): a growable array list, walked by an
-// enumerator that knows the count or by an iterator.
+// enumerator that knows the count or by an iterator. An item set just past its end is added. The engine's queries over
+// sequences (Carbon.Core.Unity) and its dictionary iterator come with it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace Carbon.Core.Collections
 {
-    public class Collection<T> : IEnumerable<T>
+    public class Collection<T> : ICollection<T>
     {
         private readonly List<T> mItems;
 
@@ -64,9 +65,23 @@ namespace Carbon.Core.Collections
             get { return null; }
         }
 
+        // A collection made for a short while (the stand-in has one allocator).
+        public static Collection<T> Construct(Carbon.Simulation.Allocator allocator, int capacity = 0)
+        {
+            return new Collection<T>(capacity);
+        }
+
+        // Setting the count grows the collection with default items or drops its last ones.
         public int Count
         {
             get { return mItems.Count; }
+            set
+            {
+                if (value < mItems.Count)
+                    mItems.RemoveRange(value, mItems.Count - value);
+                while (mItems.Count < value)
+                    mItems.Add(default);
+            }
         }
 
         public bool IsEmpty
@@ -77,8 +92,22 @@ namespace Carbon.Core.Collections
         public T this[int index]
         {
             get { return mItems[index]; }
-            set { mItems[index] = value; }
+            set
+            {
+                if (index == mItems.Count)
+                    mItems.Add(value);
+                else
+                    mItems[index] = value;
+            }
         }
+
+        public void Resize(int count) { Count = count; }
+
+        public bool IsReadOnly { get { return false; } }
+        public void CopyTo(T[] array, int arrayIndex) { mItems.CopyTo(array, arrayIndex); }
+
+        // Room for more items (an item may be set just past the last one).
+        public void CheckSize(int count = 1) { SetCapacityMinimum(mItems.Count + count); }
 
         public void Add(T item)
         {
@@ -141,23 +170,26 @@ namespace Carbon.Core.Collections
             return iterator = new Iterator<T>(mItems.ToArray());
         }
 
+        // Walks the items by index, as the engine's array does: an item set meanwhile is seen.
         public struct Enumerator : IEnumerator<T>
         {
-            private List<T>.Enumerator mEnumerator;
+            private readonly List<T> mItems;
+            private int mIndex;
 
             internal Enumerator(List<T> items)
             {
-                mEnumerator = items.GetEnumerator();
+                mItems = items;
+                mIndex = -1;
                 Count = items.Count;
             }
 
             public int Count { get; }
-            public T Current { get { return mEnumerator.Current; } }
+            public T Current { get { return mItems[mIndex]; } }
             object IEnumerator.Current { get { return Current; } }
 
-            public bool MoveNext() { return mEnumerator.MoveNext(); }
-            public void Reset() { }
-            public void Dispose() { mEnumerator.Dispose(); }
+            public bool MoveNext() { return ++mIndex < mItems.Count; }
+            public void Reset() { mIndex = -1; }
+            public void Dispose() { }
         }
 
         IEnumerator<T> IEnumerable<T>.GetEnumerator()
@@ -187,5 +219,49 @@ namespace Carbon.Core.Collections
 
         public void MoveNext() { ++mIndex; }
         public void Dispose() { }
+    }
+}
+
+namespace Carbon.Core.Collections.Extensions
+{
+    public static class DictionaryExtensions
+    {
+        public static IEnumerable<V> ValueIterator<K, V>(this Dictionary<K, V> dictionary)
+        {
+            return dictionary.Values;
+        }
+    }
+}
+
+namespace Carbon.Core.Unity
+{
+    // The engine's queries over sequences.
+    public static class EnumerableExtensions
+    {
+        public static IEnumerable<R> SelectNotNull<T, R>(this IEnumerable<T> items, System.Func<T, R> select) where R : class
+        {
+            foreach (var item in items)
+            {
+                var selected = select(item);
+                if (selected != null)
+                    yield return selected;
+            }
+        }
+
+        public static IEnumerable<R> SelectMany<T, R>(this IEnumerable<T> items, System.Func<T, IEnumerable<R>> select)
+        {
+            foreach (var item in items)
+            {
+                foreach (var selected in select(item))
+                    yield return selected;
+            }
+        }
+
+        public static bool NotEmpty<T>(this IEnumerable<T> items)
+        {
+            foreach (var item in items)
+                return true;
+            return false;
+        }
     }
 }

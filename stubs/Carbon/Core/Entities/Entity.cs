@@ -49,6 +49,15 @@ namespace Carbon.Core.Entities
 
         public bool IsNull { get { return System == null; } }
 
+        public static implicit operator bool(EntityHandle handle) { return !handle.IsNull; }
+
+        // The entity, as one of the world T.
+        public bool TryCast<T>(out Entity<T> entity)
+        {
+            entity = System is EntitySystem<T> ? (Entity<T>)this : Entity<T>.Null;
+            return !entity.IsNull;
+        }
+
         public int GetTeamId()
         {
             return (System as IEntityTeams)?.TeamOf(Id) ?? 0;
@@ -95,6 +104,8 @@ namespace Carbon.Core.Entities
         public static Entity<T> Null { get { return default; } }
         public static Entity<T> None { get { return default; } }
         public static Entity<T> Invalid { get { return default; } }
+        public static Entity<T> Unassigned { get { return default; } }
+        public bool IsAssigned { get { return mSystem != null; } }
 
         // The engine lets null stand for the null entity.
         public sealed class NullEntity
@@ -123,11 +134,20 @@ namespace Carbon.Core.Entities
         public EntityId GetEntityID() { return ID; }
 
         public EntityId Id { get { return ID; } }
+        public EntityId OriginalID { get { return ID; } }
         public EntityId Index { get { return ID; } }
         public bool IsNull { get { return mSystem == null; } }
         public bool IsValid { get { return mSystem != null; } }
+        public bool IsNotValid() { return !IsAlive; }
+        public static implicit operator bool(Entity<T> entity) { return entity.IsAlive; }
+        public EntityId AsID() { return ID; }
+        public int TeamID { get { return mSystem == null ? 0 : ((IEntityTeams)mSystem).TeamOf(ID); } }
+
+        // The entity's shape (a Geometry.Shape component), or a point.
+        public Geometry.Shape GetShape() { return GetComponent<Geometry.Shape>() ?? new Geometry.Shape(); }
         public bool IsAlive { get { return mSystem != null && mSystem.IsAlive(this); } }
         public bool Exists() { return IsAlive; }
+        public bool Exists(bool includePending) { return IsAlive; }
         public EntitySystem<T> System { get { return mSystem; } }
         public IEventBroadcaster EventSystem { get { return mSystem.EventBroadcaster; } }
 
@@ -144,6 +164,7 @@ namespace Carbon.Core.Entities
         }
 
         public void AttachComponent<C>(C component) { AddComponent(component); }
+        public C Attach<C>() where C : class { return Add<C>(); }
 
         // An attachment is a component the entity holds for others to find.
         public A SetOrUpdateAttachment<A>(A attachment)

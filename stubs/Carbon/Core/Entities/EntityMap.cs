@@ -39,6 +39,26 @@ namespace Carbon.Core.Entities
 
         public Entity<TPres> Map(Entity<TSim> simEntity) { return Get(simEntity.ID); }
         public Entity<TPres> MapSimToPresentation(Entity<TSim> simEntity) { return Get(simEntity.ID); }
+        public Entity<TPres> Map(EntityId simEntityId) { return Get(simEntityId); }
+
+        // The id of the simulation entity a presentation entity shows.
+        public EntityId Map(Entity<TPres> presEntity)
+        {
+            foreach (var pair in mMap)
+            {
+                if (pair.Value == presEntity)
+                    return pair.Key;
+            }
+            return EntityId.None;
+        }
+
+        // The prefab a pooled instance of a view was made from.
+        public UnityEngine.GameObject Map(UnityEngine.GameObject viewInstance)
+        {
+            return Unity.SpawnPoolManager.GetPrefabOf(viewInstance);
+        }
+        public Entity<TPres> GetPresAtID(Entity<TSim> simEntity) { return Get(simEntity.ID); }
+        public Entity<TPres> GetPresAtID(EntityId simEntityId) { return Get(simEntityId); }
 
         // The local player's presentation entity, which the simulation (the host here) names.
         public sealed class PlayerEntityMap

@@ -1,6 +1,6 @@
 // Stand-in for the Carbon engine's entity system (Carbon.Core.Entities): it creates and destroys entities. An entity
 // created from a blueprint runs, for each element of the blueprint, the initializers registered for that element's
-// type or for an attribute the element holds. Destroying an entity runs its OnDestroyed handlers, then releases its pooled components to their pools.
+// type or for an attribute the element holds (the engine's own first: an ability collection gets its component). Destroying an entity runs its OnDestroyed handlers, then releases its pooled components to their pools.
 // The simulation (the host here) gives entities their team, from which relationships follow. Every entity gets its
 // place in the scene (PresentationEntityComponent, with the transform's other views) when made.
 using System;
@@ -79,6 +79,8 @@ namespace Carbon.Core.Entities
         public EntitySystem(IEventBroadcaster eventBroadcaster = null)
         {
             EventBroadcaster = eventBroadcaster;
+            RegisterInitializer<Simulation.Data.AbilityCollectionAttributes>((entity, element, blueprint) =>
+                entity.AddComponent(new AbilityCollectionComponent<T>(((Simulation.Data.AbilityCollectionAttributes)element).Abilities)));
         }
 
         public IEventBroadcaster EventBroadcaster { get; }
@@ -96,6 +98,12 @@ namespace Carbon.Core.Entities
             }
 
             public Entity<T>[] BoundsSafeAndUnsafeArray { get; }
+
+            public void ForEach<A, B>(Action<Entity<T>, A, B> action, A first, B second)
+            {
+                foreach (var entity in BoundsSafeAndUnsafeArray)
+                    action(entity, first, second);
+            }
         }
 
         // The live entities, in order.
@@ -158,6 +166,7 @@ namespace Carbon.Core.Entities
         {
             var entity = CreateEntity();
             mEntities[entity.ID.ID].Blueprints.Add(blueprint);
+            entity.AddComponent(new BlueprintComponent { Blueprint = blueprint });
             foreach (var element in blueprint.Elements)
             {
                 foreach (var initializer in mInitializers)
@@ -225,6 +234,18 @@ namespace Carbon.Core.Entities
         }
 
         // A component that is a destroyed engine object is no longer live.
+        // The live entities that hold a component of type C.
+        public Collections.Collection<Entity<T>> GetView<C>()
+        {
+            var view = new Collections.Collection<Entity<T>>();
+            ForEachActiveEntity(entity =>
+            {
+                if (entity.HasComponent<C>())
+                    view.Add(entity);
+            });
+            return view;
+        }
+
         public bool GetComponentContainsLive<C>(Entity<T> entity) { return entity.TryGetComponent(out C component) && !(component is UnityEngine.Object engineObject && engineObject == null); }
         public C GetComponent<C>(Entity<T> entity) { return entity.GetComponent<C>(); }
 

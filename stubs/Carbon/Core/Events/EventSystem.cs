@@ -64,7 +64,17 @@ namespace Carbon.Core.Events
     {
     }
 
-    public abstract class EventSystemBase : IEventReceiver, IEventBroadcaster
+    // What broadcasts events; the event systems do.
+    public abstract class EventBroadcaster : IEventBroadcaster
+    {
+        public abstract void Broadcast<E>(E ev);
+        public abstract void PostEvent<E>(E ev);
+        public void BroadcastEvent<E>(E ev) { Broadcast(ev); }
+        public void QueueEvent<E>(E ev) { PostEvent(ev); }
+        public void Post<E>(E ev) { PostEvent(ev); }
+    }
+
+    public abstract class EventSystemBase : EventBroadcaster, IEventReceiver
     {
         private readonly Dictionary<Type, List<KeyValuePair<Delegate, Action<object>>>> mHandlers = new Dictionary<Type, List<KeyValuePair<Delegate, Action<object>>>>();
         private readonly Queue<object> mQueue = new Queue<object>();
@@ -130,12 +140,8 @@ namespace Carbon.Core.Events
         public void Add<E>(Action<E> handler) { AddHandler(handler); }
         public void Remove<E>(Action<E> handler) { RemoveHandler(handler); }
 
-        public void BroadcastEvent<E>(E ev) { Broadcast(ev); }
-        public void QueueEvent<E>(E ev) { PostEvent(ev); }
-        public void Post<E>(E ev) { PostEvent(ev); }
-
         // To the handlers of the event's type and of the types it derives from.
-        public void Broadcast<E>(E ev)
+        public override void Broadcast<E>(E ev)
         {
             for (var type = ev.GetType(); type != null && type != typeof(object); type = type.BaseType)
             {
@@ -148,7 +154,7 @@ namespace Carbon.Core.Events
             (ev as EventBase)?.Release();
         }
 
-        public void PostEvent<E>(E ev)
+        public override void PostEvent<E>(E ev)
         {
             mQueue.Enqueue(ev);
         }

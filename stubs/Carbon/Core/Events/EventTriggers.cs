@@ -1,5 +1,6 @@
 // Stand-in for the Carbon engine's event triggers (Carbon.Core.Events): data that names the event it responds to
-// (a stateful trigger, the events that start and stop it), and the collection of a blueprint's triggers.
+// (a stateful trigger, the events that start and stop it, mapped by either), and the collection of a blueprint's
+// triggers.
 using System;
 using System.Collections.Generic;
 
@@ -20,5 +21,32 @@ namespace Carbon.Core.Events
     {
         public virtual TEventID StartEventID { get; set; }
         public virtual TEventID StopEventID { get; set; }
+
+        // Once its data is loaded: the ids as numbers.
+        public int StartEventIDInt { get; private set; }
+        public int StopEventIDInt { get; private set; }
+
+        public virtual void OnPostLoad()
+        {
+            StartEventIDInt = StartEventID.ToInt32(null);
+            StopEventIDInt = StopEventID.ToInt32(null);
+        }
+    }
+
+    // Stateful triggers by the event that starts them (or stops them).
+    public sealed class StatefulEventTriggerMap<TEventID, TTrigger> : Dictionary<TEventID, List<TTrigger>>
+        where TEventID : struct, IConvertible, IComparable, IFormattable
+        where TTrigger : StatefulEventTriggerBase<TEventID>
+    {
+        public StatefulEventTriggerMap(IEnumerable<TTrigger> triggers, bool byStartEvent = true)
+        {
+            foreach (var trigger in triggers)
+            {
+                var eventID = byStartEvent ? trigger.StartEventID : trigger.StopEventID;
+                if (!TryGetValue(eventID, out var list))
+                    Add(eventID, list = new List<TTrigger>());
+                list.Add(trigger);
+            }
+        }
     }
 }

@@ -54,6 +54,11 @@ namespace Carbon.Core.Events
             return SynchronousEvent<E>.GetEvent();
         }
 
+        protected static E GetEvent<E>() where E : SynchronousEvent<E>
+        {
+            return SynchronousEvent<E>.GetEvent();
+        }
+
         internal override void Release()
         {
             if (!mReserved)
@@ -81,6 +86,11 @@ namespace Carbon.Core.Events
         protected static void AssertValid<TWorld>(Entity<TWorld> entity)
         {
             Assert.That(!entity.IsNull, $"{typeof(T).Name}: an entity is missing");
+        }
+
+        protected static void AssertValidAndNotNone<TWorld>(Carbon.Simulation.Target<TWorld> target)
+        {
+            Assert.That(target.HasValue, $"{typeof(T).Name}: a target is missing");
         }
     }
 }

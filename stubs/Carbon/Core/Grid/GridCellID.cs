@@ -15,13 +15,24 @@ namespace Carbon.Core.Grid
     public struct GridCellID : IEquatable<GridCellID>
     {
         public readonly int Value;
+        public readonly int X;
+        public readonly int Z;
 
         public GridCellID(int value)
         {
             Value = value;
+            X = 0;
+            Z = 0;
         }
 
-        public bool Equals(GridCellID other) { return Value == other.Value; }
+        public GridCellID(Numerics.Q64.Int x, Numerics.Q64.Int z)
+        {
+            X = x;
+            Z = z;
+            Value = (X << 16) ^ (Z & 0xFFFF);
+        }
+
+        public bool Equals(GridCellID other) { return Value == other.Value && X == other.X && Z == other.Z; }
         public override bool Equals(object other) { return other is GridCellID id && Equals(id); }
         public override int GetHashCode() { return Value; }
     }

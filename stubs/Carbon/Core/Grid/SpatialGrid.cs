@@ -1,6 +1,6 @@
 // Stand-in for the Carbon engine's spatial grid (Carbon.Core.Grid): elements are filed under the rectangle of the
 // ground (x, z) they cover; the potential neighbours of a position are the elements whose rectangle holds it. The
-// map's grid rectangle is the ground it spans.
+// map's grid rectangle is the ground it spans, with its tile and collision maps.
 using System.Collections.Generic;
 using Carbon.Core.Numerics.Q64;
 
@@ -16,6 +16,12 @@ namespace Carbon.Core.Grid
         public Rect Space { get; }
         public Real Width { get { return Space.Width; } }
         public Real Length { get { return Space.Height; } }
+
+        // The cells it covers, one per world unit, bounds included.
+        public Int MinX { get { return (int)Space.X; } }
+        public Int MinZ { get { return (int)Space.Y; } }
+        public Int MaxX { get { return (int)(Space.X + Space.Width) - 1; } }
+        public Int MaxZ { get { return (int)(Space.Y + Space.Height) - 1; } }
     }
 
     public abstract class SpatialGrid<T>
@@ -70,8 +76,12 @@ namespace Carbon.Core.Map
         public RTSGameMap(Grid.GridRect gridRect)
         {
             GridRect = gridRect;
+            TileMap = new Grid.TileMapView(gridRect);
+            CollisionMap = new Grid.CollisionMapView(gridRect);
         }
 
         public Grid.GridRect GridRect { get; }
+        public Grid.TileMapView TileMap { get; }
+        public Grid.CollisionMapView CollisionMap { get; }
     }
 }

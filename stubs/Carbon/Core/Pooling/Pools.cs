@@ -37,15 +37,28 @@ namespace Carbon.Core.Pooling
     {
     }
 
+    // Objects made by the factory; a released one is reset before it waits for its next reservation.
     public sealed class StackPool<T>
     {
+        public delegate void ResetAction(ref T item);
+
         private readonly Func<T> mFactory;
+        private readonly ResetAction mReset;
         private readonly Stack<T> mFree = new Stack<T>();
 
-        public StackPool(Func<T> factory)
+        public StackPool(Func<T> factory, ResetAction reset = null)
         {
             mFactory = factory;
+            mReset = reset;
         }
+
+        // A pool of new objects of T, by its size and name.
+        public StackPool(int capacity, string name) : this(() => (T)Activator.CreateInstance(typeof(T), true))
+        {
+        }
+
+        public T RequestObject(bool fromStack) { return Reserve(); }
+        public void ReleaseObject(T item) { Release(item); }
 
         public T Reserve()
         {
@@ -54,10 +67,16 @@ namespace Carbon.Core.Pooling
 
         public void Release(T item)
         {
+            mReset?.Invoke(ref item);
             mFree.Push(item);
         }
 
         public void Clear()
+        {
+            mFree.Clear();
+        }
+
+        public void Dispose()
         {
             mFree.Clear();
         }

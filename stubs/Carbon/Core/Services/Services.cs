@@ -1,6 +1,8 @@
 // Stand-in for the Carbon engine's service framework (Carbon.Core.Services): services declare what they use
 // with IUse<T>; the container binds each to every registered service assignable to T, sets up the ISetUp
-// services (a dependent subsystem's parts are added to it through a service context), and undoes both in reverse order, then disposes them. The update registry ticks the IUpdate services each frame.
+// services (a dependent subsystem's parts are added to it through a service context), and undoes both in reverse
+// order, then disposes them. The service world is the last container made. The update registry ticks the IUpdate
+// services each frame.
 using System;
 using System.Collections.Generic;
 
@@ -74,9 +76,24 @@ namespace Carbon.Core.Services
         }
     }
 
+    // The services of the running world: those of its last container.
+    public static class ServiceWorld
+    {
+        internal static ServiceContainer sCurrent;
+
+        public static ServiceContainer Current { get { return sCurrent; } }
+
+        public static T Get<T>() { return sCurrent.Get<T>(); }
+    }
+
     public sealed class ServiceContainer
     {
         private readonly List<object> mServices = new List<object>();
+
+        public ServiceContainer()
+        {
+            ServiceWorld.sCurrent = this;
+        }
 
         public IReadOnlyList<object> Services
         {

@@ -54,5 +54,11 @@ namespace Carbon.Core.Unity
         {
             return LoadAsset<T>(descriptor);
         }
+
+        // A blueprint's asset, by its path.
+        public GameObject LoadAssetFromBundle(Carbon.Simulation.EntityBlueprint blueprint, string assetPath)
+        {
+            return GetAsset<GameObject>(assetPath);
+        }
     }
 }

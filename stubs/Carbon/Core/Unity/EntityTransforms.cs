@@ -2,7 +2,8 @@
 // a transform made when first asked for, which the simulation's movement keeps up to date (the host moves it here).
 // PresentationTransformComponent reads the entity's position on the ground (x, z); UnityTransformComponent its
 // transform as a matrix, and its bones (the transform's children, in order; the transform itself past them), whose
-// declarative (simulation) orientations are their world ones here. The transform goes with its entity.
+// declarative (simulation) orientations are their world ones here. The transform goes with its entity. A behaviour's
+// delayed call (Carbon.Core.Unity.Extensions) runs when the player loop reaches its time.
 using Carbon.Core.Entities;
 using UnityEngine;
 
@@ -179,6 +180,22 @@ namespace Carbon.Core.Entities
         public static Vector3 GetPosition<T>(this Entity<T> entity)
         {
             return entity.TryGetComponent(out Unity.PresentationEntityComponent scene) ? scene.Transform.position : Vector3.zero;
+        }
+    }
+}
+
+namespace Carbon.Core.Unity.Extensions
+{
+    public static class MonoBehaviourExtensions
+    {
+        // Calls back after the delay, as a behaviour's Invoke does (even while its GameObject is inactive).
+        public static void Invoke(this MonoBehaviour behaviour, System.Action call, float delay)
+        {
+            PlayerLoop.Schedule(() =>
+            {
+                if (behaviour != null)
+                    call();
+            }, Time.time + delay);
         }
     }
 }

@@ -11,10 +11,16 @@ using UnityEngine;
 
 namespace Carbon.Core.Unity
 {
+    // A script of a pooled instance hears when the pool makes, spawns and despawns it (with the data of the spawn),
+    // in the FX form or the data form: what it does not hear of does nothing.
     public interface IPoolAwareScript
     {
-        void OnSpawned(PrefabPoolBase pool, FXSpawnOptions options);
-        void OnDespawned();
+        PrefabPoolBase SpawnedFromPool { get { return null; } }
+        void OnInstantiated(PrefabPoolBase fromPool) { }
+        void OnSpawned(PrefabPoolBase pool, FXSpawnOptions options) { }
+        void OnSpawned(object data) { }
+        void OnDespawned() { }
+        void OnDespawned(object data) { }
     }
 
     public interface IPrefabPoolFactory
@@ -122,6 +128,14 @@ namespace Carbon.Core.Unity
         protected virtual PolicyResult ProcessTotalInstancesExceeded(Vector3 position) { return PolicyResult.DontSpawn(); }
         protected virtual PolicyResult ProcessSpawnsPerFrameExceeded(Vector3 position) { return PolicyResult.DontSpawn(); }
 
+        // An instance spawned with data for its scripts.
+        public Object Spawn(Vector3 position, Quaternion rotation, object data)
+        {
+            var instance = Spawn(position, rotation, default(FXSpawnOptions));
+            (instance as IPoolAwareScript)?.OnSpawned(data);
+            return instance;
+        }
+
         internal Object Spawn(Vector3 position, Quaternion rotation, FXSpawnOptions options)
         {
             if (mSpawnFrame != Time.frameCount)
@@ -161,6 +175,7 @@ namespace Carbon.Core.Unity
             if (instance == null)
                 return;
             (instance as IPoolAwareScript)?.OnDespawned();
+            (instance as IPoolAwareScript)?.OnDespawned(null);
             var instanceObject = GameObjectOf(instance);
             instanceObject.SetActive(false);
             instanceObject.transform.SetParent(Parent);
@@ -181,7 +196,9 @@ namespace Carbon.Core.Unity
         private Object Instantiate()
         {
             var instance = Object.Instantiate(GameObjectOf(mPrefab), Parent);
-            return mPrefab is GameObject ? instance : instance.GetComponent(mPrefab.GetType());
+            var poolInstance = mPrefab is GameObject ? (Object)instance : instance.GetComponent(mPrefab.GetType());
+            (poolInstance as IPoolAwareScript)?.OnInstantiated(this);
+            return poolInstance;
         }
 
         private static GameObject GameObjectOf(Object instance)

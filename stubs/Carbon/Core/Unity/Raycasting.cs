@@ -1,6 +1,7 @@
 // Stand-in for the Carbon engine's world raycaster (Carbon.Core.Unity): the hit under the mouse pointer, cast from a
 // camera into the scene's colliders on the given layers, and any ray cast into them. Also the engine's Unity
 // extensions the project calls.
+using Carbon.Core.Entities;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -10,6 +10,8 @@ namespace Carbon.Core.Unity
     public sealed class PrefabPool
     {
         private readonly GameObject mPrefab;
+
+        public GameObject Prefab { get { return mPrefab; } }
         private readonly Stack<GameObject> mFree = new Stack<GameObject>();
         private readonly List<KeyValuePair<GameObject, float>> mDelayed = new List<KeyValuePair<GameObject, float>>();
 
@@ -129,8 +131,16 @@ namespace Carbon.Core.Unity
             return GetPoolForPrefab(prefab).Spawn(Vector3.zero, Quaternion.identity);
         }
 
+        public static GameObject GetPrefabOf(GameObject instance)
+        {
+            return sInstancePools.TryGetValue(instance, out var pool) ? pool.Prefab : null;
+        }
+
+        // Despawning no instance does nothing.
         public void Despawn(GameObject instance)
         {
+            if (instance == null)
+                return;
             instance.ReturnToPool();
         }
     }

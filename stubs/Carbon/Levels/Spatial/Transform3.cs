@@ -13,5 +13,8 @@ namespace Carbon.Levels.Spatial
             Position = position;
             Rotation = rotation;
         }
+
+        // Level space is the world's here.
+        public Vector3 GetPositionInWorld() { return Position; }
     }
 }

@@ -27,9 +27,13 @@ namespace Carbon.Simulation.Data
         Default = 8
     }
 
+    // An inventory's capacity, its slots and how many of them are common slots.
     public class InventoryAttributes
     {
         public int Capacity { get; set; }
+        public int Slots { get; set; }
+        public int CommonSlotCapacity { get; set; }
+        public Core.Collections.Collection<SlotAttributes> SlotAttributes { get; } = new Core.Collections.Collection<SlotAttributes>();
 
         public void Copy(InventoryAttributes other)
         {

@@ -136,9 +136,9 @@ namespace Carbon.Presentation.Unity
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static bool IsEntityTargetable(Entity<Pres> localPresCommander, InteractableViewComponent interactableView, out Target<Pres> target)
 		{
-			if (interactableView != null && interactableView.TargetID)
+			if (interactableView != null && interactableView.PresEntity)
 			{
-				Entity<Pres> targetEntity = localPresCommander.SimToPresMap.GetPresAtID(interactableView.TargetID);
+				Entity<Pres> targetEntity = interactableView.PresEntity;
 				if (targetEntity)
 				{
 					if (targetEntity.TryGetComponent(out SelectType entityType) && targetEntity.TryGetComponent(out Ownership entityOwnership))
@@ -158,6 +158,16 @@ namespace Carbon.Presentation.Unity
 			return false;
 		}
 		
+		/// <summary>
+		/// A target is targetable when the commander can target its entity, and an interactable view that shows it lets
+		/// the cursor hover it.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static bool TargetIsTargetable(Target<Pres> target, Entity<Pres> localPresCommander, InteractableViewComponent interactableView)
+		{
+			return (interactableView == null || interactableView.AllowEntityCursorHover) && EntityCanBeTargetedByCommander(target.Entity, localPresCommander);
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool EntityCanBeTargetedByCommander(Entity<Pres> presEntity, Entity<Pres> localPresCommander)
 		{
@@ -167,7 +177,7 @@ namespace Carbon.Presentation.Unity
 			}
 
 			// it shouldn't work when the entity can't be selected anyway
-			if (!presEntity.TryGetComponent(out Selectable selectable) || !selectable.Selectable)
+			if (!presEntity.TryGetComponent(out Selectable selectable) || !selectable.IsSelectable)
 			{
 				return false;
 			}
@@ -500,7 +510,7 @@ namespace Carbon.Presentation.Unity
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static bool IsOrWillTryToGetInRange(Entity<Pres> caster, Target<Pres> target, AbilityAttributes abilityAttributes)
 		{
-			Assert.False(target.Entity.IsNull(), "Cannot check range to a null entity.");
+			UnityEngine.Assertions.Assert.IsFalse(target.Entity.IsNull(), "Cannot check range to a null entity.");
 			
 			if (!caster.AsID().Equals(target.Entity.AsID()) && !abilityAttributes.RangeToTarget.IsUndefined())
 			{
@@ -583,11 +593,11 @@ namespace Carbon.Presentation.Unity
 		{
 			OrderQueueOption result = OrderQueueOption.Clear;
 
-			if (inputService.GetKey(KeyCode.LeftAlt))
+			if (inputService.IsKeyDown(KeyCode.LeftAlt))
 			{
 				result = OrderQueueOption.Append;
 			}
-			else if (inputService.GetKey(KeyCode.LeftShift))
+			else if (inputService.IsKeyDown(KeyCode.LeftShift))
 			{
 				result = OrderQueueOption.Insert;
 			}

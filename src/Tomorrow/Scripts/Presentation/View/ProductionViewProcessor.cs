@@ -11,7 +11,6 @@ using Carbon.Core.Unity;
 using Carbon.Levels;
 using Carbon.Levels.Spatial;
 using Carbon.Presentation;
-using Carbon.Presentation.Descriptors;
 using Carbon.Simulation;
 using Carbon.Simulation.Data;
 using Carbon.Simulation.Events;
@@ -40,6 +39,14 @@ namespace Carbon.Presentation.Unity
         private SpawnPoolManager mSpawnPoolManager;
 
         private readonly Action<Entity<Pres>, float, float> mProcessProductionViewDelegate;
+
+        public ProductionViewProcessor(EntityMap<Sim, Pres> entityMapper, ICommandScheduler commandScheduler, IEventBroadcaster eventBroadcaster)
+        {
+            mEntityMapper = entityMapper;
+            mCommandScheduler = commandScheduler;
+            mEventBroadcaster = eventBroadcaster;
+            mProcessProductionViewDelegate = ProcessProductionView;
+        }
 
         public override void AttachHandlers(IEventReceiver simToPresEventSystem, IEventReceiver presEventSystem)
         {
@@ -94,6 +101,10 @@ namespace Carbon.Presentation.Unity
         private void ProcessProductionView(Entity<Pres> entity, float subframeInterpolant, float deltaTime)
         {
             var productionViewComponent = entity.GetProductionView();
+            if (productionViewComponent == null)
+            {
+                return;
+            }
 
             for (var index = 0; index < productionViewComponent.QueueViews.Length; index++)
             {
@@ -205,6 +216,11 @@ namespace Carbon.Presentation.Unity
         private void MoveItemFromSlotToQueue(int slotIndex, ProductionQueueView queueView)
         {
             Debug.Assert(queueView.Items.Count > slotIndex);
+
+            // The cancelled item leaves its slot; a view at the end of the queue takes up its room
+            mSpawnPoolManager.Despawn(queueView.Items[slotIndex].ViewInstance);
+            queueView.Items.Remove(queueView.Items[slotIndex]);
+            queueView.Items.Insert(includeCameraFocus: false);
         }
 
         // Assign a position that the player wants new units to arrive
@@ -387,6 +403,25 @@ namespace Carbon.Presentation.Unity
                     
                     followerController.HalfSphereCloak.Enabled = false;
                     mSpawnPoolManager.Despawn(mEntityMapper.Map(ev.EntityID).GetRepresentation().ModelInstance);
+                }
+            }
+        }
+
+        // Makes a producer's queue views (for the queues its production has), each with an item view per place.
+        private static void GeneratePresView(ProductionViewProcessor processor, EntityLifetimeStageEvent<Pres> ev)
+        {
+            var production = ev.Entity.GetProduction();
+            var productionView = ev.Entity.GetProductionView();
+
+            for (var index = 0; index < productionView.QueueViews.Length; index++)
+            {
+                var queue = production.Queues[index];
+                var queueView = productionView.QueueViews[index] ??= ProductionQueueView.Reserve(queue.ActiveSlots, queue.QueueSize, queue.Tag);
+                queueView.Items.SimProducingEntityID = ev.EntityID;
+
+                while (queueView.Items.Count < queue.QueueSize)
+                {
+                    queueView.Items.Insert(includeCameraFocus: false);
                 }
             }
         }

@@ -22,6 +22,9 @@ namespace Carbon.Presentation.Data
 
         private const int kInitialAudioTagCollectionSize = 4;
 
+        [PropertyMetadata(true, "Tooltip Name", "UI", "The ability's name in its tooltip")]
+        public string TooltipName { get; set; }
+
         [PropertyMetadata(true, "Play highlight animation on target", "Targeting - Hightlight animation",
             "If set, the selection circle on the target will animate once the ability cast successfully")]
         public bool PlayHighlightAnimationOnTarget { get; set; }

@@ -25,7 +25,7 @@ namespace Carbon.Presentation.Unity
             base.OnEventReleased();
             Ability = null;
             Commander = null;
-            Result = AbilityRequirementsCheckResult.Ok;
+            Result = AbilityRequirementsCheckResult.Success;
         }
     }
 }

@@ -73,6 +73,13 @@ namespace Carbon.Presentation.Unity
 
 		private AudioViewController mAudioViewController;
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public AbilityViewCollectionProcessor(IEventBroadcaster presentationEventSystem, IFrameController frameController, EntityMap<Sim, Pres> entityMapper)
+		{
+			mPresentationEventSystem = presentationEventSystem;
+			mFrameController = frameController;
+			mEntityMapper = entityMapper;
+		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void SetUp()
@@ -81,7 +88,6 @@ namespace Carbon.Presentation.Unity
 			Own(mTeamColors = ServiceWorld.Get<ITeamColors>());
 			Own(mAudioViewController = ServiceWorld.Get<AudioViewController>());
 			Own(mFxSpawnerService = ServiceWorld.Get<IFXSpawnerService>());
-			mFXSpawner = (CarbonFXSpawner) mFxSpawnerService.VfxSpawner;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -197,10 +203,9 @@ namespace Carbon.Presentation.Unity
 						}
 					}
 				}
-				
-				abilityEnumerator.Dispose();
 			}
 			
+			abilityEnumerator.Dispose();
 			abilityEnumerator = entity.Get<AbilityCollectionComponent<Pres>>().ChosenAbilities.GetEnumerator();
 
 			while (abilityEnumerator.MoveNext())
@@ -235,7 +240,7 @@ namespace Carbon.Presentation.Unity
 					viewCollection.AbilityViews.Find(view => (view.Attributes is InventorySummonAbilityAttributes attributes) && (attributes.ID.RawValue == ability.ID.RawValue) && (attributes.PairedToIndex == summonAbilityAttributes.PairedToIndex), out abilityView);
 				}
 
-				if (abilityView != null)
+				if (abilityView != null && abilityView.CurrentState != currentStateType)
 				{
 					abilityView.CurrentState = ability.CurrentState.GetType();
 					
@@ -264,7 +269,7 @@ namespace Carbon.Presentation.Unity
 						}
 						
 						// if there's already a view state we don't really need to set one....
-						if(abilityView.IsHidden || (abilityView.ViewState != AbilityViewState.Ready) || (abilityView.ViewState != viewState))
+						if(abilityView.IsHidden || (abilityView.ViewState != viewState))
 						{
 							abilityView.ViewState = viewState;
 							// reset the cooldown progress to force a refresh
@@ -668,13 +673,9 @@ namespace Carbon.Presentation.Unity
 
 			abilityViewCollectionComponent.AbilityViews.Find(view => view.Attributes == toggleAbilityAttributes.CurrentAbilityAttributes, out AbilityView abilityView);
 
-			if (abilityView != null)
+			if (abilityView == null)
 			{
 				AddAbilityViewInstance(abilityViewCollectionComponent, toggleAbilityAttributes.CurrentAbilityAttributes);
-			}
-			else
-			{
-				AddAbilityViewInstance(abilityViewCollectionComponent, toggleAbilityAttributes.ToAbilityAttributes);
 			}
 		}
 		

@@ -19,6 +19,20 @@ namespace Carbon.Presentation.Unity
 		, Activated		=		8
 		, Executing		=		16
 
+		// View States
+		, Hidden		=		32
+		, Ready			=		64
+		, Blocked		=		128
+		, NotReadyHP		=		256
+		, NotReadyEnergy	=		512
+		, LowPower		=		1024
+		, Cooldown		=		2048
+		, GlobalCooldown	=		4096
+		, ManualControlling	=		8192
+		, Unavailable		=		16384
+		, MinRangeNotMet	=		32768
+		, NotEnoughResources	=		65536
+
 		#endregion // Constants
 	}
 }

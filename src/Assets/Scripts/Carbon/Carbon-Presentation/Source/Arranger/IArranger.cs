@@ -10,7 +10,11 @@ namespace Carbon.Presentation.Unity
 		#region Constants
 
 		Horizontal,
-		Vertical
+		Vertical,
+		PositiveX,
+		NegativeX,
+		PositiveZ,
+		NegativeZ
 
 		#endregion // Constants
 	}

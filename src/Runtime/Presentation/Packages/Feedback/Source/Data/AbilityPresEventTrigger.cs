@@ -1,4 +1,3 @@
-using Carbon.Animation.Unity.Data;
 using Carbon.Attributes;
 using Carbon.Core;
 using Carbon.Presentation.Unity.Data;

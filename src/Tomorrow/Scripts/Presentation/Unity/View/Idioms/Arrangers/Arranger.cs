@@ -1,4 +1,3 @@
-using Carbon.Levels;
 using Carbon.Presentation;
 using UnityEngine;
 
