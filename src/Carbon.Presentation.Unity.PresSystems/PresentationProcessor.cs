@@ -21,14 +21,6 @@ namespace Carbon.Presentation.Unity
         }
 
         /// <summary>
-        /// The services the processor took from the service world when set up; it holds them while it lives.
-        /// </summary>
-        protected IReadOnlyList<object> OwnedServices
-        {
-            get { return mOwnedServices; }
-        }
-
-        /// <summary>
         /// The services of the world the processor runs in.
         /// </summary>
         protected static ServiceContainer Services
@@ -36,6 +28,9 @@ namespace Carbon.Presentation.Unity
             get { return ServiceWorld.Current; }
         }
 
+        /// <summary>
+        /// Holds a service the processor took from the service world when set up, while it lives.
+        /// </summary>
         protected void Own(object service)
         {
             mOwnedServices.Add(service);

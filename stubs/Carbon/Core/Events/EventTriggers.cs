@@ -22,14 +22,9 @@ namespace Carbon.Core.Events
         public virtual TEventID StartEventID { get; set; }
         public virtual TEventID StopEventID { get; set; }
 
-        // Once its data is loaded: the ids as numbers.
-        public int StartEventIDInt { get; private set; }
-        public int StopEventIDInt { get; private set; }
-
+        // Once its data is loaded (the stand-in has nothing to prepare).
         public virtual void OnPostLoad()
         {
-            StartEventIDInt = StartEventID.ToInt32(null);
-            StopEventIDInt = StopEventID.ToInt32(null);
         }
     }
 
