@@ -90,6 +90,7 @@ namespace UnityPlayer
             ground.layer = Layers.kTerrainLayer;
             ground.GetComponent<BoxCollider>().center = new Vector3(0f, -0.5f, 0f);
             ground.GetComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            TerrainRenderingBufferManager.HasChunkBuffers = true;
 
             scene.LensKit = new CameraLensKit();
             SerializedFields.Set(scene.LensKit, "m_VirtualCameras", scene.LensCameras);

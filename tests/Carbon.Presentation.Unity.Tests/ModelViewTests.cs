@@ -80,7 +80,7 @@ namespace Carbon.Presentation.Unity.Tests
 
             var modelView = tank.GetPooledComponent<ModelView>();
             Bootstrap.PresEventSystem.Broadcast(SetModelMaterialByDiplomacyStateEvent.GetEvent(simTank, DiplomacyStates.Hostile));
-            Assert.Equal("Enemy", modelView.OverriddenMaterial.name);
+            Assert.Equal(new[] { "Enemy", "Enemy" }, MaterialNames(instance));
 
             Bootstrap.PresEventSystem.Broadcast(SetModelMaterialByDiplomacyStateEvent.GetEvent(simTank, DiplomacyStates.Allied));
             Assert.Null(modelView.OverriddenMaterial);

@@ -50,6 +50,31 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void ASightRadiusShowsWhileThePlayersObserverCoversIt()
+        {
+            var player = Bootstrap.EntitySystem.CreateEntity();
+            player.AddComponent(new CommanderComponent { OwningEntityId = player.ID });
+            Get<CommandScheduler>().CommanderEntity = player;
+            var observer = Spawn(out _);
+            observer.AddComponent(new SightObserverData { FanRadius = 10f });
+            observer.AddComponent(new SimTransform());
+            observer.AddComponent(new CommanderComponent { OwningEntityId = player.ID });
+            Bootstrap.SimToPresEventSystem.PostEvent(ObserverAddedEvent.GetEvent(new CommanderRef { ID = observer.ID }));
+            var scout = SpawnScout(out _);
+            scout.AddComponent(new VisionReceiverComponent());
+            Get<GameAttributes>().PlayerEntities[scout.Id] = EntityRelationship.Player;
+            var sightView = scout.GetComponent<SightViewComponent>();
+
+            SceneTransform(scout).position = new UnityEngine.Vector3(5f, 0f, 0f);
+            RunFrames(3);
+            Assert.True(sightView.SightRadiusInstance.activeInHierarchy);
+
+            SceneTransform(scout).position = new UnityEngine.Vector3(50f, 0f, 0f);
+            RunFrame();
+            Assert.Null(sightView.SightRadiusInstance);
+        }
+
+        [Fact]
         public void TheSightServiceAnswersFromItsObserversSight()
         {
             var sight = Get<SightService>();

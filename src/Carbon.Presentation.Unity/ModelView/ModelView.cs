@@ -407,8 +407,6 @@ namespace Carbon.Presentation.Unity
             GameTimerQueue.TimedEvent(delay * 0.5f, ReparentModelInstanceToPool);
 
             mSpawnPoolManager.GetPoolForPrefab(mModelPrefab).ReleaseWithDelay(ModelInstance, delay);
-            OnModelDespawnedOrDetached();
-            ModelInstance = null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -421,6 +419,12 @@ namespace Carbon.Presentation.Unity
         public void ToggleGhostOverlay(bool toggle)
         {
             mIsGhostEnabled = toggle;
+
+            // A material override keeps precedence when the overlay is switched off.
+            if (!toggle && mOverriddenMaterial != null)
+            {
+                return;
+            }
 
             for (int i = 0; i < Renderers.Count; ++i)
             {
@@ -447,6 +451,12 @@ namespace Carbon.Presentation.Unity
         public void ToggleShieldOverlay(bool toggle)
         {
             mIsShieldEnabled = toggle;
+
+            // A material override keeps precedence when the overlay is switched off.
+            if (!toggle && mOverriddenMaterial != null)
+            {
+                return;
+            }
 
             for (int i = 0; i < Renderers.Count; ++i)
             {

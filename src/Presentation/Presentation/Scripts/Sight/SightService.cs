@@ -181,7 +181,7 @@ namespace Carbon.Presentation.Unity
             return (ushort)Mathf.Max(0, Mathf.FloorToInt(ground.point.y / kHeightTierHeight));
         }
 
-        // The observers whose sight covers the entity.
+        // The simulation ids of the observers whose sight covers the entity.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Carbon.Core.Collections.Collection<EntityId> GetVisionEmitterIds(Entity<Pres> player, Entity<Pres> entity)
         {
@@ -191,7 +191,7 @@ namespace Carbon.Presentation.Unity
                 var observer = GetObserver(obindex);
                 if (ObserverSees(observer, entity))
                 {
-                    emitterIds.Add(observer.ID);
+                    emitterIds.Add(mEntityMap.Map(observer));
                 }
             }
 
