@@ -43,5 +43,42 @@ namespace Carbon.Presentation.Unity.Tests
             Assert.Equal(5, fxHost.HostedFX.Count);
             Assert.Equal(HexAudioEvents.EntityFireStart, Get<AudioService>().OneShots.Last().Key);
         }
+
+        [Fact]
+        public void ABoundFXDespawnedCleanedUpOrAtTheEndOfItsLifetimeLeavesItsHostAndCanBeBoundAgain()
+        {
+            RunFrame();
+            var tank = Spawn(out _, new DamageViewAttributes());
+            var fxSpawner = Get<IFXSpawnerService>();
+            var smoke = mScene.GameAttributes.DamageViewLowSmokeColorFXBindings;
+            fxSpawner.TrySpawnBoundFX(tank, smoke);
+            var fxHost = tank.GetComponent<FXHostComponent>();
+
+            fxSpawner.TryDespawnBoundFX(tank, smoke);
+            Assert.Empty(fxHost.HostedFX);
+            fxSpawner.TrySpawnBoundFX(tank, smoke);
+            fxSpawner.DestroyAndCleanUpHostedFX(tank);
+            Assert.Empty(fxHost.HostedFX);
+            fxSpawner.TrySpawnBoundFX(tank, smoke);
+            Assert.Single(fxHost.HostedFX).HostedFX.GetComponent<FXViewComponent>().Instance.Lifetime = kFrameTime;
+            RunFrames(2);
+            Assert.Empty(fxHost.HostedFX);
+        }
+
+        [Fact]
+        public void RebindingRespawnsTheBoundFXOnTheirHost()
+        {
+            RunFrame();
+            var tank = Spawn(out _, new DamageViewAttributes());
+            var fxSpawner = Get<IFXSpawnerService>();
+            fxSpawner.TrySpawnBoundFX(tank, mScene.GameAttributes.DamageViewLowSmokeColorFXBindings);
+            var fxHost = tank.GetComponent<FXHostComponent>();
+            var oldFX = Assert.Single(fxHost.HostedFX).HostedFX;
+
+            fxSpawner.RebindFX(tank);
+            Assert.False(oldFX.IsAlive);
+            var payload = Assert.Single(fxHost.HostedFX);
+            Assert.Equal(FXLifespan.Corpse, payload.HostedFX.GetComponent<FXLifespanComponent>().Lifespan);
+        }
     }
 }

@@ -47,7 +47,7 @@ namespace Carbon.Presentation.Unity
 
         // The binding's FX on the host's transform, held by the host under a payload that records how it was spawned.
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AddSpawnedFX(FXHostComponent fxHost, BoundFXAttribute binding, bool bindImmediately, FXSpawnOptions spawnOptions)
+        private void AddSpawnedFX(FXHostComponent fxHost, BoundFXAttribute binding, bool bindImmediately, Target<Pres> endPoint, FXSpawnOptions spawnOptions)
         {
             Transform hostTransform = fxHost.Entity.CarbonTransform.UnityTransform;
             FXElement spawnedFX = SpawnOffsetToTransform(binding.PrefabAssetDescriptor, LoadFXElementForDescriptor(binding.PrefabAssetDescriptor), hostTransform, spawnOptions);
@@ -63,6 +63,7 @@ namespace Carbon.Presentation.Unity
 
             FXHostPayload payload = fxHost.AddPayload(CreateFXEntity(mEntitySystem, spawnedFX), binding.BoneIndex, spawnOptions.AssetContextHook);
             payload.FxBinding = binding;
+            payload.EndPoint = endPoint;
             payload.ExtraScale = spawnOptions.Scale;
             payload.ExtraTint = spawnOptions.TintOverride;
             payload.AdditionalOffset = spawnOptions.PositionOverride;

@@ -420,7 +420,7 @@ namespace Carbon.Presentation.Unity
 
             if (null != binding.PrefabAssetDescriptor.AssetPath)
             {
-                AddSpawnedFX(fxHost, binding, bindImmediately, spawnOptions);
+                AddSpawnedFX(fxHost, binding, bindImmediately, endPoint, spawnOptions);
                 spawnedEntity = fxHost.Entity;
             }
             else

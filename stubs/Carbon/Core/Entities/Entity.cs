@@ -122,7 +122,7 @@ namespace Carbon.Core.Entities
 
         public static implicit operator Entity<T>(EntityHandle handle)
         {
-            return handle.IsNull ? default : ((EntitySystem<T>)handle.System).GetEntity(handle.Id);
+            return handle.IsNull ? default : new Entity<T>((EntitySystem<T>)handle.System, handle.Id.ID);
         }
 
         public static implicit operator EntityHandle(Entity<T> entity)

@@ -60,7 +60,7 @@ namespace Carbon.Presentation.Unity
                 if (TryRebindSingleFX(presEntity, fxBinding))
                 {
                     // Mark these so they can be culled when the corpse exists
-                    FXLifespanComponent.SetFXPresentationLifespan(fxBinding.HostedFX, FXLifespan.Corpse);
+                    FXLifespanComponent.SetFXPresentationLifespan(boundFX.HostedFX.Last().HostedFX, FXLifespan.Corpse);
                 }
             }
             
@@ -73,11 +73,11 @@ namespace Carbon.Presentation.Unity
             var fxBinding = hostedFXPayload.FxBinding;
             var endTarget = hostedFXPayload.EndPoint.ResolveTargetPosition();
 
-            TrySpawnBoundFX(fxHostEntity, fxBinding, endTarget, hostedFXPayload.ExtraScale, hostedFXPayload.ExtraTint,
-                hostedFXPayload.AdditionalOffset, hostedFXPayload.AdditionalRotation, hostedFXPayload.BoundIndex, hostedFXPayload.IgnoreStealthVisibility, hostedFXPayload.ContextHookSource);
-
             // Invalidate the old payload the host would have had.
             mFXSpawner.ClearPayload(hostedFXPayload);
+
+            TrySpawnBoundFX(fxHostEntity, fxBinding, endTarget, hostedFXPayload.ExtraScale, hostedFXPayload.ExtraTint,
+                hostedFXPayload.AdditionalOffset, hostedFXPayload.AdditionalRotation, hostedFXPayload.BoundIndex, hostedFXPayload.IgnoreStealthVisibility, hostedFXPayload.ContextHookSource);
 
             return true;
         }
