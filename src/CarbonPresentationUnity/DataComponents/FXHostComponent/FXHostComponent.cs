@@ -52,7 +52,7 @@ namespace Carbon.Presentation.Unity
             return fxHost;
         }
 
-        // Gives back the FX entities the host holds for the binding (no binding: all of them), which despawns their FX.
+        // Drops the payloads the host holds for the binding (no binding: all of them) and gives back their FX entities, which despawns their FX.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DestroyBoundFXHostedInClump(BoundFXAttribute binding = null)
         {
@@ -62,6 +62,7 @@ namespace Carbon.Presentation.Unity
                 {
                     if (binding == null || binding.Equals(itr.Current.FxBinding))
                     {
+                        RemoveBindingFromCachedPayload(itr.Current);
                         ObjectPool.Release(itr.Current.HostedFX);
                     }
                     itr.MoveNext();
