@@ -26,9 +26,19 @@ namespace Carbon.Presentation.Unity.Tests
 
         private Entity<Pres> SpawnTank(params EntityBlueprintElement[] more)
         {
-            var provider = new AudioBuiltInRtpcProvider { ParameterOut = new WwiseObjectIDWrapper(7) };
+            return SpawnWith(new AudioBuiltInRtpcProvider { ParameterOut = new WwiseObjectIDWrapper(7) }, more);
+        }
+
+        // An entity with an audio view whose parameter block holds the provider.
+        private Entity<Pres> SpawnWith(AudioParameterProviderBase provider, params EntityBlueprintElement[] more)
+        {
             var elements = new EntityBlueprintElement[] { new AudioParameterAttributes { Parameters = new Reference<AudioParameterProviderBase>[] { provider } }, new AudioViewAttributes() };
             return Spawn(out _, elements.Concat(more).ToArray());
+        }
+
+        private static AudioObject ObjectOf(Entity<Pres> entity)
+        {
+            return (AudioObject)entity.AudioObject();
         }
 
         [Fact]
@@ -56,6 +66,44 @@ namespace Carbon.Presentation.Unity.Tests
 
             Bootstrap.EntitySystem.DestroyEntity(tank);
             Assert.True(audioObject == null);
+        }
+
+        [Fact]
+        public void TheProvidersOfABlueprintSetTheirRtpcOrSwitchOnItsObjectEachFrame()
+        {
+            var yaw = new WwiseObjectIDWrapper(1);
+            var count = new WwiseObjectIDWrapper(2);
+            var mood = new WwiseObjectIDWrapper(3);
+            var turret = SpawnWith(new AudioRotationRtpcProvider { ParameterOut = yaw, Rotation = AudioRotationRtpcProvider.RotationType.Yaw });
+            var counter = SpawnWith(new TagCountRtpcProvider { ParameterOut = count, Tags = AudioTagCollection.Create(kEngineLoop) });
+            var speaker = SpawnWith(new AudioSpeechTagSwitchProvider { ParameterOut = mood, Tag = new AudioTag(WwiseShortID.Create("Mood")) }, new SpeechViewAttributes());
+            SceneTransform(turret).rotation = Quaternion.Euler(0f, 90f, 0f);
+            Get<AudioViewController>().TryRequestSFX(counter, kEngineLoop);
+
+            RunFrames(4);
+            Assert.Equal(90f, ObjectOf(turret).RTPCs[yaw], 3);
+            Assert.Equal(1f, ObjectOf(counter).RTPCs[count]);
+            Assert.Equal(WwiseShortID.Create("Mood"), ObjectOf(speaker).Switches[mood]);
+            SceneTransform(turret).rotation = Quaternion.Euler(0f, 45f, 0f);
+            RunFrames(4);
+            Assert.Equal(45f, ObjectOf(turret).RTPCs[yaw], 3);
+        }
+
+        [Fact]
+        public void AReceiverProviderSetsTheCountOfOrDistanceToTheControlSourcesAroundIt()
+        {
+            var controlSources = Get<AudioParameterControlSourceService>();
+            var combat = controlSources.EventControlSourcesDB.Data.First(definition => definition.MaxDistance == 30f);
+            controlSources.CreateAndAddControlSource(combat, new Vector3(10f, 0f, 0f));
+            controlSources.CreateAndAddControlSource(combat, new Vector3(-20f, 0f, 0f));
+            var receiver = new AudioParameterControlSourceReceiver { ParameterIn = new WwiseObjectIDWrapper(kCombatIntensity.Value), ParameterOut = new WwiseObjectIDWrapper(1), Type = AudioParameterControlSourceReceiver.ReceiverType.Count };
+            var listener = SpawnWith(receiver);
+
+            RunFrames(4);
+            Assert.Equal(2f, ObjectOf(listener).RTPCs[receiver.ParameterOut]);
+            receiver.Type = AudioParameterControlSourceReceiver.ReceiverType.Nearest;
+            RunFrames(4);
+            Assert.Equal(10f - 30f, ObjectOf(listener).RTPCs[receiver.ParameterOut], 3);
         }
 
         [Fact]

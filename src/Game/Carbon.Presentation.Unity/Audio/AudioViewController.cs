@@ -465,6 +465,17 @@ namespace Carbon.Presentation.Unity
             get => mAudioService;
         }
 
+        /// <summary>
+        /// Finds the control sources of the receiver's parameter around the entity: the nearest, and those in range.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public AudioParameterControlSourceService.FindControlSourcesResult FindControlSources(Entity<Pres> entity, Data.AudioParameterControlSourceReceiver receiver, out Collection<AudioParameterControlSource> sourcesInRange)
+        {
+            mControlSourceScratchpad.Clear();
+            sourcesInRange = mControlSourceScratchpad;
+            return mControlSourceService.FindControlSourcesWithinRangeOfReceiver(entity, receiver, mControlSourceScratchpad);
+        }
+
         private readonly Collection<AudioEventHandle> mCallbacks = new Collection<AudioEventHandle>(kExpectedMaxCallbacks);
         private readonly Collection<KeyValuePair<WwiseShortID, IAudioObject>> mQueuedStops = new Collection<KeyValuePair<WwiseShortID, IAudioObject>>(kExpectedMaxCallbacks);
 

@@ -19,8 +19,8 @@ namespace Carbon.Presentation.Unity.Data
             OffScreen,
         }
 
-        static Func<IAudioObject, bool> sIsObjectOnScreenDelegate;
-        static Func<IAudioObject, bool> sIsObjectOffScreenDelegate;
+        static Func<IAudioObject, bool> sIsObjectOnScreenDelegate = audioObject => audioObject.IsVisible;
+        static Func<IAudioObject, bool> sIsObjectOffScreenDelegate = audioObject => !audioObject.IsVisible;
 
         TagVisibilityRequirements m_TagVisibility = TagVisibilityRequirements.All;
 
@@ -59,7 +59,9 @@ namespace Carbon.Presentation.Unity.Data
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override float ProvideValue(Carbon.Core.Entities.Entity<Pres> presEntity, AudioViewController audioViewController)
         {
-            return 0f;
+            var predicate = m_TagVisibility == TagVisibilityRequirements.OnScreen ? sIsObjectOnScreenDelegate
+                          : m_TagVisibility == TagVisibilityRequirements.OffScreen ? sIsObjectOffScreenDelegate : null;
+            return audioViewController.CountActiveCategoryTags(m_Tags, predicate);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

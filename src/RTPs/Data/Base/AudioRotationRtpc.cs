@@ -34,7 +34,8 @@ namespace Carbon.Presentation.Unity.Data
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override float ProvideValue(Carbon.Core.Entities.Entity<Pres> presEntity, AudioViewController audioViewController)
         {
-            return 0f;
+            // Pitch, yaw and roll are the rotations about x, y and z.
+            return presEntity.Presenter().rotation.eulerAngles[(int)m_Rotation];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -101,6 +101,14 @@ namespace Carbon.Presentation.Unity {
 
             UpdateSwitches(sound, presEntity);
             UpdateRtpcs(sound, presEntity);
+
+            foreach (var provider in sound.RtpcProviders) {
+                audioObject.SetRTPC(provider.ParameterOut, provider.ProvideValue(presEntity, mAudioViewController));
+            }
+
+            foreach (var provider in sound.SwitchProviders) {
+                audioObject.SetSwitch(provider.ParameterOut, provider.ProvideValue(presEntity, mAudioViewController));
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -51,7 +51,8 @@ namespace Carbon.Presentation.Unity.Data
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override float ProvideValue(Carbon.Core.Entities.Entity<Pres> presEntity, AudioViewController audioViewController)
         {
-            return 0f;
+            var found = audioViewController.FindControlSources(presEntity, this, out var sourcesInRange);
+            return m_Type == ReceiverType.Nearest ? found.DistanceToNearest : sourcesInRange.Count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

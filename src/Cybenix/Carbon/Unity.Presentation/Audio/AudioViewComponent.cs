@@ -5,6 +5,7 @@ using Carbon.Core.Collections;
 using Carbon.Core.Entities;
 using Carbon.Presentation.Unity.Data;
 using Carbon.Simulation;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -152,7 +153,7 @@ namespace Carbon.Presentation.Unity
                 }
             }
 
-            foreach (var providerComponent in entity.GetComponentsByInterface<IAudioRtpcProviderComponent>())
+            foreach (var providerComponent in entity.GetComponentsByInterface<IAudioRtpcProviderComponent>().Where(component => component.Provider != null))
             {
                 this.RtpcProviders.Add(providerComponent.Provider);
                 #if UNITY_EDITOR
@@ -160,7 +161,7 @@ namespace Carbon.Presentation.Unity
                 #endif
             }
             
-            foreach (var providerComponent in entity.GetComponentsByInterface<IAudioSwitchProviderComponent>())
+            foreach (var providerComponent in entity.GetComponentsByInterface<IAudioSwitchProviderComponent>().Where(component => component.Provider != null))
             {
                 this.SwitchProviders.Add(providerComponent.Provider);
                 #if UNITY_EDITOR
