@@ -126,6 +126,19 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void AnEntityWithAnAudioViewCanPlaySFXWhereItIsAndItsTriggeredSFXPlaysOnIt()
+        {
+            var tank = SpawnTank();
+            SceneTransform(tank).position = new Vector3(3f, 0f, 4f);
+            Assert.Equal(new Vector3(3f, 0f, 4f), ((IBindableView)tank.ViewData).Position);
+            var controller = Get<AudioViewController>();
+            Assert.True(controller.CanEntityPlaySFX(tank));
+
+            controller.TryPlayTriggeredSFX(tank, new TriggeredSFXAttribute { Event = new WwiseObjectIDWrapper(kEngineLoop.Value) }, null);
+            Assert.Equal(kEngineLoop, Assert.Single(ObjectOf(tank).PlayingEvents).Value);
+        }
+
+        [Fact]
         public void SFXOnAnEntityWithoutAudioAndOneShotsWithoutAHandleArePlayedNowhere()
         {
             var controller = Get<AudioViewController>();

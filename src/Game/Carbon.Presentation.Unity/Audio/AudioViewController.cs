@@ -113,7 +113,7 @@ namespace Carbon.Presentation.Unity
                 return false;
             }
 
-            return CanTrySFXEventOnEntity(entity, 0);
+            return entity.AudioObject() != null;
         }
         #endregion
 

@@ -18,6 +18,8 @@ namespace Carbon.Presentation.Unity
     {
         public float CurrentAudioParameterAttenuation = 1f;
 
-        public Vector3 Position { get; set; }
+        public Entity<Pres> Entity { get; set; }
+
+        public Vector3 Position => Entity.GetPosition();
     }
 }

@@ -21,6 +21,7 @@ namespace Carbon.Presentation.Unity
 
                 var audioComp = entity.AddOrUpdateComponent(AudioViewComponent.Reserve(audioViewAttrs));
                 audioComp.SetupComponent(audioService.CreateAudioObject(entity), entity);
+                entity.AddComponent(new AudioViewData { Name = entity.Name, Entity = entity });
                 eventSystem.PostEvent(AudioViewAddedEvent.GetEvent(entity, entity.CarbonTransform.UnityTransform, audioViewAttrs.UseMusicAudioObject));
             }
             else
