@@ -190,6 +190,20 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void ControlSourcesExpireOneByOneAmbientOrSharingAnObject()
+        {
+            var controlSources = Get<AudioParameterControlSourceService>();
+            var definitions = controlSources.EventControlSourcesDB.Data;
+            var audioObject = SpawnTank().AudioObject();
+            var lasting = controlSources.CreateAndAddControlSource(definitions.First(definition => definition.Duration == 5f), audioObject);
+            controlSources.CreateAndAddControlSource(definitions.First(definition => definition.Duration == 3f), audioObject);
+            controlSources.CreateAndAddControlSource(definitions.First(definition => definition.Duration == 3f), Vector3.zero);
+
+            RunFrames(40);
+            Assert.Equal(new[] { lasting }, controlSources.GetControlSources(new Collection<AudioParameterControlSource>()));
+        }
+
+        [Fact]
         public void TheControlSourceDebuggerListsAndDrawsTheSourcesOnEntities()
         {
             var tank = SpawnTank();

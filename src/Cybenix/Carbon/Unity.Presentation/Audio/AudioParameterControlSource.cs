@@ -65,8 +65,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool Equals(AudioParameterControlSource other)
         {
-            Debug.Assert(this.AudioObject != null && other.AudioObject != null);
-            return this.AudioObject.Equals(other.AudioObject);
+            return ReferenceEquals(this, other);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
