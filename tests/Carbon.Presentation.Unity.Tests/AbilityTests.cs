@@ -181,16 +181,22 @@ namespace Carbon.Presentation.Unity.Tests
             Assert.Equal(enemy, target.Entity);
         }
 
-        [Fact]
-        public void AGroundAbilityIsCastByTheClosestCasterWithTheQueueOptionOfTheModifierKeys()
+        private Collection<Entity<Pres>> SpawnCasters(params float[] xs)
         {
             var casters = new Collection<Entity<Pres>>();
-            foreach (var x in new[] { 10f, 2f, 6f })
+            foreach (var x in xs)
             {
                 var caster = Spawn(out _);
                 caster.AddComponent(new Position(new Vector3(x, 0f, 0f), PositionType.XZ));
                 casters.Add(caster);
             }
+            return casters;
+        }
+
+        [Fact]
+        public void AGroundAbilityIsCastByTheClosestCasterWithTheQueueOptionOfTheModifierKeys()
+        {
+            var casters = SpawnCasters(10f, 2f, 6f);
             var cast = new System.Collections.Generic.List<OutboundCommandEvents>();
             Bootstrap.PresEventSystem.AddHandler<OutboundCommandEvents>(ev => cast.Add(ev));
 
@@ -203,6 +209,23 @@ namespace Carbon.Presentation.Unity.Tests
             Device.SetKey(KeyCode.LeftShift, true);
             RunFrame();
             Assert.Equal(OrderQueueOption.Insert, AbilityPresHelpers.GetAbilityQueueOption(Input));
+        }
+
+        [Fact]
+        public void AnInRangeAbilityOnAnEntityGoesToTheClosestCasterAndTheCastersInItsRange()
+        {
+            var casters = SpawnCasters(10f, 2f, 6f);
+            var closest = casters[1];
+            var inRange = new InRange<Pres>();
+            inRange.Entities.Entities.AddRange(new EntityHandle[] { casters[0], casters[2] });
+            closest.AddComponent(inRange);
+            var enemy = Spawn(out _);
+            var target = new Target<Pres>(new Position(Vector3.zero, PositionType.XZ), enemy, SelectType.Entity, new Ownership());
+
+            var strike = new AbilityAttributes { CasterSelectionType = AbilityCasterSelectionType.InRange };
+            var expected = new[] { casters[0], casters[2], closest };
+            AbilityPresHelpers.FilterCastersByCasterSelectionType(strike, casters, target, Vector3.zero);
+            Assert.Equal(expected, casters);
         }
 
         [Fact]

@@ -1,6 +1,6 @@
 // Stand-in for the Carbon engine's Collection<T> (Carbon.Core.Collections): a growable array list, walked by an
-// enumerator that knows the count or by an iterator. An item set just past its end is added. The engine's queries over
-// sequences (Carbon.Core.Unity) and its dictionary iterator come with it.
+// enumerator that knows the count or by an iterator. An item set just past its end waits in the spare capacity until the
+// count grows over it. The engine's queries over sequences (Carbon.Core.Unity) and its dictionary iterator come with it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +10,7 @@ namespace Carbon.Core.Collections
     public class Collection<T> : ICollection<T>
     {
         private readonly List<T> mItems;
+        private T mSpare;
 
         public Collection()
         {
@@ -71,7 +72,7 @@ namespace Carbon.Core.Collections
             return new Collection<T>(capacity);
         }
 
-        // Setting the count grows the collection with default items or drops its last ones.
+        // Setting the count grows the collection with the spare item, then default items, or drops its last ones.
         public int Count
         {
             get { return mItems.Count; }
@@ -80,7 +81,10 @@ namespace Carbon.Core.Collections
                 if (value < mItems.Count)
                     mItems.RemoveRange(value, mItems.Count - value);
                 while (mItems.Count < value)
-                    mItems.Add(default);
+                {
+                    mItems.Add(mSpare);
+                    mSpare = default;
+                }
             }
         }
 
@@ -95,7 +99,7 @@ namespace Carbon.Core.Collections
             set
             {
                 if (index == mItems.Count)
-                    mItems.Add(value);
+                    mSpare = value;
                 else
                     mItems[index] = value;
             }
