@@ -1,4 +1,5 @@
 using System.Linq;
+using Carbon.Core.Collections;
 using Carbon.Core.Entities;
 using Carbon.Core.Unity;
 using Carbon.Levels.Spatial;
@@ -75,6 +76,20 @@ namespace Carbon.Presentation.Unity.Tests
             Bootstrap.PresEventSystem.Broadcast(ProductionCancelledEvent<Sim>.GetEvent(simFactory.ID, simTank.ID, 0, 0));
             Assert.DoesNotContain(cancelled, queue.Items);
             Assert.Equal(3, queue.Items.Count);
+        }
+
+        [Fact]
+        public void CancellingByKeyNamesTheItemAtTheHeadOfTheQueue()
+        {
+            var factory = SpawnFactory(out var simFactory);
+            foreach (var itemID in new[] { 7, 8, 9 })
+                Bootstrap.PresEventSystem.Broadcast(EntityAddToProductionQueueEvent.GetEvent(simFactory.ID, 0, itemID));
+
+            var scheduler = Get<CommandScheduler>();
+            Assert.True(ProductionViewProcessor.CancelProductionByKeyHelper(new Collection<Entity<Pres>> { factory }, scheduler, Bootstrap.EntityMap));
+            var command = (CancelProductionCommand)scheduler.IssuedCommands.Single();
+            Assert.Equal(simFactory.ID, command.ProducerID);
+            Assert.Equal(7, command.ProductionItemIndex);
         }
 
         [Fact]

@@ -205,6 +205,7 @@ namespace Carbon.Presentation.Unity
 
             // Insert a new view item to avoid a gap in the queue
             var itemView = queueView.Items.Insert(includeCameraFocus: itemID != ProductionComponent.kInvalidProductionItemID);
+            itemView.ProductionItemID = itemID;
 
             if (itemProgressPip != null)
             {
