@@ -51,7 +51,8 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
     }
 
-    // A material keeps the properties set on it; a copy starts with its source's properties.
+    // A material keeps the properties set on it (a texture's offset beside the texture); a copy starts with its source's
+    // properties.
     public class Material : Object
     {
         private readonly Dictionary<string, object> mProperties = new Dictionary<string, object>();
@@ -86,6 +87,8 @@ namespace UnityEngine
         public float GetFloat(int nameID) { return Get(nameID.ToString()) is float f ? f : 0f; }
         public void SetFloat(int nameID, float value) { mProperties[nameID.ToString()] = value; }
         public void SetFloat(string propertyName, float value) { mProperties[propertyName] = value; }
+        public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST") is Vector2 v ? v : Vector2.zero; }
+        public void SetTextureOffset(string propertyName, Vector2 value) { mProperties[propertyName + "_ST"] = value; }
 
         private object Get(string propertyName)
         {

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Object: the base of every engine object; a destroyed object compares equal to null.
-// Instantiate copies a GameObject with its children and their components' fields, less those not serialized.
+// Instantiate copies a GameObject with its children and their components' fields, less those not serialized; arrays,
+// and the serializable objects in them, are copied into each instance.
 using System;
 using System.Reflection;
 
@@ -116,7 +117,7 @@ namespace UnityEngine
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (!field.IsInitOnly && (field.Attributes & FieldAttributes.NotSerialized) == 0)
-                            field.SetValue(copy, field.GetValue(component));
+                            field.SetValue(copy, CopyArray(field.GetValue(component)));
                     }
                 }
                 if (component is Behaviour behaviour)
@@ -126,6 +127,22 @@ namespace UnityEngine
                 Clone(original.transform.GetChild(i).gameObject, clone.transform, false);
             clone.SetActive(original.activeSelf);
             return clone;
+        }
+
+        private static readonly MethodInfo sMemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static object CopyArray(object value)
+        {
+            if (!(value is Array array))
+                return value;
+            var copy = (Array)array.Clone();
+            for (var i = 0; i < copy.Length; ++i)
+            {
+                var item = copy.GetValue(i);
+                if (item != null && !(item is string) && item.GetType().IsSerializable)
+                    copy.SetValue(sMemberwiseClone.Invoke(item, null), i);
+            }
+            return copy;
         }
     }
 }

@@ -50,19 +50,55 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
-        public void AModelsAttachmentsSpawnFromTheModelsPoolsWhenItStarts()
+        public void AModelsAttachmentsSpawnFromTheModelsPoolsWhenItStartsAndDetachPerModel()
         {
             var antenna = Scene.Prefab("Antenna");
             var attachment = new RuntimeAttachPrefab.AttachmentPrefab { AttachmentName = "Antenna", AttachPoint = "Turret", AttachAtStart = true };
             attachment.PrefabToAttach = new Carbon.Attributes.StreamableAssetDescriptor("Models/Antenna") { Asset = antenna };
             mScene.TankPrefab.AddComponent<RuntimeAttachPrefab>().Attachments = new[] { attachment };
             var tank = SpawnTank(out _);
+            var other = SpawnTank(out _);
 
             RunFrames(2);
             var turret = tank.GetPooledComponent<ModelView>().ModelInstance.transform.GetChild(1);
             Assert.Equal("Turret", turret.name);
-            Assert.Equal("Antenna(Clone)", turret.GetChild(0).name);
-            Assert.True(turret.GetChild(0).gameObject.activeInHierarchy);
+            var attached = turret.GetChild(0).gameObject;
+            Assert.Equal("Antenna(Clone)", attached.name);
+            Assert.True(attached.activeInHierarchy);
+
+            var otherAttached = other.GetPooledComponent<ModelView>().ModelInstance.transform.GetChild(1).GetChild(0).gameObject;
+            tank.GetPooledComponent<ModelView>().ModelInstance.GetComponent<RuntimeAttachPrefab>().DetachPrefab("Antenna");
+            Assert.False(attached.activeInHierarchy);
+            Assert.True(otherAttached.activeInHierarchy);
+        }
+
+        [Fact]
+        public void ATreadScrollsItsOwnMaterialByTheDistanceItsMarkerMoves()
+        {
+            var hull = mScene.TankPrefab.transform.GetChild(0).GetComponent<Renderer>().sharedMaterial;
+            var tread = new TreadSlide.TreadMovementData { ReferenceBoneName = "Turret", TreadDirection = Vector3.right, TargetMaterial = hull, UVMultiplier = new Vector2(0f, 0.5f) };
+            mScene.TankPrefab.AddComponent<TreadSlide>().TreadMovementDatas = new[] { tread };
+            var tank = SpawnTank(out _);
+            RunFrames(2);
+
+            SceneTransform(tank).position = new Vector3(3f, 0f, 0f);
+            RunFrame();
+            var material = tank.GetPooledComponent<ModelView>().Renderers.First().sharedMaterial;
+            Assert.NotSame(hull, material);
+            Assert.Equal(new Vector2(0f, 1.5f), material.GetTextureOffset("_MainTex"));
+        }
+
+        [Fact]
+        public void ARowArrangerLaysOutItsGroupInARowWhenItStarts()
+        {
+            var arranger = new GameObject("Row").AddComponent<RowArranger>();
+            arranger.transform.position = new Vector3(1f, 0f, 2f);
+            SerializedFields.Set(arranger, "m_ArrangedPrefab", Scene.Prefab("Slot"));
+            SerializedFields.Set(arranger, "m_NumElements", 4);
+
+            RunFrame();
+            var expected = new[] { new Vector3(1f, 0f, 2f), new Vector3(-2f, 0f, 2f), new Vector3(-5f, 0f, 2f), new Vector3(-8f, 0f, 2f) };
+            Assert.Equal(expected, Enumerable.Range(0, arranger.Length).Select(i => arranger[i].transform.position));
         }
 
         [Fact]

@@ -41,7 +41,7 @@ public class TreadSlide : MonoBehaviour
 	[Header("Debugging")]
 	public bool m_Debug;
 
-	private string m_MaterialProperty;
+	private string m_MaterialProperty = "_MainTex";
 
 	private string m_MaterialUVProperty;
 
@@ -58,13 +58,55 @@ public class TreadSlide : MonoBehaviour
 
 	private void InstanceMaterials()
 	{
+		var renderers = GetComponentsInChildren<Renderer>(true);
+
+		foreach (var data in TreadMovementDatas)
+		{
+			data.m_MaterialInstance = new Material(data.TargetMaterial);
+
+			foreach (var renderer in renderers)
+			{
+				var materials = renderer.sharedMaterials;
+
+				for (var i = 0; i < materials.Length; ++i)
+				{
+					if (materials[i] == data.TargetMaterial)
+					{
+						materials[i] = data.m_MaterialInstance;
+					}
+				}
+
+				renderer.sharedMaterials = materials;
+			}
+		}
 	}
 
 	private void InitializeTreads()
 	{
+		foreach (var data in TreadMovementDatas)
+		{
+			foreach (var child in GetComponentsInChildren<Transform>(true))
+			{
+				if (child.name == data.ReferenceBoneName)
+				{
+					data.m_ReferenceBone = child;
+				}
+			}
+
+			data.m_LastPosition = data.m_ReferenceBone.position;
+		}
 	}
 
+	// The tread scrolls by the distance its marker has moved along the tread's direction.
 	private void UpdateTreadMaterials()
 	{
+		foreach (var data in TreadMovementDatas)
+		{
+			var position = data.m_ReferenceBone.position;
+			data.m_DistanceMoved += Vector3.Dot(position - data.m_LastPosition, data.TreadDirection);
+			data.m_LastPosition = position;
+
+			data.m_MaterialInstance.SetTextureOffset(m_MaterialProperty, data.UVMultiplier * data.m_DistanceMoved);
+		}
 	}
 }

@@ -14,7 +14,18 @@ namespace Carbon.Presentation.Unity
             mTransform = transform;
         }
 
-        void OnDrawGizmos()
+        // Lays the group out in a row: instance i at i * margin along the orientation.
+        void Start()
+        {
+            InstantiatePrefabGroup();
+
+            for (var i = 0; i < mInstances.Length; ++i)
+            {
+                mInstances[i].transform.position = mTransform.position + Direction() * (i * m_Margin);
+            }
+        }
+
+        Vector3 Direction()
         {
             if (mTransform == null)
             {
@@ -40,6 +51,8 @@ namespace Carbon.Presentation.Unity
                 default:
                     throw new System.ArgumentOutOfRangeException();
             }
+
+            return direction;
         }
     }
 }
