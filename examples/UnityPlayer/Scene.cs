@@ -74,7 +74,7 @@ namespace UnityPlayer
             scene.PanRig = new GameObject("PanRig", typeof(BoxCollider));
             var freeLook = new GameObject("FreeLook", typeof(CinemachineFreeLook));
             freeLook.transform.SetParent(scene.PanRig.transform);
-            freeLook.transform.localPosition = new Vector3(0f, 30f, -30f);
+            freeLook.GetComponent<CinemachineFreeLook>().m_Orbits = new[] { new CinemachineFreeLook.Orbit(60f, 60f), new CinemachineFreeLook.Orbit(45f, 45f), new CinemachineFreeLook.Orbit(30f, 30f) };
             freeLook.transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
             scene.LensCameras = new GameObject[3];
             for (var i = 0; i < scene.LensCameras.Length; ++i)

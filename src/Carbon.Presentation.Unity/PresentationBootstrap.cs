@@ -113,6 +113,8 @@ namespace Carbon.Presentation.Unity
             inputService.SetSource(InputService.InputSourceType.SourceUnity);
             inputService.UserAPMCounter = new Counter("UserAPM");
             mCameraService = mServices.Add(new CameraService(m_CameraServiceSettings));
+            var mapSpace = m_GameMap.GridRect.Space;
+            mCameraService.SetGameplayRigBounds(new Bounds(new Vector3((mapSpace.X + mapSpace.XMax).ToFloat() / 2f, 0f, (mapSpace.Y + mapSpace.YMax).ToFloat() / 2f), new Vector3(mapSpace.Width.ToFloat(), 0f, mapSpace.Height.ToFloat())));
             mGameplayInputService = mServices.Add(new GameplayInputService());
             mServices.Add(new UnityCursorService(m_ConfineCursor));
 

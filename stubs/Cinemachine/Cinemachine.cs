@@ -1,6 +1,8 @@
 // Stand-in for Cinemachine: virtual cameras and the brain. Each frame, in LateUpdate, the brain takes the live
-// virtual camera (the enabled one of highest priority), places its output camera where that camera is (turned to
-// its LookAt target when it has one), gives it that camera's field of view, and raises CameraUpdated.
+// virtual camera (the enabled one of highest priority), lets it place itself (a FreeLook stands between its top,
+// middle and bottom orbits around its parent, by its Y axis: 1 the top, 0 the bottom), places its output camera where
+// that camera is (turned to its LookAt target when it has one), gives it that camera's field of view, and raises
+// CameraUpdated.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,6 +23,8 @@ namespace Cinemachine
     [Serializable]
     public struct AxisState
     {
+        public float Value;
+
         [Serializable]
         public struct Recentering
         {
@@ -42,6 +46,10 @@ namespace Cinemachine
         }
 
         internal abstract float FieldOfView { get; }
+
+        internal virtual void UpdateCameraState()
+        {
+        }
 
         protected virtual void OnEnable()
         {
@@ -66,12 +74,36 @@ namespace Cinemachine
 
     public class CinemachineFreeLook : CinemachineVirtualCameraBase
     {
+        [Serializable]
+        public struct Orbit
+        {
+            public float m_Height;
+            public float m_Radius;
+
+            public Orbit(float height, float radius)
+            {
+                m_Height = height;
+                m_Radius = radius;
+            }
+        }
+
         public LensSettings m_Lens = new LensSettings { FieldOfView = 60f };
+        public AxisState m_YAxis;
         public AxisState.Recentering m_YAxisRecentering;
+        public Orbit[] m_Orbits = new Orbit[3];
 
         internal override float FieldOfView
         {
             get { return m_Lens.FieldOfView; }
+        }
+
+        internal override void UpdateCameraState()
+        {
+            var t = Mathf.Clamp01(m_YAxis.Value) * 2f;
+            var lower = t < 1f ? m_Orbits[2] : m_Orbits[1];
+            var upper = t < 1f ? m_Orbits[1] : m_Orbits[0];
+            t = t < 1f ? t : t - 1f;
+            transform.localPosition = new Vector3(0f, Mathf.Lerp(lower.m_Height, upper.m_Height, t), -Mathf.Lerp(lower.m_Radius, upper.m_Radius, t));
         }
     }
 
@@ -98,6 +130,7 @@ namespace Cinemachine
             if (live == null)
                 return;
 
+            live.UpdateCameraState();
             var output = OutputCamera;
             var position = live.transform.position;
             var rotation = live.LookAt == null ? live.transform.rotation : Quaternion.LookRotation(live.LookAt.position - position);

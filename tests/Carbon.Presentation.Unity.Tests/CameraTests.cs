@@ -33,6 +33,37 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void APanMovesWhereTheRigSettlesWithinTheMap()
+        {
+            Device.SetKey(KeyCode.UpArrow, true);
+            RunFrames(3);
+            Device.SetKey(KeyCode.UpArrow, false);
+            RunFrames(30);
+            Assert.Equal(3f, mScene.PanRig.transform.position.z, 3);
+
+            Camera.LookAt(new Vector3(30f, 0f, 300f));
+            RunFrames(40);
+            Assert.Equal(new Vector3(30f, 0f, 100f), mScene.PanRig.transform.position);
+        }
+
+        [Fact]
+        public void TheScrollWheelMovesTheFreeLookBetweenItsOrbitsAndBackslashResetsIt()
+        {
+            var freeLook = Camera.GameplayCameraRig.VirtualCamera;
+            Device.SetScroll(0.5f);
+            RunFrames(10);
+            Assert.Equal(0.5f, freeLook.m_YAxis.Value, 3);
+            Assert.Equal(45f, mScene.MainCamera.transform.position.y, 3);
+
+            Device.SetKey(KeyCode.Backslash, true);
+            RunFrame();
+            Device.SetKey(KeyCode.Backslash, false);
+            RunFrames(10);
+            Assert.Equal(1f, freeLook.m_YAxis.Value, 3);
+            Assert.Equal(60f, mScene.MainCamera.transform.position.y, 3);
+        }
+
+        [Fact]
         public void TheLensTypeSelectsTheLensKitsCamera()
         {
             Camera.SetGameplayCameraLensType(CameraLensType.Wide);

@@ -52,6 +52,7 @@ namespace Carbon.Presentation.Unity
         public void PanInDirection(Vector3 direction)
         {
             PanRig.position = PanRig.position + direction;
+            mCameraLookAtPosition = mCameraBounds.ClosestPoint(mCameraLookAtPosition + direction);
         }
 
         // NOTE: This method must be called regardless of if the game is actively simming.  Otherwise, we won't update the screen matrix

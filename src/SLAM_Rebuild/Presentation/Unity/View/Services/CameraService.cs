@@ -133,6 +133,7 @@ namespace Carbon.Presentation.Unity
         {
             UpdateMousePan();
             UpdateKeyPan();
+            mFreeLookCam.m_YAxis.Value = Mathf.SmoothDamp(mFreeLookCam.m_YAxis.Value, mDesiredFreeLookYValue, ref mCurrentScrollDampVelocity, mScrollWheelEasingTimeSec);
 
             if (!sMouseZoomEnabled)
             {
