@@ -1,5 +1,4 @@
 using Carbon.Core.Entities;
-using Carbon.Simulation.Data;
 
 namespace Carbon.Presentation.Unity
 {
@@ -27,14 +26,5 @@ namespace Carbon.Presentation.Unity
     public static class ModelAttributes
     {
         public static readonly AttributeHandle<Carbon.Simulation.HealthComponent> Health = new AttributeHandle<Carbon.Simulation.HealthComponent>(nameof(Health));
-    }
-
-    /// <summary>
-    /// Attributes every entity may hold: whether it is visible in the camera frustum, and its bounding circle.
-    /// </summary>
-    public static class CommonAttributes
-    {
-        public static readonly AttributeHandle FrustumVisibility = new AttributeHandle(nameof(FrustumVisibility));
-        public static readonly AttributeHandle<BoundingCircle> BoundingCircle = new AttributeHandle<BoundingCircle>(nameof(BoundingCircle));
     }
 }

@@ -5,6 +5,7 @@ using Carbon.Audio.Unity.StimulusResponse;
 using Carbon.Core.Collections;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
+using Carbon.Core.Graphs;
 using Carbon.Core.Map;
 using Carbon.Core.Metrics;
 using Carbon.Core.Pooling;
@@ -124,6 +125,7 @@ namespace Carbon.Presentation.Unity
             mControlSourceDebugView = mServices.Add(new DebugAudioParamaterControlSourceService());
             DebuggerHost.Register(new DebuggerEntry(mControlSourceDebugView));
             mServices.Add(new CameraVisualizer());
+            mServices.Add(new ViewCulling<Pres>(EntitySystem, entity => entity.HasPooledComponent<ModelView>() ? entity.GetPooledComponent<ModelView>().ModelInstance : null));
             var shapeMaterialControllers = mServices.Add(new ShapeMaterialControllers());
             var decalMaterialBank = mServices.Add(new TargetingDecalMaterialBank());
             decalMaterialBank.AddMaterials(shapeMaterialControllers.RequiredShaders());

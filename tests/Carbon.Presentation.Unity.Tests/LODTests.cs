@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Carbon.Core.Entities;
 using Carbon.Core.Unity;
 using Carbon.Simulation;
@@ -42,6 +43,29 @@ namespace Carbon.Presentation.Unity.Tests
             RunFrames(2);
             Assert.Equal(1, to.Level);
             Assert.True(instance.activeSelf);
+        }
+
+        [Fact]
+        public void EntitiesEnterAndLeaveTheFrustumSetAsTheCameraSeesThem()
+        {
+            var inFrustum = new HashSet<Entity<Pres>>();
+            Bootstrap.PresEventSystem.AddHandler<EntitiesInCameraFrustumChangedEvent>(ev => inFrustum = ev.EntitiesInCameraFrustum);
+            var tank = SpawnTank();
+            var hidden = SpawnTank();
+            SceneTransform(hidden).position = new Vector3(0f, 0f, -80f);
+            RunFrames(2);
+            Assert.Equal(new[] { tank }, inFrustum);
+            tank.GetPooledComponent<ModelView>().DespawnModelInstance();
+            Bootstrap.PresEventSystem.Broadcast(HideViewEvent.GetEvent(hidden));
+            Assert.Empty(inFrustum);
+
+            SceneTransform(tank).position = new Vector3(0f, 0f, -80f);
+            SceneTransform(hidden).position = Vector3.zero;
+            RunFrames(2);
+            Assert.Equal(new[] { hidden }, inFrustum);
+
+            Bootstrap.SimToPresEventSystem.Broadcast(EntityDeletedEvent<Pres>.GetEvent(hidden));
+            Assert.Empty(inFrustum);
         }
 
         [Fact]

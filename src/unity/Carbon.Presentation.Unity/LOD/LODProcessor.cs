@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using Carbon.Core;
 using Carbon.Core.Entities;
 using Carbon.Core.Events;
+using Carbon.Core.Graphs;
 using Carbon.Core.Services;
 using Carbon.Core.Unity;
 using Carbon.Simulation;
@@ -175,6 +176,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EntityDeletedEventHandler(EntityDeletedEvent<Pres> ev)
         {
+            RemoveEntityInCameraFrustum(ev.DeletedEntity);
             ev.DeletedEntity.TryGetReadableAttribute(PresAttributes.LODToken, out LODGroupController.LODGroupToken token);
 
             if (token == null)
@@ -219,6 +221,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnModelInstanceDespawnedOrDetached(Entity<Pres> entity)
         {
+            RemoveEntityInCameraFrustum(entity);
             if (mIdentifiedEntitiesInCameraFrustum.TryRemove(entity))
             {
                 OnIdentifiedEntitiesInCameraFrustumChanged();
@@ -241,7 +244,6 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateCameraFrustrumForEntity(Entity<Pres> entity)
         {
-            AddEntityInCameraFrustum(entity);
             var commanderOk = mLocalCommanderService.TryGetLocalCommander(out var localCommander);
 
             if (commanderOk && entity.CanBeReadBy(localCommander))
@@ -348,6 +350,7 @@ namespace Carbon.Presentation.Unity
 
             if (frustumVisibility)
             {
+                AddEntityInCameraFrustum(entity);
                 UpdateCameraFrustrumForEntity(entity);
             }
             else

@@ -47,26 +47,4 @@ namespace Carbon.Presentation.Unity
             ViewController = Entity<Pres>.Null;
         }
     }
-
-    /// <summary>
-    /// An entity's view changed whether it is visible in the camera frustum (its FrustumVisibility attribute).
-    /// </summary>
-    public sealed class ViewVisibilityUpdatedEvent : SynchronousEvent<ViewVisibilityUpdatedEvent>
-    {
-        public Entity<Pres> ViewController { get; private set; }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ViewVisibilityUpdatedEvent GetEvent(Entity<Pres> viewController)
-        {
-            var ev = GetEvent();
-            ev.ViewController = viewController;
-            return ev;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void OnEventReleased()
-        {
-            ViewController = Entity<Pres>.Null;
-        }
-    }
 }

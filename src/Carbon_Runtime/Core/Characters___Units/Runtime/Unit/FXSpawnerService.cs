@@ -6,6 +6,7 @@ using Carbon.Core;
 using System.Runtime.CompilerServices;
 using Carbon.Core.Collections;
 using Carbon.Core.Entities;
+using Carbon.Core.Graphs;
 using Carbon.Core.Services;
 using Carbon.Core.Unity;
 using Carbon.Simulation.Data;
