@@ -1,6 +1,7 @@
 using Carbon.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Device = UnityEngine.Input;
 
@@ -12,7 +13,20 @@ namespace Carbon.Presentation.Unity.Tests
         public void ThePointerIsOverTheTopmostGraphicUnderIt()
         {
             var module = EventSystem.current.GetComponent<OrcaStandaloneInputModule>();
+            GameObject topPanel = null;
+            for (var i = 0; i < 15; ++i)
+            {
+                topPanel = new GameObject("Panel", typeof(RectTransform), typeof(CanvasRenderer));
+                topPanel.transform.SetParent(mScene.FrustumIndicator.transform.parent.parent);
+                topPanel.AddComponent<Image>();
+                topPanel.transform.position = new Vector3(400f, 400f, 0f);
+                ((RectTransform)topPanel.transform).sizeDelta = new Vector2(100f, 100f);
+            }
             RunFrame(); // the canvas draws its graphics before the pointer can hit them
+
+            Device.SetMousePosition(new Vector3(400f, 400f, 0f));
+            RunFrame();
+            Assert.Same(topPanel, module.GetGameObjectUnderPointer());
 
             Device.SetMousePosition(new Vector3(1700f, 160f, 0f));
             RunFrame();
@@ -29,19 +43,19 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
-        public void TheDeformableSpriteMovesItsCornersByTheirOffsets()
+        public void TheDeformableSpriteDrawsTheCornersItIsGivenWhenApplied()
         {
             var sprite = mScene.FrustumIndicator;
-            sprite.CornerPositionType = UIDeformableSprite.CornerPositions.Offset;
-            sprite.TopRightPoint = new Vector3(10f, 5f, 0f);
-            sprite.SetVerticesDirty();
+            RunFrame();
+            sprite.CornerPositionType = UIDeformableSprite.CornerPositions.WorldPosition;
+            sprite.BottomLeftPoint = new Vector3(-40f, -30f, 0f);
+            sprite.TopLeftPoint = new Vector3(-30f, 30f, 0f);
+            sprite.TopRightPoint = new Vector3(50f, 35f, 0f);
+            sprite.BottomRightPoint = new Vector3(40f, -30f, 0f);
+            sprite.ApplyVertices();
             RunFrame();
 
-            var vertices = sprite.canvasRenderer.mesh.vertices;
-            Assert.Equal(new Vector3(-40f, -30f, 0f), vertices[0]);
-            Assert.Equal(new Vector3(-40f, 30f, 0f), vertices[1]);
-            Assert.Equal(new Vector3(50f, 35f, 0f), vertices[2]);
-            Assert.Equal(new Vector3(40f, -30f, 0f), vertices[3]);
+            Assert.Equal(new[] { sprite.BottomLeftPoint, sprite.TopLeftPoint, sprite.TopRightPoint, sprite.BottomRightPoint }, sprite.canvasRenderer.mesh.vertices);
             Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, sprite.canvasRenderer.mesh.triangles);
         }
 

@@ -81,7 +81,7 @@ namespace Carbon.Presentation.Unity {
                     continue;
                 }
 
-                if (graphic.Raycast(localPos, eventData.enterEventCamera) == true && farDist > graphic.depth) {
+                if (graphic.Raycast(localPos, eventData.enterEventCamera) == true && Vector3.Dot(graphic.transform.forward, graphic.transform.position - ray.origin) / Vector3.Dot(graphic.transform.forward, ray.direction) < hitDistance) {
                     tempRaycastResults.Add(new RaycastResult {
                         gameObject = graphic.gameObject,
                         module = this,

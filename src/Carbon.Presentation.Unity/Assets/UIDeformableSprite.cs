@@ -40,6 +40,7 @@ namespace Carbon.Presentation.Unity {
 
         [MethodImpl(Optimization.Inline)]
 	    public void ApplyVertices() {
+            this.SetVerticesDirty();
         }
 
         [MethodImpl(Optimization.Inline)]
@@ -55,7 +56,7 @@ namespace Carbon.Presentation.Unity {
 		    }
 
             // Get and draw the current rectangle for the image.
-            Vector4 drawingDimensions = GetDrawingDimensions(false);
+            Vector4 drawingDimensions = GetDrawingDimensions(false).normalized;
 
             // Use the full packed UV.
             Vector4 v = DataUtility.GetOuterUV(this.sprite);
