@@ -40,9 +40,8 @@ namespace Carbon.Presentation.Unity.Tests
             Assert.Equal(3, queue.Items.Count);
 
             Bootstrap.PresEventSystem.Broadcast(EntityAddToProductionQueueEvent.GetEvent(simFactory.ID, 0, 7));
-            Assert.Equal(new[] { false, false, true }, queue.Items.Select(item => item.IncludeCameraFocus));
             Bootstrap.PresEventSystem.Broadcast(ProductionStartedEvent<Sim>.GetEvent(simFactory.ID, 0, 7));
-            Assert.Equal(new[] { false, true, true }, queue.Items.Select(item => item.IncludeCameraFocus));
+            Assert.Equal(new[] { 7, -1, -1 }, queue.Items.Select(item => item.ProductionItemID));
 
             Bootstrap.PresEventSystem.Broadcast(ProductionProgressUpdatedEvent.GetEvent(simFactory.ID, 0, 0, 0.5f));
             Assert.Equal(0.5f, queue.Items[0].ProgressNoSubframe);
@@ -53,10 +52,11 @@ namespace Carbon.Presentation.Unity.Tests
             var moved = queue.Items[1];
             Bootstrap.PresEventSystem.Broadcast(ProductionItemMovedEvent.GetEvent(simFactory.ID, 0, 1));
             Assert.DoesNotContain(moved, queue.Items);
-            Assert.Equal(0.75f, queue.Items[2].Progress);
+            Assert.Equal(7, queue.Items[0].ProductionItemID);
+            Assert.Equal(0.75f, queue.Items[1].Progress);
 
             Bootstrap.PresEventSystem.Broadcast(ProductionFinishedEvent<Sim>.GetEvent(simFactory.ID, 0));
-            Assert.Equal(new[] { true, false, false }, queue.Items.Select(item => item.IncludeCameraFocus));
+            Assert.Equal(-1, queue.Items[0].ProductionItemID);
             Assert.Equal(3, queue.Items.Count);
         }
 
@@ -72,24 +72,28 @@ namespace Carbon.Presentation.Unity.Tests
             Bootstrap.EntityMap.Register(simTank, Bootstrap.EntitySystem.CreateEntity(tank));
             var queue = factory.GetProductionView().QueueViews[0];
             var cancelled = queue.Items[0];
+            var others = queue.Items.Skip(1).ToArray();
 
             Bootstrap.PresEventSystem.Broadcast(ProductionCancelledEvent<Sim>.GetEvent(simFactory.ID, simTank.ID, 0, 0));
             Assert.DoesNotContain(cancelled, queue.Items);
+            Assert.Equal(others, queue.Items.Skip(1));
             Assert.Equal(3, queue.Items.Count);
         }
 
         [Fact]
-        public void CancellingByKeyNamesTheItemAtTheHeadOfTheQueue()
+        public void CancellingByKeyNamesTheItemBeingProduced()
         {
             var factory = SpawnFactory(out var simFactory);
-            foreach (var itemID in new[] { 7, 8, 9 })
-                Bootstrap.PresEventSystem.Broadcast(EntityAddToProductionQueueEvent.GetEvent(simFactory.ID, 0, itemID));
+            Bootstrap.PresEventSystem.Broadcast(EntityAddToProductionQueueEvent.GetEvent(simFactory.ID, 0, 7));
+            Bootstrap.PresEventSystem.Broadcast(ProductionStartedEvent<Sim>.GetEvent(simFactory.ID, 0, 11));
+            Assert.Equal(11, factory.GetProductionView().QueueViews[0].Items[0].ProductionItemID);
 
             var scheduler = Get<CommandScheduler>();
             Assert.True(ProductionViewProcessor.CancelProductionByKeyHelper(new Collection<Entity<Pres>> { factory }, scheduler, Bootstrap.EntityMap));
             var command = (CancelProductionCommand)scheduler.IssuedCommands.Single();
             Assert.Equal(simFactory.ID, command.ProducerID);
-            Assert.Equal(7, command.ProductionItemIndex);
+            Assert.Equal(11, command.ProductionItemIndex);
+            Assert.Equal(0, command.ProducerQueueIndex);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Carbon.Core.Collections;
 using Carbon.Core.Entities;
@@ -34,18 +35,26 @@ namespace Carbon.Presentation.Unity
     }
 
     /// <summary>
-    /// The views of a production queue's items, in order: the first is the item being produced. A view inserted goes to
-    /// the end of the queue, for its producer.
+    /// The views of a production queue's items, in order: the first is the item being produced. A view inserted takes the
+    /// place of the view last removed (or goes to the end of the queue), for its producer.
     /// </summary>
     public sealed class ProductionItemViews : Collection<ProductionItemView>
     {
         public EntityId SimProducingEntityID;
+        private int mRemovedIndex = -1;
+
+        public new bool Remove(ProductionItemView itemView)
+        {
+            mRemovedIndex = this.TakeWhile(item => item != itemView).Count();
+            return base.Remove(itemView);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ProductionItemView Insert(bool includeCameraFocus)
         {
             var itemView = new ProductionItemView { IncludeCameraFocus = includeCameraFocus, SimProducingEntityID = SimProducingEntityID };
-            Add(itemView);
+            Insert(mRemovedIndex < 0 ? Count : mRemovedIndex, itemView);
+            mRemovedIndex = -1;
             return itemView;
         }
     }
