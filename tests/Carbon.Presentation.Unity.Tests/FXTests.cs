@@ -107,6 +107,21 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void AnFXWhoseAssetDoesNotLoadIsNotSpawned()
+        {
+            var host = Spawn(out _, new DamageViewAttributes());
+            var missing = new StreamableAssetDescriptor("FX/Missing", StreamableAssetDescriptor.eAssetClass.VFX);
+            var binding = new BoundFXAttribute { PrefabAssetDescriptor = missing, TeamColoringMethod = FxTeamColoringMethod.UnassignedTeamColorDefaultToGreyTeam };
+
+            Spawner.SpawnOffsetToTransformWithPolicy(missing, new Collection<Transform> { SceneTransform(host) }, BoundFXAttribute.SpawnPolicy.Default, Spawner.GetFXSpawnOptions());
+            Get<IFXSpawnerService>().TrySpawnBoundFX(host, binding);
+            Trigger(host, binding);
+            RunFrame();
+            Assert.Empty(HostedFX(host));
+            Assert.Empty(host.GetComponent<FXHostComponent>().HostedFX);
+        }
+
+        [Fact]
         public void ATriggeredBoundFXIsPutOnItsHostAndAStopRemovesIt()
         {
             var host = Spawn(out var simHost);

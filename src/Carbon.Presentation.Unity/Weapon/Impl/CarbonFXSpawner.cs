@@ -366,7 +366,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private FXElement Spawn(StreamableAssetDescriptor assetDescriptor, FXElement prefab, Vector3 pos, Quaternion rot, FXSpawnOptions spawnOptions)
         {
-            if (!CanSpawnAtPosition(prefab, pos))
+            if (prefab == null || !CanSpawnAtPosition(prefab, pos))
             {
                 return null;
             }

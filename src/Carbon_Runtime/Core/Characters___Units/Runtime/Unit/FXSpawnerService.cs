@@ -293,7 +293,7 @@ namespace Carbon.Presentation.Unity
             FXHostComponent fxHost = FXHostComponent.GetOrAddTo(entity);
             Transform hostTransform = entity.CarbonTransform.UnityTransform;
             fxHost.BlueprintAsset = fxComponent.Binding.PrefabAssetDescriptor;
-            mFXSpawner.CreateSpawnedFX(fxHost, fxComponent, prefab.GetComponent<FXElement>(), fxComponent.Binding, hostTransform,
+            mFXSpawner.CreateSpawnedFX(fxHost, fxComponent, prefab?.GetComponent<FXElement>(), fxComponent.Binding, hostTransform,
                 hostTransform.TransformPoint(fxComponent.LocalPositionOffset), hostTransform.rotation * fxComponent.LocalRotationOffset);
             if (fxComponent.FXGameObject != null)
             {
