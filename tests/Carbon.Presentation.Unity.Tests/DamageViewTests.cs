@@ -66,6 +66,25 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void AnFXHostGivenBackToItsPoolAndReservedAgainHoldsNothingOfItsLastEntity()
+        {
+            RunFrame();
+            var fxSpawner = Get<IFXSpawnerService>();
+            var first = Spawn(out _, new DamageViewAttributes());
+            fxSpawner.TrySpawnBoundFX(first, mScene.GameAttributes.DamageViewLowSmokeColorFXBindings);
+            var fxHost = first.GetComponent<FXHostComponent>();
+            var fx = Assert.Single(fxHost.HostedFX).HostedFX;
+            fxHost.TeamColorDirty = true;
+            Delete(first);
+
+            Assert.Same(fxHost, FXHostComponent.GetOrAddTo(Spawn(out _)));
+            Assert.Empty(fxHost.HostedFX);
+            Assert.Empty(fxHost.SpawnedFX);
+            Assert.False(fxHost.TeamColorDirty);
+            Assert.False(fx.IsAlive);
+        }
+
+        [Fact]
         public void RebindingRespawnsTheBoundFXOnTheirHost()
         {
             RunFrame();

@@ -133,6 +133,11 @@ namespace Carbon.Presentation.Unity
         {
             ClearDespawnedFxEntities(EntitySystem);
             ClearDespawnedHostedFx(EntitySystem);
+            DestroyBoundFXHostedInClump();
+            SpawnedFX.Clear();
+            PhysicalFXs.Clear();
+            BlueprintAsset = null;
+            TeamColorDirty = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
