@@ -182,7 +182,7 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
-        public void PassiveFXPlayOnceTheirRequirementsAreMet()
+        public void PassiveFXPlayWhileTheirRequirementsAreMetAndAlwaysWhenThereAreNone()
         {
             var requirement = new Toggle();
             var host = Spawn(out _, new FXViewAttributes
@@ -190,12 +190,19 @@ namespace Carbon.Presentation.Unity.Tests
                 ValidationRequirements = new Reference<RequirementBase>[] { requirement },
                 FXBindings = new Collection<BoundFXAttribute> { new BoundFXAttribute { PrefabAssetDescriptor = mScene.GlowFX } }
             });
+            var unconditional = Spawn(out _, new FXViewAttributes { FXBindings = new Collection<BoundFXAttribute> { new BoundFXAttribute { PrefabAssetDescriptor = mScene.GlowFX } } });
             RunFrame();
             Assert.Empty(host.GetComponent<PassiveFXComponent>().PassiveFXElements);
+            Assert.Single(unconditional.GetComponent<PassiveFXComponent>().PassiveFXElements);
 
             requirement.Met = true;
             RunFrame();
-            Assert.Single(host.GetComponent<PassiveFXComponent>().PassiveFXElements);
+            var fx = Assert.Single(host.GetComponent<PassiveFXComponent>().PassiveFXElements).Element;
+
+            requirement.Met = false;
+            RunFrame();
+            Assert.Empty(host.GetComponent<PassiveFXComponent>().PassiveFXElements);
+            Assert.False(fx.gameObject.activeSelf);
         }
 
         [Fact]

@@ -24,6 +24,6 @@ namespace Carbon.Presentation.Unity.Data
         public Reference<RequirementBase>[] ValidationRequirements { get; set; }
 
         [PropertyMetadata( true, "FX Bindings", "Effect", "Passive FX, bound to the entity's bones or its root transform." )]
-        public Collection<BoundFXAttribute> FXBindings { get; set; }
+        public Collection<BoundFXAttribute> FXBindings { get; set; } = new Collection<BoundFXAttribute>();
     }
 }

@@ -76,10 +76,7 @@ namespace Carbon.Presentation.Unity
                 for(int attributesIdx = 0; attributesIdx < allAttributes.Length; ++attributesIdx)
                 {
                     FXViewAttributes attributes = allAttributes[attributesIdx];
-                    if(attributes.ValidationRequirements != null)
-                    {
-                        ResolvePassiveFX(entity, passiveFXComponent, attributes);
-                    }
+                    ResolvePassiveFX(entity, passiveFXComponent, attributes);
                 }
             }
         }
@@ -88,7 +85,7 @@ namespace Carbon.Presentation.Unity
         private void ResolvePassiveFX(Entity<Pres> entity, PassiveFXComponent passiveFXComponent, FXViewAttributes attributes)
         {
             mBoundFXScratchpad.Clear();
-            RequirementValidator<Pres>.Status validationStatus = mRequirementValidator.GetRequirementStatus(entity, attributes.ValidationRequirements);
+            RequirementValidator<Pres>.Status validationStatus = mRequirementValidator.GetRequirementStatus(entity, attributes.ValidationRequirements ?? Array.Empty<Carbon.Attributes.Reference<RequirementBase>>());
             switch(validationStatus.Success)
             {
                 case RequirementValidator<Pres>.Status.Result.NoRequirementsToValidate:
@@ -116,6 +113,12 @@ namespace Carbon.Presentation.Unity
 
                         DespawnOldPassiveFX(entity, passiveFXComponent, attributes, scratchpad);
                         SpawnNewPassiveFX(entity, passiveFXComponent, scratchpad);
+                        break;
+                    }
+                case RequirementValidator<Pres>.Status.Result.Failure:
+                    {
+                        // Requirements no longer met: the passive FX stop.
+                        DespawnOldPassiveFX(entity, passiveFXComponent, attributes, null);
                         break;
                     }
             }
