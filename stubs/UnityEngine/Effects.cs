@@ -89,9 +89,23 @@ namespace UnityEngine
     }
 
     [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+
+        public GradientAlphaKey(float alpha, float time)
+        {
+            this.alpha = alpha;
+            this.time = time;
+        }
+    }
+
+    [Serializable]
     public class Gradient
     {
         public GradientColorKey[] colorKeys { get; set; } = new GradientColorKey[0];
+        public GradientAlphaKey[] alphaKeys { get; set; } = new GradientAlphaKey[0];
     }
 
     public class WindZone : Component

@@ -232,6 +232,37 @@ namespace Carbon.Presentation.Unity.Tests
             Assert.True(line.enabled);
             Assert.Equal(Vector3.up, line.GetPosition(0));
             Assert.Equal(new Vector3(10f, 0f, 10f), line.GetPosition(1));
+
+            // Each frame the beam runs from the emitter and, with nothing in its way, ends at its target, give or take its wobble.
+            RunFrames(2);
+            Assert.Equal(Vector3.up, line.GetPosition(0));
+            Assert.True(Vector3.Distance(new Vector3(10f, 0f, 10f), line.GetPosition(line.positionCount - 1)) < 2f);
+            line.transform.position = new Vector3(0f, 2f, 0f);
+            RunFrame();
+            Assert.Equal(new Vector3(0f, 2f, 0f), line.GetPosition(0));
+        }
+
+        [Fact]
+        public void TheLaserFadesFromItsGradient()
+        {
+            var settings = Get<AssetBundleManager>().GetAsset<GameObject>(mScene.LaserFX.AssetPath).GetComponent<LaserLineRender>().Settings;
+            settings.ColorFade = true;
+            settings.ColorFadeSpeed = 0.1f;
+            settings.AlphaFadeSpeed = 0.1f;
+            settings.Gradient = new Gradient
+            {
+                colorKeys = new[] { new GradientColorKey(Color.red, 0f), new GradientColorKey(Color.white, 1f) },
+                alphaKeys = new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(0.5f, 1f) }
+            };
+            var target = Spawn(out _);
+            var options = Spawner.GetFXSpawnOptions(positionOption: FXSpawnOptions.TransformOption.OverrideOffset, position: Vector3.up, endPoint: Target<Pres>.Create(target));
+            var line = Spawner.Spawn(mScene.LaserFX, options).GetComponent<LineRenderer>();
+
+            RunFrame();
+            Assert.Equal(1f, line.startColor.a);
+            Assert.True(line.endColor.g > 0f && line.endColor.a == 1f);
+            RunFrame();
+            Assert.InRange(line.startColor.a, 0.55f, 0.95f);
         }
 
         [Fact]

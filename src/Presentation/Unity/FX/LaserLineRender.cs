@@ -143,6 +143,15 @@ namespace Carbon.Presentation.Unity
             mImpactActive = true;
             
             mStartTime = Time.time;
+            if (Settings.ColorFade)
+            {
+                // Each shot fades again from the gradient's first alpha, towards its last colour and alpha.
+                GradientColorKey[] colorKeys = Settings.Gradient.colorKeys;
+                GradientAlphaKey[] alphaKeys = Settings.Gradient.alphaKeys;
+                mLaserColorEndLerp = colorKeys[colorKeys.Length - 1].color;
+                mIntitalStartAlpha = alphaKeys[0].alpha;
+                mIntitalEndAlpha = alphaKeys[alphaKeys.Length - 1].alpha;
+            }
             
             mImpactTarget = options.EndPoint;
             mImpactTransform = null;
@@ -271,6 +280,7 @@ namespace Carbon.Presentation.Unity
                 mLine.positionCount = iterationCount + 1;
 
                 int i = 1;
+                mLine.SetPosition(0, startPosition);
 
                 while (i <= iterationCount)
                 {
@@ -292,24 +302,25 @@ namespace Carbon.Presentation.Unity
                         }
 
                         Vector3 turbulenceVector = upVector + (Mathf.Sin(((turbulenceFrequency * Mathf.Deg2Rad) * scaledTime) + (10f * offset)) * crossVector * currentTurbulenceDisplacement * magnitudeBasedOnDistance * turbulenceWaveAmplitude);
-                        mLine.SetPosition(i - 1, turbulenceVector);
+                        mLine.SetPosition(i, turbulenceVector);
                     }
                     else
                     {
-                        mLine.SetPosition(i - 1, endVertex);
+                        mLine.SetPosition(i, endVertex);
                     }
                     i++;
                 }
                 
                 // Check to see if we have any type of collision.
                 Ray ray = new Ray(startPosition, mLine.GetPosition(mLine.positionCount - 1) - startPosition);
-                if (Physics.Raycast(ray.origin, ray.direction, out RaycastHit hit, Settings.CollisionSkin, Settings.CollisionLayers, QueryTriggerInteraction.UseGlobal))
+                float beamLength = Vector3.Distance(startPosition, mLine.GetPosition(mLine.positionCount - 1));
+                if (Physics.Raycast(ray.origin, ray.direction, out RaycastHit hit, beamLength, Settings.CollisionLayers, QueryTriggerInteraction.UseGlobal))
                 {
                     mLine.SetPosition(i - 1, hit.point + (hit.normal * Settings.CollisionSkin));
                 }
                 else
                 {
-                    mLine.SetPosition(i - 1, ray.origin + (ray.direction * Settings.CollisionSkin));
+                    mLine.SetPosition(i - 1, ray.origin + (ray.direction * beamLength));
                 }
             }
         }
