@@ -85,6 +85,20 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void ABoundFXAskedToIgnoreStealthVisibilityIsHostedSoAndRebound()
+        {
+            RunFrame();
+            var tank = Spawn(out _, new DamageViewAttributes());
+            var fxSpawner = Get<IFXSpawnerService>();
+            fxSpawner.TrySpawnBoundFX(tank, mScene.GameAttributes.DamageViewLowSmokeColorFXBindings, Get<CarbonFXSpawner>().GetFXSpawnOptions(ignoreStealthVisibility: true));
+            var fxHost = tank.GetComponent<FXHostComponent>();
+            Assert.True(Assert.Single(fxHost.HostedFX).IgnoreStealthVisibility);
+
+            fxSpawner.RebindFX(tank);
+            Assert.True(Assert.Single(fxHost.HostedFX).IgnoreStealthVisibility);
+        }
+
+        [Fact]
         public void RebindingRespawnsTheBoundFXOnTheirHost()
         {
             RunFrame();

@@ -33,7 +33,7 @@ namespace Carbon.Presentation.Unity
             }
 
             return SpawnAndHostFXPrefab(forEntity, binding, true, endPoint, extraScale, extraTint * teamColoring.TeamColor,
-                additionalOffset, additionalRotation, boneIndexToBind, assetContextHook).IsValid;
+                additionalOffset, additionalRotation, boneIndexToBind, assetContextHook, ignoreStealthVisibility).IsValid;
         }
 
         /// <summary>

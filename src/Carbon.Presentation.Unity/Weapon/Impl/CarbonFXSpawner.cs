@@ -400,13 +400,14 @@ namespace Carbon.Presentation.Unity
             Vector3 additionalOffset,
             Quaternion additionalRotation,
             int boneIndexToBind,
-            AssetContextHook assetContextHook = null)
+            AssetContextHook assetContextHook = null,
+            bool ignoreStealthVisibility = false)
         {
             var fxHost = hostEntity.GetComponent<FXHostComponent>();
 
             var spawnOptions = GetFXSpawnOptions(extraScale, BoundFXAttribute.GetTransformOption(binding.PositionToUse), 
                 additionalOffset, BoundFXAttribute.GetTransformOption(binding.RotationToUse), endPoint,
-                boneIndexToBind, !hostEntity.Id.IsLocal, assetContextHook);
+                boneIndexToBind, ignoreStealthVisibility || !hostEntity.Id.IsLocal, assetContextHook);
             
             spawnOptions.TintOverride = extraTint;
 

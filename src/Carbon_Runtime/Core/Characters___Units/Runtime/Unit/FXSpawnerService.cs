@@ -233,7 +233,7 @@ namespace Carbon.Presentation.Unity
                         return;
                     }
 
-                    if (!forEntity.IsValid || endPoint.Entity.IsNeutralToTeam(localCommander.GetTeamId()))
+                    if (!forEntity.IsValid || forEntity.IsNeutralToTeam(localCommander.GetTeamId()))
                     {
                         mFXSpawner.TrySpawnOrAssignBoundFX(forEntity, fxBinding, endPoint,
                             TeamColorConstants.AssignNeutralTeamColor, extraScale, extraTint, additionalOffset, additionalRotation, boneIndexToBind, ignoreStealthVisibility, assetContextHook);
