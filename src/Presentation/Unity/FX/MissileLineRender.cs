@@ -67,6 +67,7 @@ namespace Carbon.Presentation.Unity
         private void OnDestroy()
         {
             mFXElement.RemoveDisposalTrigger();
+            Destroy(mLineMaterial);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -149,13 +150,13 @@ namespace Carbon.Presentation.Unity
             mSpawnTime = Time.time;
 
             RandomizeAxisOffsets();
+            ResetLineRendererPoints();
             RandomizeDuration();
             
             // reset side effects
             mLine.startWidth = mTrailStartWidth;
             mLine.endWidth = mTrailEndWidth;
             mIsFading = false;
-            ResetLineRendererPoints();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

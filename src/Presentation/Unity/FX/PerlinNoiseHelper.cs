@@ -8,23 +8,23 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Vector3 Noise3DLinear(float time, Vector2 pBase, Vector2 axisSampleOffsetY, Vector2 axisSampleOffsetZ)
         {
-            return Perlin3DScaleBias(pBase, axisSampleOffsetY, axisSampleOffsetZ, 1f, 0f);
+            return Perlin3DScaleBias(time, pBase, axisSampleOffsetY, axisSampleOffsetZ, 1f, 0f);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static Vector3 Perlin3DScaleBias(Vector2 p, Vector2 axisSampleOffsetY, Vector2 axisSampleOffsetZ, float scale, float bias)
+        private static Vector3 Perlin3DScaleBias(float time, Vector2 p, Vector2 axisSampleOffsetY, Vector2 axisSampleOffsetZ, float scale, float bias)
         {
-            return Perlin3D(p, axisSampleOffsetY, axisSampleOffsetZ) * scale + new Vector3(bias, bias, bias);
+            return Perlin3D(time, p, axisSampleOffsetY, axisSampleOffsetZ) * scale + new Vector3(bias, bias, bias);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static Vector3 Perlin3D(Vector2 p, Vector2 axisSampleOffsetY, Vector2 axisSampleOffsetZ)
+        private static Vector3 Perlin3D(float time, Vector2 p, Vector2 axisSampleOffsetY, Vector2 axisSampleOffsetZ)
         {
             Vector2 p2 = axisSampleOffsetZ + 32.78f * p;
 
             float x = Perlin.NoiseSqPhi(p.x);
-            float y = Perlin.Noise(axisSampleOffsetY.y + 3.77f * p.x, Time.time);
-            float z = Perlin.Noise(axisSampleOffsetZ.y + 3.1f * p2.y, Time.time);
+            float y = Perlin.Noise(axisSampleOffsetY.y + 3.77f * p.x, time);
+            float z = Perlin.Noise(axisSampleOffsetZ.y + 3.1f * p2.y, time);
 
             Vector3 p3 = new Vector3(x, y, z);
 

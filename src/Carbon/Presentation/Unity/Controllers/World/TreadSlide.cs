@@ -56,6 +56,14 @@ public class TreadSlide : MonoBehaviour
 		UpdateTreadMaterials();
 	}
 
+	private void OnDestroy()
+	{
+		foreach (var data in TreadMovementDatas)
+		{
+			Destroy(data.m_MaterialInstance);
+		}
+	}
+
 	private void InstanceMaterials()
 	{
 		var renderers = GetComponentsInChildren<Renderer>(true);
