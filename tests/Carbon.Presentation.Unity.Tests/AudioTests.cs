@@ -48,8 +48,7 @@ namespace Carbon.Presentation.Unity.Tests
             element[AttributeTypes.ModelView] = new AttributeValue(GameplayConstants.kInvalidModelID);
             var tank = SpawnTank(element);
             var audioView = tank.GetComponent<AudioViewComponent>();
-            Assert.All(audioView.RtpcProviders, provider => Assert.IsType<AudioBuiltInRtpcProvider>(provider));
-            Assert.NotEmpty(audioView.RtpcProviders);
+            Assert.IsType<AudioBuiltInRtpcProvider>(Assert.Single(audioView.RtpcProviders));
             var receiver = new ReceiverComponent();
             receiver.ReactionLevelRtpc.Value = 0.7f;
             tank.AddComponent(receiver);
@@ -66,6 +65,44 @@ namespace Carbon.Presentation.Unity.Tests
 
             Bootstrap.EntitySystem.DestroyEntity(tank);
             Assert.True(audioObject == null);
+        }
+
+        [Fact]
+        public void AnAudioViewsFactionRtpcsAreSetFromTheComponentsThatCarryThemAndLeftWithoutThem()
+        {
+            var tank = SpawnTank();
+            var audioView = tank.GetComponent<AudioViewComponent>();
+            audioView.FriendlyRtpc = new AudioRtpcDefinition("Friendly");
+            audioView.DialogueTeamRtpc = new AudioRtpcDefinition("Dialogue_Team");
+            audioView.IsLethalRtpc = new AudioRtpcDefinition("Is_Lethal");
+            RunFrames(4);
+            Assert.False(ObjectOf(tank).RTPCs.ContainsKey(audioView.FriendlyRtpc.RtpcId));
+
+            var faction = Bootstrap.EntitySystem.CreateEntity();
+            faction.AddComponent(new FactionTeamContainerComponent { FactionDialogueRtpc = new AudioRtpcValue { Value = 2f } });
+            tank.SetWriteReadableAttribute(PresAttributes.OwningFaction, faction);
+            tank.AddComponent(new FactionContainerComponent { FriendlyRtpc = new AudioRtpcValue { Value = 1f } });
+            RunFrames(4);
+            Assert.Equal(1f, ObjectOf(tank).RTPCs[audioView.FriendlyRtpc.RtpcId]);
+            Assert.Equal(2f, ObjectOf(tank).RTPCs[audioView.DialogueTeamRtpc.RtpcId]);
+            Assert.False(ObjectOf(tank).RTPCs.ContainsKey(audioView.IsLethalRtpc.RtpcId));
+        }
+
+        [Fact]
+        public void AnAudioViewGoingStopsTheLoopsOfItsEntitysWeaponsToo()
+        {
+            var tank = SpawnTank();
+            tank.AddComponent(new AttacksComponent());
+            var turret = SpawnTank();
+            turret.AddComponent(new WeaponViewComponent());
+            SceneTransform(turret).SetParent(SceneTransform(tank));
+            RunFrame();
+            Get<AudioViewController>().TryRequestSFX(turret, kEngineLoop);
+            var turretObject = ObjectOf(turret);
+            Assert.Single(turretObject.PlayingEvents);
+
+            Bootstrap.EntitySystem.DestroyEntity(tank);
+            Assert.Empty(turretObject.PlayingEvents);
         }
 
         [Fact]

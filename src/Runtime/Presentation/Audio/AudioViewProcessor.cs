@@ -140,8 +140,8 @@ namespace Carbon.Presentation.Unity {
             }
 
             var factionView = owningFaction.GetComponent<FactionViewComponent>();
-            var switchGroup = factionView.WwiseSwitchGroup;
-            var switchValue = factionView.WwiseSwitchValue;
+            var switchGroup = factionView?.WwiseSwitchGroup;
+            var switchValue = factionView?.WwiseSwitchValue;
             if (switchGroup != null && switchValue != null) {
                 if (audioViewComponent.AudioObject.SwitchValue != switchValue.ShortId) {
                     audioViewComponent.AudioObject.SetSwitch(switchGroup.ShortId, switchValue.ShortId);
@@ -194,15 +194,15 @@ namespace Carbon.Presentation.Unity {
                 audioObject.SetRTPC(mAudioViewController.Size.RtpcId, size.Value);
             }
 
-            if (audioViewComponent.FriendlyRtpc != null) {
+            if (audioViewComponent.FriendlyRtpc != null && friendlyRtpc != null) {
                 audioObject.SetRTPC(audioViewComponent.FriendlyRtpc.RtpcId, friendlyRtpc.Value);
             }
 
-            if (audioViewComponent.DialogueTeamRtpc != null) {
+            if (audioViewComponent.DialogueTeamRtpc != null && factionDialogueRtpc != null) {
                 audioObject.SetRTPC(audioViewComponent.DialogueTeamRtpc.RtpcId, factionDialogueRtpc.Value);
             }
 
-            if (audioViewComponent.IsLethalRtpc != null) {
+            if (audioViewComponent.IsLethalRtpc != null && isLethalRtpc != null) {
                 audioObject.SetRTPC(audioViewComponent.IsLethalRtpc.RtpcId, isLethalRtpc.Value);
             }
         }
@@ -225,6 +225,11 @@ namespace Carbon.Presentation.Unity {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StopAllLoopingSounds(AudioViewComponent audioViewComponent) {
+            // A weapon without an audio view of its own has no loops to stop.
+            if (audioViewComponent == null) {
+                return;
+            }
+
             foreach (var playingID in audioViewComponent.AudioObject.PlayingIDs) {
                 mControlSourceService.FreeAllForPlayID(playingID);
                 mAudioViewController.StopLoopingAudioIfUsedOrQueue(playingID, audioViewComponent.AudioObject, 0,
@@ -260,7 +265,7 @@ namespace Carbon.Presentation.Unity {
             var count = entities.Count;
             for (var i = 0; i < count; i++) {
                 if (mEntityAudioObjects.TryGetValue(entities[i], out audioObject)) {
-                    ApplyActionToEntityAndWeapons(entities[i], (target, audioView) => StopAllLoopingSounds(audioView),
+                    ApplyActionToEntityAndWeapons(entities[i], (target, audioView) => StopAllLoopingSounds(target.GetComponent<AudioViewComponent>()),
                                                   entities[i].GetComponent<AudioViewComponent>());
                     mAudioService.Destroy(audioObject);
                 }
@@ -335,7 +340,7 @@ namespace Carbon.Presentation.Unity {
             if (mEntityAudioObjects.TryGetValue(presEntity, out var audioObject)) {
                 mAudioViewController.UnsubscribeFromEvents(presEntity);
 
-                ApplyActionToEntityAndWeapons(presEntity, (target, audioView) => StopAllLoopingSounds(audioView), presEntity.GetComponent<AudioViewComponent>());
+                ApplyActionToEntityAndWeapons(presEntity, (target, audioView) => StopAllLoopingSounds(target.GetComponent<AudioViewComponent>()), presEntity.GetComponent<AudioViewComponent>());
                 mAudioService.Destroy(audioObject);
 
                 mEntityAudioObjects.Remove(presEntity);

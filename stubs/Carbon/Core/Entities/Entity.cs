@@ -265,8 +265,23 @@ namespace Carbon.Core.Entities
             return found;
         }
 
-        // Entities of this stand-in have no child entities.
-        public Collections.Collection<Entity<T>> Children { get { return new Collections.Collection<Entity<T>>(); } }
+        // The entity's child entities: those whose place in the scene is a child of its own.
+        public Collections.Collection<Entity<T>> Children
+        {
+            get
+            {
+                var children = new Collections.Collection<Entity<T>>();
+                if (TryGetComponent(out Unity.PresentationEntityComponent scene))
+                {
+                    foreach (var entity in mSystem.Entities.BoundsSafeAndUnsafeArray)
+                    {
+                        if (entity.GetComponent<Unity.PresentationEntityComponent>().Transform.parent == scene.Transform)
+                            children.Add(entity);
+                    }
+                }
+                return children;
+            }
+        }
 
         public string name { get { return Name; } }
 

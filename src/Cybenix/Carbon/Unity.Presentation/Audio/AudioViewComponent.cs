@@ -153,7 +153,7 @@ namespace Carbon.Presentation.Unity
                 }
             }
 
-            foreach (var providerComponent in entity.GetComponentsByInterface<IAudioRtpcProviderComponent>().Where(component => component.Provider != null))
+            foreach (var providerComponent in entity.GetComponentsByInterface<IAudioRtpcProviderComponent>().Where(component => component.Provider != null && !this.RtpcProviders.Contains(component.Provider)))
             {
                 this.RtpcProviders.Add(providerComponent.Provider);
                 #if UNITY_EDITOR
@@ -161,7 +161,7 @@ namespace Carbon.Presentation.Unity
                 #endif
             }
             
-            foreach (var providerComponent in entity.GetComponentsByInterface<IAudioSwitchProviderComponent>().Where(component => component.Provider != null))
+            foreach (var providerComponent in entity.GetComponentsByInterface<IAudioSwitchProviderComponent>().Where(component => component.Provider != null && !this.SwitchProviders.Contains(component.Provider)))
             {
                 this.SwitchProviders.Add(providerComponent.Provider);
                 #if UNITY_EDITOR
@@ -171,7 +171,8 @@ namespace Carbon.Presentation.Unity
 
             #if UNITY_EDITOR
             var visualizer = GameObject.FindObjectOfType<AudioParameterVisualizer>();
-            visualizer.SetParameters(this.ViewAttributes.Blueprint, sAllParametersScratchPad);
+            if (visualizer != null)
+                visualizer.SetParameters(this.ViewAttributes.Blueprint, sAllParametersScratchPad);
             #endif
         }
 
