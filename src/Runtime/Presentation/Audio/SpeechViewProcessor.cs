@@ -255,7 +255,7 @@ namespace Carbon.Presentation.Unity
             }
 
             var audioSpaceOwningFaction = audioSpace.GetOwningFaction();
-            var audioSpaceIsPlayerFaction = audioSpaceOwningFaction.HasComponent<PlayerFactionComponent>();
+            var audioSpaceIsPlayerFaction = audioSpaceOwningFaction != null && audioSpaceOwningFaction.HasComponent<PlayerFactionComponent>();
             var eventTags = AudioTagCollection.Create(WwiseEventTag.Create(ev.EventTag));
 
             if (!audioSpaceIsPlayerFaction) {

@@ -41,7 +41,7 @@ namespace Carbon.Presentation.Speech
 
         public static void CreateBindingsFromAttributes(Collection<TagBindingAttributes> bindings, SpeechResponse response)
         {
-            response.TagBindings = new TagBindings(bindings.Count);
+            response.TagBindings = response.TagBindings ?? new TagBindings(bindings.Count);
 
             // Create bindings for all unique bindings
             for (int count = 0; count < bindings.Count; ++count)
@@ -74,7 +74,7 @@ namespace Carbon.Presentation.Speech
             response.Speaker = attributes.FindSpeaker.Create;
 
             // Copy conditions
-            Collection<ICondition> conditions = null;
+            Collection<ICondition> conditions = new Collection<ICondition>();
 
             if (attributes.Conditions != null && attributes.Conditions.Count > 0)
             {

@@ -86,7 +86,15 @@ namespace Carbon.Presentation.Speech
         {
             Message.Send(
                 mEventGroup.Responses.Data[0].References[0].Entity, Carbon.Presentation.Greybox.SetIKTarget.Receiver,
-                new Carbon.Presentation.Unity.IK.ObjectPresentationIKTarget(mEventGroup.Responses.Data[0].References[1].Entity));
+                new Carbon.Presentation.Unity.IK.ObjectPresentationIKTarget(mEventGroup.Responses.Data[0].References[1].Entity, 2.0f));
+
+            // Cleanup: a denied line is over at once, as an ended one is
+            sReservedCallbacks.Remove(this);
+            mEventGroup.Release();
+            mAudioObject = null;
+            mEventGroup = null;
+
+            sPool.Return(this, (int)LifetimeBucket.Session);
         }
 
         public void OnEventStarted(WwiseShortID eventID, WwiseShortID playingID)
@@ -148,8 +156,11 @@ namespace Carbon.Presentation.Speech
                 foreach (SpeechResponseCallback speechResponseCallback in sReservedCallbacks)
                 {
                     speechResponseCallback.mAudioObject.DetachCallback(speechResponseCallback);
+                    speechResponseCallback.mEventGroup.Release();
                     sPool.Return(speechResponseCallback, (int)LifetimeBucket.Session);
                 }
+
+                sReservedCallbacks.Clear();
             }
         }
     }
