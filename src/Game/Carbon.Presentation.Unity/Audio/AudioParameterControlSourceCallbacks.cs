@@ -65,7 +65,7 @@ namespace Carbon.Presentation.Unity
         public void OnEventRequested(WwiseShortID eventID)
         {
             Debug.Assert(mControlSource.State == AudioParameterControlSource.States.RequestInProgress, $"{nameof(OnEventRequested)} called while control source request was not in progress as expected...");
-            Debug.Assert(mControlSource.EventID == eventID, $"Control source event ID {mControlSource.EventID} does not match requested event ID {eventID} for {mControlSource.AudioObject.AudioGameObject.name}!");
+            Debug.Assert(mControlSource.EventID == eventID, $"Control source event ID {mControlSource.EventID} does not match requested event ID {eventID} for {mControlSource.AudioObject?.AudioGameObject.name}!");
 
             mControlSourceService.OnControlSourceEventRequested(mControlSource);
         }
@@ -82,7 +82,7 @@ namespace Carbon.Presentation.Unity
         public void OnEventStarted(WwiseShortID eventID, WwiseShortID playingID)
         {
             Debug.Assert(mControlSource.State == AudioParameterControlSource.States.Playing, $"OnEventStarted called while control source was not in expected playing state...");
-            Debug.Assert(mControlSource.EventID == eventID, $"Control source event ID {mControlSource.EventID} does not match AudioEvent ID {eventID} for {mControlSource.AudioObject.AudioGameObject.name}!");
+            Debug.Assert(mControlSource.EventID == eventID, $"Control source event ID {mControlSource.EventID} does not match AudioEvent ID {eventID} for {mControlSource.AudioObject?.AudioGameObject.name}!");
             Debug.Assert(playingID != WwiseShortID.Null, $"Control source event has null playing id, but callback was initialized due to valid ID!");
             Debug.Assert(mControlSource.AudioObject != null, $"Callback: {nameof(OnEventStarted)} was called for a null audio event? Event ID was {eventID} and playing ID {playingID}");
             mControlSource.State = AudioParameterControlSource.States.Playing;

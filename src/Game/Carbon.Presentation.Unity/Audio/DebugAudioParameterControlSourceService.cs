@@ -54,7 +54,7 @@ namespace Carbon.Presentation.Unity
             }
 
             mAreWindowsOpen = BoolToggle(ref mAreWindowsOpen, kOpenDebugWindowsName);
-            if (mAreWindowsOpen == true)
+            if (mAreWindowsOpen == true || mAreCirclesOn == true)
             {
                 DrawDebugObjects();
             }
@@ -78,7 +78,7 @@ namespace Carbon.Presentation.Unity
                 mFilterList = mFilterList.ToLower();
             }
             
-            mFilterList = GUILayout.TextField(mFilterList);
+            mFilterList = GUILayout.TextField(mFilterList).ToLower();
 
             // Indicators for Pro::Null and Ambient
             GUILayout.BeginHorizontal();
@@ -125,6 +125,11 @@ namespace Carbon.Presentation.Unity
             for (int i = 0; i < controlSourceCount; ++i)
             {
                 AudioParameterControlSource controlSource = mControlSourceScratchpad[i];
+                if (controlSource == null || controlSource.AudioObject == null || controlSource.AudioObject.AudioGameObject == null)
+                {
+                    continue;
+                }
+
                 string name = controlSource.AudioObject.AudioGameObject.name.ToLower();
                 if (name.Contains(mFilterList))
                 {
@@ -155,7 +160,7 @@ namespace Carbon.Presentation.Unity
                 mFilterWindows = mFilterWindows.ToLower();
             }
 
-            mFilterWindows = GUILayout.TextField(mFilterWindows);
+            mFilterWindows = GUILayout.TextField(mFilterWindows).ToLower();
 
             mControlSourceService.GetAllControlSourcesOnEntities(mControlSourceScratchpad, mControlSourceDictionary);
 
