@@ -275,7 +275,7 @@ namespace Carbon.Core.Entities
                 {
                     foreach (var entity in mSystem.Entities.BoundsSafeAndUnsafeArray)
                     {
-                        if (entity.GetComponent<Unity.PresentationEntityComponent>().Transform.parent == scene.Transform)
+                        if (entity.TryGetComponent(out Unity.PresentationEntityComponent child) && child.Transform.parent == scene.Transform)
                             children.Add(entity);
                     }
                 }
