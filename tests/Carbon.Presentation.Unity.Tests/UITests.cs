@@ -43,6 +43,21 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void WithReversedGraphicsIgnoredTheOverlayPointerHitsAGraphicWhereItLies()
+        {
+            var module = EventSystem.current.GetComponent<OrcaStandaloneInputModule>();
+            mScene.FrustumIndicator.GetComponentInParent<OrcaGraphicRaycaster>().ignoreReversedGraphics = true;
+            RunFrame();
+
+            Device.SetMousePosition(new Vector3(1700f, 160f, 0f));
+            RunFrame();
+            var hit = module.GetLastPointerEventData(InputService.kKeyboardMouseCursorID).pointerCurrentRaycast;
+            Assert.Same(mScene.FrustumIndicator.gameObject, hit.gameObject);
+            Assert.Equal(new Vector3(1700f, 160f, 0f), hit.worldPosition);
+            Assert.Equal(0f, hit.distance);
+        }
+
+        [Fact]
         public void TheDeformableSpriteDrawsTheCornersItIsGivenWhenApplied()
         {
             var sprite = mScene.FrustumIndicator;
@@ -57,6 +72,30 @@ namespace Carbon.Presentation.Unity.Tests
 
             Assert.Equal(new[] { sprite.BottomLeftPoint, sprite.TopLeftPoint, sprite.TopRightPoint, sprite.BottomRightPoint }, sprite.canvasRenderer.mesh.vertices);
             Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, sprite.canvasRenderer.mesh.triangles);
+        }
+
+        [Fact]
+        public void TheDeformableSpriteMovesOrScalesItsRectsCornersAndDrawsNothingWithoutASprite()
+        {
+            var sprite = mScene.FrustumIndicator;
+            RunFrame();
+            sprite.CornerPositionType = UIDeformableSprite.CornerPositions.Offset;
+            sprite.TopRightPoint = new Vector3(10f, 5f, 0f);
+            sprite.ApplyVertices();
+            RunFrame();
+            Assert.Equal(new[] { new Vector3(-40f, -30f, 0f), new Vector3(-40f, 30f, 0f), new Vector3(50f, 35f, 0f), new Vector3(40f, -30f, 0f) }, sprite.canvasRenderer.mesh.vertices);
+
+            sprite.CornerPositionType = UIDeformableSprite.CornerPositions.Multiplier;
+            sprite.BottomLeftPoint = sprite.TopLeftPoint = sprite.BottomRightPoint = Vector3.one;
+            sprite.TopRightPoint = new Vector3(2f, 1f, 0f);
+            sprite.ApplyVertices();
+            RunFrame();
+            Assert.Equal(new[] { new Vector3(-40f, -30f, 0f), new Vector3(-40f, 30f, 0f), new Vector3(80f, 30f, 0f), new Vector3(40f, -30f, 0f) }, sprite.canvasRenderer.mesh.vertices);
+
+            sprite.sprite = null;
+            sprite.ApplyVertices();
+            RunFrame();
+            Assert.Empty(sprite.canvasRenderer.mesh.vertices);
         }
 
         [Fact]

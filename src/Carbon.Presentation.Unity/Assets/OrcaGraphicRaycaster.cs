@@ -16,8 +16,8 @@ namespace Carbon.Presentation.Unity {
         /// </summary>
         [MethodImpl(Optimization.Inline)]
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) {
-            if (this.ignoreReversedGraphics == true) {
-                //If we dont want to raycast on "backwards-facing" graphics we need a direction first
+            if (this.ignoreReversedGraphics == true && eventData.enterEventCamera != null && eventData.pointerCurrentRaycast.gameObject != null) {
+                //If we dont want to raycast on "backwards-facing" graphics we need a direction first: the camera and the graphic hit last
 
                 //Cast forward and backward
                 Vector3 forward = eventData.pointerCurrentRaycast.worldPosition - eventData.enterEventCamera.transform.position;
@@ -81,17 +81,18 @@ namespace Carbon.Presentation.Unity {
                     continue;
                 }
 
-                if (graphic.Raycast(localPos, eventData.enterEventCamera) == true && Vector3.Dot(graphic.transform.forward, graphic.transform.position - ray.origin) / Vector3.Dot(graphic.transform.forward, ray.direction) < hitDistance) {
+                float graphicDistance = Vector3.Dot(graphic.transform.forward, graphic.transform.position - ray.origin) / Vector3.Dot(graphic.transform.forward, ray.direction);
+                if (graphic.Raycast(localPos, eventData.enterEventCamera) == true && graphicDistance < hitDistance) {
                     tempRaycastResults.Add(new RaycastResult {
                         gameObject = graphic.gameObject,
                         module = this,
                         depth = graphic.depth,
                         sortingLayer = canvas.sortingLayerID,
                         sortingOrder = canvas.sortingOrder,
-                        worldPosition = ray.origin + ray.direction.normalized * hitDistance,
+                        worldPosition = ray.origin + ray.direction.normalized * graphicDistance,
                         worldNormal = this.blockingObjects == BlockingObjects.ThreeD ? graphic.transform.forward : graphic.transform.up,
                         screenPosition = pointerPosition,
-                        distance = this.blockingObjects == BlockingObjects.ThreeD ? hitDistance : hitDistance / canvas.scaleFactor,
+                        distance = this.blockingObjects == BlockingObjects.ThreeD ? graphicDistance : graphicDistance / canvas.scaleFactor,
                         displayIndex = canvas.targetDisplay,
                         index = resultAppendList.Count
                     });

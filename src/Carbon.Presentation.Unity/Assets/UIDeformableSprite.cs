@@ -51,12 +51,13 @@ namespace Carbon.Presentation.Unity {
 		// Generate vertices for a simple Image.
 		[MethodImpl(Optimization.Inline)]
 		private void GenerateSimpleSprite(VertexHelper vertex) {
+		    vertex.Clear();
 		    if (this.sprite == null) {
 		        return;
 		    }
 
             // Get and draw the current rectangle for the image.
-            Vector4 drawingDimensions = GetDrawingDimensions(false).normalized;
+            Vector4 drawingDimensions = GetDrawingDimensions(false);
 
             // Use the full packed UV.
             Vector4 v = DataUtility.GetOuterUV(this.sprite);

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI's graphics (Graphic, MaskableGraphic, Image, VertexHelper, GraphicRegistry): a graphic
-// registers with its canvas while enabled; when marked dirty, the canvas update has it populate its mesh again.
+// registers with its canvas while enabled; when marked dirty, the canvas update has it populate its mesh again, in
+// the one vertex helper that all graphics share.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -70,6 +71,8 @@ namespace UnityEngine.UI
 
     public abstract class Graphic : UIBehaviour
     {
+        private static readonly VertexHelper sVertexHelper = new VertexHelper();
+
         private Canvas mCanvas;
         private bool mVerticesDirty = true;
 
@@ -119,7 +122,7 @@ namespace UnityEngine.UI
             if (!mVerticesDirty)
                 return;
             mVerticesDirty = false;
-            var vertexHelper = new VertexHelper();
+            var vertexHelper = sVertexHelper;
             OnPopulateMesh(vertexHelper);
             var mesh = new Mesh();
             vertexHelper.FillMesh(mesh);
