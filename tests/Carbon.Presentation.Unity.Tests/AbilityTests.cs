@@ -229,6 +229,17 @@ namespace Carbon.Presentation.Unity.Tests
         }
 
         [Fact]
+        public void ATargetIsInEdgeToEdgeRangeByTheRadiiOfBothTheCasterAndTheTarget()
+        {
+            var caster = Spawn(out _, new ShapeAttributes { ShapeRadius = 2f });
+            var enemy = Spawn(out _, new ShapeAttributes { ShapeRadius = 2f });
+            SceneTransform(enemy).position = new Vector3(10f, 0f, 0f);
+
+            Assert.True(DistancePresChecks.EdgeToEdge.InRange2D(caster, Target<Pres>.Create(enemy), 6f));
+            Assert.False(DistancePresChecks.EdgeToEdge.InRange2D(caster, Target<Pres>.Create(enemy), 5.5f));
+        }
+
+        [Fact]
         public void APositionIsBlockedWhereTheCollisionMapBlocksItsLayerOrOffTheMap()
         {
             var map = Get<Carbon.Core.Map.RTSGameMap>();

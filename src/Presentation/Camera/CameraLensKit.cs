@@ -115,6 +115,12 @@ namespace Carbon.Presentation.Unity
             var swapShot = ActiveShot;
             ActiveShot = BackBufferShot;
             BackBufferShot = swapShot;
+
+            if (mEnabled)
+            {
+                BackBufferShot.SetEnabled(false);
+                ActiveShot.SetEnabled(true);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -161,7 +167,7 @@ namespace Carbon.Presentation.Unity
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void SetEnabled(bool isEnabled)
             {
-                m_CameraLensKit.SelectedVirtualCamera.Follow = LookAtTarget.Transform;
+                m_CameraLensKit.SelectedVirtualCamera.Follow = LookAtTarget == null || LookAtTarget.Illegal ? null : LookAtTarget.Transform;
                 m_CameraLensKit.SelectedVirtualCamera.LookAt = m_LookAt.transform;
 
                 m_CameraLensKit.SelectedCameraObject.SetActive(isEnabled);

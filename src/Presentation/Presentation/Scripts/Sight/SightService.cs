@@ -76,7 +76,7 @@ namespace Carbon.Presentation.Unity
             {
                 return false;
             }
-            bool visibleToAll = !entity.Has<VisibleToCommanderSightAccess>() && !mAreVisibilityRulesEnabled;
+            bool visibleToAll = !entity.Has<VisibleToCommanderSightAccess>() || !mAreVisibilityRulesEnabled;
             var visibilityArray = visibleToAll ? null : entity.Get<VisibleToCommanderSightAccess>().Commanders;
 
             for (int obindex = OBserverCount - 1; obindex >= 0; obindex--)

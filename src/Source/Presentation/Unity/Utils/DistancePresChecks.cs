@@ -48,7 +48,7 @@ namespace Carbon.Presentation.Unity
             public static bool InRange2D(Entity<Pres> fromEntity, Target<Pres> toTarget, float range)
             {
                 Vector2 toEntityPosition = PresTransformLogic.GetPosition(fromEntity);
-                return Vector2.Distance(toEntityPosition, PresTransformLogic.GetPosition(toTarget.Entity)) - PresTransformLogic.GetRadius(toEntityPosition, toTarget.Entity) <= range;
+                return Vector2.Distance(toEntityPosition, PresTransformLogic.GetPosition(toTarget.Entity)) - (PresTransformLogic.GetRadius(toEntityPosition, fromEntity) + PresTransformLogic.GetRadius(toEntityPosition, toTarget.Entity)) <= range;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
