@@ -19,7 +19,7 @@ namespace Carbon.Presentation.Unity
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public GameObject GetGameObjectUnderPointer(int pointerId) =>
-            CurrentInput.GetCurrentFocusedGameObject();
+            CurrentInput.GetLastPointerEventData(pointerId)?.pointerEnter;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public GameObject GetGameObjectUnderPointer() =>

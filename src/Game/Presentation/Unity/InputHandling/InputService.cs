@@ -308,6 +308,8 @@ namespace Carbon.Presentation.Unity
 
             if (mLockoutControls)
             {
+                // No click or modifier is taken while locked out: none reads as held.
+                IsLeftClickDown = IsRightClickDown = IsLeftShiftDown = IsRightShiftDown = IsLeftAltDown = IsRightAltDown = IsLeftCtrlDown = IsRightCtrlDown = false;
                 return;
             }
 

@@ -78,7 +78,7 @@ namespace Carbon.Presentation.Unity
 					
 					Target<Pres> possibleTarget = new Target<Pres>
 					(
-						position:   default,
+						position:   raycastHitColliderGameObject.transform.position.ToPosition(positionType: PositionType.XZ),
 						entity: 	irrespectiveTargetEntity,
 						type:       entityType,
 						ownership:  entityOwnership,

@@ -38,13 +38,19 @@ namespace Carbon.Presentation.Unity
         void IUse<CameraService>.Bind(CameraService service)
         {
             DebuggerHost.Register(new DebuggerEntry(this));
-            service.PostCameraMove += _ => base.enabled = true;
+            service.PostCameraMove += OnPostCameraMove;
             mCameraService = service;
         }
 
         void IUse<CameraService>.Unbind(CameraService service)
         {
             DebuggerHost.Unregister(new DebuggerEntry(this));
+            service.PostCameraMove -= OnPostCameraMove;
+        }
+
+        private void OnPostCameraMove(Camera camera)
+        {
+            base.enabled = true;
         }
     }
 }
