@@ -3,6 +3,7 @@ using Carbon.Core.Entities;
 using Carbon.Simulation;
 using Carbon.Simulation.Data;
 using Carbon.Simulation.ModelViewTypes;
+using Carbon.Simulation.Util;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
@@ -70,6 +71,59 @@ namespace Carbon.Presentation.Unity.Tests
             tank.GetPooledComponent<ModelView>().ModelInstance.GetComponent<RuntimeAttachPrefab>().DetachPrefab("Antenna");
             Assert.False(attached.activeInHierarchy);
             Assert.True(otherAttached.activeInHierarchy);
+        }
+
+        [Fact]
+        public void AModelWithASkinnedRendererSpawnsAndKeepsItsMaterials()
+        {
+            var turret = mScene.TankPrefab.transform.GetChild(1).gameObject;
+            UnityEngine.Object.Destroy(turret.GetComponent<MeshRenderer>());
+            turret.AddComponent<SkinnedMeshRenderer>().sharedMaterials = new[] { new Material("Turret", "_MainTex", "_Color") };
+            var tank = SpawnTank(out var simTank);
+
+            RunFrame();
+            var instance = tank.GetPooledComponent<ModelView>().ModelInstance;
+            Assert.Equal("Tank(Clone)", instance.name);
+
+            Bootstrap.PresEventSystem.Broadcast(SetModelMaterialOverrideEvent.GetEvent(simTank, 0));
+            Bootstrap.PresEventSystem.Broadcast(ClearModelMaterialOverrideEvent.GetEvent(simTank));
+            Assert.Equal(new[] { "Hull", "Turret" }, MaterialNames(instance));
+        }
+
+        [Fact]
+        public void ADelayedDespawnGivesItsInstanceBackOnce()
+        {
+            // Released by the pool after the delay, then the view goes: the instance's next owner keeps it.
+            var tank = SpawnTank(out _);
+            RunFrame();
+            var instance = tank.GetPooledComponent<ModelView>().ModelInstance;
+            tank.GetPooledComponent<ModelView>().DespawnModelInstanceWithDelay(0.2f);
+            RunFrames(3);
+            var other = SpawnTank(out _);
+            RunFrame();
+            Assert.Same(instance, other.GetPooledComponent<ModelView>().ModelInstance);
+            Delete(tank);
+            Assert.True(instance.activeSelf);
+
+            // The view goes before the delay: the timed reparenting still has its instance, the pool takes it after the delay.
+            other.GetPooledComponent<ModelView>().DespawnModelInstanceWithDelay(0.2f);
+            Delete(other);
+            GameTimerQueue.RunDue(0.1f);
+            RunFrames(3);
+            Assert.False(instance.activeSelf);
+        }
+
+        [Fact]
+        public void ConstructionGhostsOnlyAUnitWithAModelView()
+        {
+            var tank = SpawnTank(out var simTank);
+            Spawn(out var simSite);
+            RunFrame();
+
+            Bootstrap.SimToPresEventSystem.Broadcast(ConstructionStartedEvent.GetEvent(simSite));
+            Bootstrap.SimToPresEventSystem.Broadcast(ConstructionStartedEvent.GetEvent(simTank));
+            RunFrame();
+            Assert.True(tank.GetPooledComponent<ModelView>().ModelInstance.activeSelf);
         }
 
         [Fact]

@@ -403,16 +403,21 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DespawnModelInstanceWithDelay(float delay)
         {
-            // Make certain to aggressively repark the model instance to the pool prior to the despawn interval.
-            GameTimerQueue.TimedEvent(delay * 0.5f, ReparentModelInstanceToPool);
+            GameObject modelInstance = ModelInstance;
+            Transform poolTransform = mSpawnPoolManager.GetPoolForPrefab(mModelPrefab).PoolObject.transform;
 
-            mSpawnPoolManager.GetPoolForPrefab(mModelPrefab).ReleaseWithDelay(ModelInstance, delay);
+            // Make certain to aggressively repark the model instance to the pool prior to the despawn interval.
+            GameTimerQueue.TimedEvent(delay * 0.5f, () => ReparentModelInstanceToPool(modelInstance, poolTransform));
+
+            mSpawnPoolManager.GetPoolForPrefab(mModelPrefab).ReleaseWithDelay(modelInstance, delay);
+            OnModelDespawnedOrDetached();
+            ModelInstance = null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ReparentModelInstanceToPool()
+        private static void ReparentModelInstanceToPool(GameObject modelInstance, Transform poolTransform)
         {
-            ModelInstance.transform.parent = mSpawnPoolManager.GetPoolForPrefab(mModelPrefab).PoolObject.transform;
+            modelInstance.transform.parent = poolTransform;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -600,7 +605,7 @@ namespace Carbon.Presentation.Unity
 
                 mOriginalMaterials[Renderers[i]] = r.sharedMaterials;
 
-                Assert.Warn(r.sharedMaterials.SequenceEqual(mModelPrefab.GetComponentsInChildren<MeshRenderer>(true)[i].sharedMaterials));
+                Assert.Warn(r.sharedMaterials.SequenceEqual(Renderers[i].sharedMaterials));
             }
         }
 
@@ -671,6 +676,13 @@ namespace Carbon.Presentation.Unity
                 // Bind each bone by type name.
                 for (int i = 0; i < bindingSet.Count; ++i)
                 {
+                    // A collection of an earlier instance goes back to the pool.
+                    Collection<Transform> previous;
+                    if (boundBones.TryGetValue(bindingSet[i].Type, out previous))
+                    {
+                        ReleaseTransformCollection(previous);
+                    }
+
                     boundBones[bindingSet[i].Type] = ReserveTransformCollection();
                 }
 

@@ -286,6 +286,10 @@ namespace Carbon.Presentation.Unity
             }
 
             Entity<Pres> presEntity = mEntityMapper[simEntity];
+            if ((presEntity == null) || !presEntity.IsAlive || !presEntity.HasPooledComponent<ModelView>())
+            {
+                return;
+            }
 
             ModelView modelView = presEntity.GetPooledComponent<ModelView>();
 
