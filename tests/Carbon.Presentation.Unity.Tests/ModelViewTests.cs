@@ -71,6 +71,13 @@ namespace Carbon.Presentation.Unity.Tests
             tank.GetPooledComponent<ModelView>().ModelInstance.GetComponent<RuntimeAttachPrefab>().DetachPrefab("Antenna");
             Assert.False(attached.activeInHierarchy);
             Assert.True(otherAttached.activeInHierarchy);
+
+            // Attached at start and again by name: one detach takes it off.
+            var otherTurret = other.GetPooledComponent<ModelView>().ModelInstance.transform.GetChild(1);
+            other.GetPooledComponent<ModelView>().ModelInstance.GetComponent<RuntimeAttachPrefab>().AttachPrefab("Antenna");
+            other.GetPooledComponent<ModelView>().ModelInstance.GetComponent<RuntimeAttachPrefab>().DetachPrefab("Antenna");
+            Assert.False(otherAttached.activeInHierarchy);
+            Assert.Equal(0, otherTurret.childCount);
         }
 
         [Fact]

@@ -16,6 +16,11 @@ namespace Carbon.Presentation.Unity {
         private static AssetBundleManager sEditorBundleManager;
 
         /// <summary>
+        /// The empty object attached in place of an asset that could not be loaded, made once for all attachments.
+        /// </summary>
+        private static GameObject sEmptyPrefab;
+
+        /// <summary>
         /// The attachments this will create and in the form of something akin to :
         /// 		- Creates a bankstick and attaches it to WeaponHolster
         /// 		- Creates a muzzle flash and base attaches it to MuzzleFlashBone
@@ -58,6 +63,14 @@ namespace Carbon.Presentation.Unity {
             else {
                 sEditorBundleManager.EntityState.EnableUpdate();
             }
+        }
+
+        [MethodImpl(Optimization.Inline)]
+        private static GameObject GetEmptyPrefab() {
+            if (sEmptyPrefab == null) {
+                sEmptyPrefab = new GameObject("Empty");
+            }
+            return sEmptyPrefab;
         }
 
         [MethodImpl(Optimization.Inline)]
@@ -199,7 +212,7 @@ namespace Carbon.Presentation.Unity {
 
             if (curAttach.PrefabToAttach.TryLoadObject() == false) {
                 Engine.Warn($"{nameof(RuntimeAttachPrefab)} is attempting to attach {(string.IsNullOrEmpty(curAttach.PrefabToAttach.Url) ? "NO PREFAB" : curAttach.PrefabToAttach.Url)} to {curAttach.AttachPoint} on {this.transform.name} but it was not found, defaulting to an empty object to fix scene errors.");
-                curAttach.ChildPrefab = new GameObject("Empty");
+                curAttach.ChildPrefab = GetEmptyPrefab();
             }
             else {
                 curAttach.ChildPrefab = curAttach.PrefabToAttach.Asset as GameObject;
@@ -207,7 +220,12 @@ namespace Carbon.Presentation.Unity {
 
             if (curAttach.ChildPrefab == null) {
                 Engine.Warn($"{nameof(RuntimeAttachPrefab)} is attempting to attach {(string.IsNullOrEmpty(curAttach.PrefabToAttach.Url) ? "NO PREFAB" : curAttach.PrefabToAttach.Url)} to {curAttach.AttachPoint} on {this.transform.name} but the loaded asset was not a prefab, defaulting to an empty object to fix scene errors.");
-                curAttach.ChildPrefab = new GameObject("Empty");
+                curAttach.ChildPrefab = GetEmptyPrefab();
+            }
+
+            // An instance attached before goes back to the pool first.
+            if (curAttach.AttachedInstance != null) {
+                this.SpawnPool.Despawn(curAttach.AttachedInstance);
             }
 
             // Spawn from the pool!
@@ -229,6 +247,7 @@ namespace Carbon.Presentation.Unity {
             Transform attachHouse = this.transform;
             if (string.IsNullOrEmpty(curAttach.AttachPoint) == false) {
                 Transform[] listChildren = attachHouse.GetComponentsInChildren<Transform>(true);
+                attachHouse = null;
                 for (int i = 0; i < listChildren.Length; ++i) {
                     if (listChildren[i].name == curAttach.AttachPoint) {
                         attachHouse = listChildren[i];
@@ -266,14 +285,14 @@ namespace Carbon.Presentation.Unity {
 
                     if (anAttach.PrefabToAttach.TryLoadObject() == false) {
                         Engine.Warn($"{nameof(RuntimeAttachPrefab)} is attempting to attach {(string.IsNullOrEmpty(anAttach.PrefabToAttach.Url) ? "NO PREFAB" : anAttach.PrefabToAttach.Url)} to {anAttach.AttachPoint} on {this.transform.name} but it was not found, defaulting to an empty object to fix scene errors.");
-                        anAttach.ChildPrefab = new GameObject("Empty");
+                        anAttach.ChildPrefab = GetEmptyPrefab();
                     }
                     else {
                         anAttach.ChildPrefab = anAttach.PrefabToAttach.Asset as GameObject;
                     }
                     if (anAttach.ChildPrefab == null) {
                         Engine.Warn($"{nameof(RuntimeAttachPrefab)} is attempting to attach {(string.IsNullOrEmpty(anAttach.PrefabToAttach.Url) ? "NO PREFAB" : anAttach.PrefabToAttach.Url)} to {anAttach.AttachPoint} on {this.transform.name} but the loaded asset was not a prefab, defaulting to an empty object to fix scene errors.");
-                        anAttach.ChildPrefab = new GameObject("Empty");
+                        anAttach.ChildPrefab = GetEmptyPrefab();
                     }
 
                     if (anAttach.AttachedInstance != null) {
