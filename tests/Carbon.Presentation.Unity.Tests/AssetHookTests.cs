@@ -55,6 +55,14 @@ namespace Carbon.Presentation.Unity.Tests
 
             Get<CarbonFXSpawner>().Despawn(fx);
             Assert.Equal(1, handler.Instances); // the spark's, which has no glow light
+
+            // A second handler of the same component gets the same data.
+            var second = new GlowLightHandler();
+            ((IUse<AssetHookService>)second).Bind(hooks);
+            Get<CarbonFXSpawner>().Spawn(mScene.GlowFX, Vector3.zero, Quaternion.identity);
+            Assert.Same(light, Assert.Single(second.Initialized).Attribute);
+            Assert.True(hooks.TryGetAllComponents<GlowLight>(out var components));
+            Assert.Equal(1, components.Count);
         }
     }
 }

@@ -222,6 +222,12 @@ namespace Carbon.Presentation.Unity
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal void Add(Carbon.Attributes.StreamableAssetDescriptor assetDescriptor, TComponentAttribute[] components)
             {
+                // Another handler of the same component type has cached the asset already.
+                if (mComponentsByDescriptor.ContainsKey(assetDescriptor))
+                {
+                    return;
+                }
+
                 mAssetDescriptors.Add(assetDescriptor);
                 foreach (var component in components)
                 {

@@ -135,6 +135,7 @@ namespace Carbon.Presentation.Unity
             ClearSourceDataWrapperGameObjects(identifier, sourceDataWrapper);
 
             mSourceDataContainerMap.Remove(identifier);
+            TLSPool.Release(sourceDataWrapper);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -162,6 +163,7 @@ namespace Carbon.Presentation.Unity
             foreach(var container in mSourceDataContainerMap.Values)
             {
                 ClearSourceDataWrapperGameObjects(container.SourceData.Identifier, container);
+                TLSPool.Release(container);
             }
 
             mSourceDataContainerMap.Clear();
@@ -245,9 +247,8 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ClearSourceDataWrapperGameObjects(TDataIdentifier identifier, SourceDataWrapper sourceDataWrapper)
         {
-            var goEnumerator = sourceDataWrapper.GetGameObjectWrapperEnumerator();
-
-            foreach(var gameObjectWrapper in goEnumerator)
+            // Unlinking takes each one out of the source data's game objects.
+            while(sourceDataWrapper.TryGetFirstGameObjectWrapper(out var gameObjectWrapper))
             {
                 OnSourceRemoved(identifier, gameObjectWrapper);
                 UnlinkGameObjectFromSourceData(gameObjectWrapper);
