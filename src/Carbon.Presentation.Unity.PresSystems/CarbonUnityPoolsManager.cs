@@ -47,7 +47,7 @@ namespace Carbon.Presentation.Unity
 
             foreach (var method in methods)
             {
-                if (method.ContainsGenericParameters)
+                if (!method.ContainsGenericParameters)
                     continue;
 
                 if (method.Name != nameof(TryCreatePoolAwareSpawnPool))
@@ -55,7 +55,7 @@ namespace Carbon.Presentation.Unity
 
                 var methodParams = method.GetParameters();
 
-                if (methodParams.Length != 3)
+                if (methodParams.Length != 2)
                     continue;
 
                 var firstParamType = methodParams[0].ParameterType;

@@ -88,7 +88,7 @@ namespace Carbon.Presentation.Unity
             var tierFilePath = Path.Combine(path, levelName + ".tierdata");
             if (File.Exists(tierFilePath))
             {
-                using (var file = File.Open(tierFilePath, FileMode.Open))
+                using (var file = File.OpenRead(tierFilePath))
                 {
                     var tierDataFile = ProtoBuf.Serializer.Deserialize<TierDataFile>(file);
                     TierHeights = tierDataFile.TierHeights;
@@ -100,7 +100,7 @@ namespace Carbon.Presentation.Unity
             var pathfindingPath = Path.Combine(path, levelName + ".pathfinding");
             if (File.Exists(pathfindingPath))
             {
-                using (var file = File.Open(pathfindingPath, FileMode.Open))
+                using (var file = File.OpenRead(pathfindingPath))
                 {
                     var gameReadyData = ProtoBuf.Serializer.Deserialize<GameLevelData>(file);
 
