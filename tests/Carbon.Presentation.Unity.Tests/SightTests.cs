@@ -4,6 +4,7 @@ using Carbon.Core.Unity;
 using Carbon.Presentation.Unity.Data;
 using Carbon.Simulation;
 using Carbon.Simulation.Data;
+using Carbon.Simulation.Statuses;
 using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -95,6 +96,16 @@ namespace Carbon.Presentation.Unity.Tests
             Assert.True(sight.ProvidesVisionOnEntity(observer, target));
             SceneTransform(target).position = new UnityEngine.Vector3(50f, 0f, 0f);
             Assert.False(sight.ProvidesVisionOnEntity(observer, target));
+
+            var farObserver = Bootstrap.EntitySystem.CreateEntity();
+            farObserver.AddComponent(new SightObserverData { FanRadius = 5f });
+            farObserver.AddComponent(new SimTransform());
+            SceneTransform(farObserver).position = new UnityEngine.Vector3(50f, 0f, 0f);
+            Bootstrap.SimToPresEventSystem.PostEvent(ObserverAddedEvent.GetEvent(new CommanderRef { ID = farObserver.ID }));
+            RunFrame();
+            target.AddComponent(new VisibleToCommanderSightAccess { Commanders = new[] { new CommanderRef { ID = farObserver.ID } } });
+            Assert.False(sight.EntityCanSeePosition(target, new Vector2(3, 4)));
+            Assert.True(sight.EntityCanSeePosition(target, new Vector2(55, 0)));
 
             Bootstrap.SimToPresEventSystem.PostEvent(ObserverRemovedEvent.GetEvent(new CommanderRef { ID = observer.ID }));
             RunFrame();

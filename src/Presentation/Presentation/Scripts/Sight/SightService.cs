@@ -76,8 +76,8 @@ namespace Carbon.Presentation.Unity
             {
                 return false;
             }
-            bool visibleToAll = !entity.Has<VisibleToCommanderSightAccess>() || !mAreVisibilityRulesEnabled;
-            var visibilityArray = visibleToAll ? null : entity.Get<VisibleToCommanderSightAccess>().Commanders;
+            bool visibleToAll = !entity.Has<VisibleToCommanderSightAccess>() && !mAreVisibilityRulesEnabled;
+            var visibilityArray = visibleToAll ? null : entity.GetOptional<VisibleToCommanderSightAccess>()?.Commanders;
 
             for (int obindex = OBserverCount - 1; obindex >= 0; obindex--)
             {
