@@ -106,7 +106,7 @@ namespace Carbon.Presentation.Unity
             private set => mShapeAttributes = value;
         }
 
-        public GameObject mSightRadiusPrefab
+        public GameObject SightRadiusPrefab
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get;
@@ -114,7 +114,7 @@ namespace Carbon.Presentation.Unity
             private set;
         }
 
-        public SpawnPoolManager mSpawnPool
+        public SpawnPoolManager SpawnPool
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get;
@@ -144,8 +144,8 @@ namespace Carbon.Presentation.Unity
             component.Attributes = attributes;
             component.ViewAttributes = viewAttributes;
             component.ShapeAttributes = shapeAttributes;
-            component.mSightRadiusPrefab = prefab;
-            component.mSpawnPool = spawnPool;
+            component.SightRadiusPrefab = prefab;
+            component.SpawnPool = spawnPool;
             component.EasingAttributes = easingAttributes;
             component.ScaleEasingParameters = easingAttributes.ScaleEasingParameters;
 
@@ -163,8 +163,8 @@ namespace Carbon.Presentation.Unity
             mSightRadiusInstance = null;
             mAttributes = default(SightAttributes);
             mShapeAttributes = default(ShapeAttributes);
-            mSightRadiusPrefab = null;
-            mSpawnPool = null;
+            SightRadiusPrefab = null;
+            SpawnPool = null;
             mParentTransform = null;
             mTransform = null;
             mEasingAttributes = default(SightViewEasingAttributes);
@@ -176,7 +176,7 @@ namespace Carbon.Presentation.Unity
         {
             DespawnSightRadius();
 
-            mSightRadiusInstance = mSpawnPool.GetAnyInstance(mSightRadiusPrefab);
+            mSightRadiusInstance = SpawnPool.GetAnyInstance(SightRadiusPrefab);
             mSightRadiusInstance.transform.SetParent(mParentTransform);
             mSightRadiusInstance.transform.localRotation = Quaternion.identity;
             mSightRadiusInstance.transform.localPosition = Vector3.zero;
