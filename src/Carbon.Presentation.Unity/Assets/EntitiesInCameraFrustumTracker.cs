@@ -15,7 +15,7 @@ namespace Carbon.Presentation.Unity {
         /// <summary>
         /// The entities in the frustum
         /// </summary>
-        public SELRENEXHashSet<Entity<Pres>> TMap {
+        public SELRENEXHashSet<Entity<Pres>> EntitiesInFrustum {
             [MethodImpl(Optimization.Inline)]
             get => this.mEntitiesInFrustum;
         }

@@ -322,9 +322,9 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnIdentifiedEntitiesInCameraFrustumChanged()
         {
-            if (mIdentifiedEntitiesInCameraFrustum.TMap.Count > 0)
+            if (mIdentifiedEntitiesInCameraFrustum.EntitiesInFrustum.Count > 0)
             {
-                mLODGroupController.PopulationDynamics.AddRequesters(mIdentifiedEntitiesInCameraFrustum.TMap);
+                mLODGroupController.PopulationDynamics.AddRequesters(mIdentifiedEntitiesInCameraFrustum.EntitiesInFrustum);
             }
             else
             {
