@@ -11,7 +11,7 @@ namespace Carbon.Presentation.Unity
         {
             entity.AddComponent(PassiveFXComponent.Reserve((Data.FXViewAttributes)attributes));
 
-            void handleSpawnRequested(Entity<Pres> e, Simulation.EntityBlueprintElement background, EntityBlueprint entityBlueprint)
+            void handleSpawnRequested(Entity<Pres> e, Simulation.EntityBlueprintElement element, EntityBlueprint entityBlueprint)
             {
                 if (entityBlueprint.Type == EntityBlueprintType.SpawnRequested)
                 {
@@ -23,14 +23,14 @@ namespace Carbon.Presentation.Unity
 
                     fxSpawnerService.AddPersistentFX(entity, instance);
 
-                    if (background is StartLifespanAttributes attr)
+                    if (element is StartLifespanAttributes attr)
                     {
                         fxSpawnerService.AddStartLifespanFX(entity, instance, entityBlueprint.Identifier, e.Id, attr);
                     }
                 }
                 else if (entityBlueprint.Type == EntityBlueprintType.Killed)
                 {
-                    if (!entity.HasComponent<FXViewComponent>() || ((background is FXViewFireAndForgetAttributes) && (((FXViewFireAndForgetAttributes)background).KillEvent == KillFXEvent.Self)))
+                    if (!entity.HasComponent<FXViewComponent>() || ((element is FXViewFireAndForgetAttributes) && (((FXViewFireAndForgetAttributes)element).KillEvent == KillFXEvent.Self)))
                     {
                         fxSpawnerService.Spawn(entity, entityBlueprint);
                     }

@@ -27,10 +27,10 @@ namespace Carbon.Presentation.Unity
                 entity.AddComponent(sightView);
                 eventSystem.Broadcast(SightViewAttachedEvent.GetEvent(entity));
 
-                bool handleSpawnRequested(Entity<Pres> e, Simulation.EntityBlueprintElement backgroundAttribute, Simulation.EntityBlueprint background)
+                bool handleSpawnRequested(Entity<Pres> e, Simulation.EntityBlueprintElement element, Simulation.EntityBlueprint blueprint)
                 {
-                    if (background.Type == EntityBlueprintType.SpawnRequested 
-                            && (background.Reason == SpawnReason.Infection || background.Reason == SpawnReason.Resurrection))
+                    if (blueprint.Type == EntityBlueprintType.SpawnRequested 
+                            && (blueprint.Reason == SpawnReason.Infection || blueprint.Reason == SpawnReason.Resurrection))
                     {
                         sightView.SpawnSightRadius();
                     }
