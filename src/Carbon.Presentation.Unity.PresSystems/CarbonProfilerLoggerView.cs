@@ -76,7 +76,7 @@ namespace Carbon.Presentation.Unity
                             GUILayout.Label($"Profiler CSV Write Window (ms)");
 
                             var newCSVWriteWindowMS =
-                                (float)GUILayout.HorizontalSlider(mCSVWriteWindowMS,
+                                GUILayout.HorizontalSlider(mCSVWriteWindowMS,
                                     kCSVWriteWindowMinMS, kCSVWriteWindowMaxMS, GUILayout.Width(250));
 
                             mCSVWriteWindowMS = Mathf.RoundToInt(newCSVWriteWindowMS);

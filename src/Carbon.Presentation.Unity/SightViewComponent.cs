@@ -264,7 +264,7 @@ namespace Carbon.Presentation.Unity
                     if (info.HeightTierEnabled)
                     {
                         playerElevation += info.PlayerHeightOffset;
-                        tierOffset = (float) (mHeightTier * info.HeightTierMultiplier);
+                        tierOffset = mHeightTier * info.HeightTierMultiplier;
                     }
                    
                     if (playerElevation <= (mViewAttributes.EnemyElevationLimit + kUnitElevationEpsilon))
