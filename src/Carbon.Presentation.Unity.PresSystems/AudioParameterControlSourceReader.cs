@@ -110,10 +110,8 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static implicit operator AudioParameterControlSourceDefinition(Carbon.Presentation.Unity.Data.AudioParameterControlSourceAttributes attributes)
         {
-            var definition = new AudioParameterControlSourceDefinition( attributes.Parameter,
+            return new AudioParameterControlSourceDefinition( attributes.Parameter,
                 attributes.Duration, attributes.MinDistance, attributes.MaxDistance );
-
-            return definition;
         }
     }
 }

@@ -18,8 +18,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddMaterial(string shaderName)
         {
-            var newMat = new Material(Shader.Find(shaderName));
-            mMaterials[shaderName] = newMat;
+            mMaterials[shaderName] = new Material(Shader.Find(shaderName));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -164,8 +164,7 @@ namespace Carbon.Presentation.Unity
         {
             if (sightView.EasingAttributes.UseHeightTiers)
             {
-                ushort currentTier = mSightService.CurrentHeightTierAt(position);
-                sightView.SetHeightTier(currentTier);
+                sightView.SetHeightTier(mSightService.CurrentHeightTierAt(position));
             }
         }
 
@@ -263,8 +262,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void EaseScale(SightViewComponent sightView)
         {
-            var scale = sightView.ScaleEasingParameters.Ease(sightView.ScaleEasingTime);
-            sightView.SetScale(scale);
+            sightView.SetScale(sightView.ScaleEasingParameters.Ease(sightView.ScaleEasingTime));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -12,8 +12,7 @@ namespace Carbon.Presentation.Unity {
         /// </summary>
         [MethodImpl(Optimization.Inline)]
         public static HeatMapTexturesRefreshedEvent GetEvent() {
-            HeatMapTexturesRefreshedEvent evt = SynchronousEvent<HeatMapTexturesRefreshedEvent>.GetEvent();
-            return evt;
+            return SynchronousEvent<HeatMapTexturesRefreshedEvent>.GetEvent();
         }
 
         /// <summary>

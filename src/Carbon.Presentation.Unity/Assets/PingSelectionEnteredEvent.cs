@@ -13,8 +13,7 @@ namespace Carbon.Presentation.Unity {
         /// </summary>
         [MethodImpl(Optimization.Inline)]
         public static PingSelectionEnteredEvent GetEvent() {
-            PingSelectionEnteredEvent evt = SynchronousEvent<PingSelectionEnteredEvent>.GetEvent();
-            return evt;
+            return SynchronousEvent<PingSelectionEnteredEvent>.GetEvent();
         }
 
         /// <summary>

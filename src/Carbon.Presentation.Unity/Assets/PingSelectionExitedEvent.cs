@@ -13,8 +13,7 @@ namespace Carbon.Presentation.Unity {
         /// </summary>
         [MethodImpl(Optimization.Inline)]
         public static PingSelectionExitedEvent GetEvent() {
-            PingSelectionExitedEvent evt = SynchronousEvent<PingSelectionExitedEvent>.GetEvent();
-            return evt;
+            return SynchronousEvent<PingSelectionExitedEvent>.GetEvent();
         }
 
         /// <summary>
