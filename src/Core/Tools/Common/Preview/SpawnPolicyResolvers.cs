@@ -188,11 +188,11 @@ namespace Carbon.Presentation.Unity
             foreach (FXElement spawnedInstance in SpawnedInstances)
             {
                 var spawnedPosition = spawnedInstance.transform.position;
-                var sqrManhattanDistance = (gameCameraPosition - spawnedPosition).sqrMagnitude;
-                if (sqrManhattanDistance > sqrDistance && IsForcedSpawnDelayValid(spawnedInstance))
+                var sqrDistanceFromCamera = (gameCameraPosition - spawnedPosition).sqrMagnitude;
+                if (sqrDistanceFromCamera > sqrDistance && IsForcedSpawnDelayValid(spawnedInstance))
                 {
                     result = spawnedInstance;
-                    sqrDistance = sqrManhattanDistance;
+                    sqrDistance = sqrDistanceFromCamera;
                 }
             }
 
