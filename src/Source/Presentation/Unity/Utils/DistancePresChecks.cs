@@ -47,8 +47,8 @@ namespace Carbon.Presentation.Unity
             [MethodImpl(MethodImplOptions.NoInlining)]
             public static bool InRange2D(Entity<Pres> fromEntity, Target<Pres> toTarget, float range)
             {
-                Vector2 toEntityPosition = PresTransformLogic.GetPosition(fromEntity);
-                return Vector2.Distance(toEntityPosition, PresTransformLogic.GetPosition(toTarget.Entity)) - (PresTransformLogic.GetRadius(toEntityPosition, fromEntity) + PresTransformLogic.GetRadius(toEntityPosition, toTarget.Entity)) <= range;
+                Vector2 fromPosition = PresTransformLogic.GetPosition(fromEntity);
+                return Vector2.Distance(fromPosition, PresTransformLogic.GetPosition(toTarget.Entity)) - (PresTransformLogic.GetRadius(fromPosition, fromEntity) + PresTransformLogic.GetRadius(fromPosition, toTarget.Entity)) <= range;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
