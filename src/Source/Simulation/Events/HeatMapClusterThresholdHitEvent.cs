@@ -19,12 +19,12 @@ namespace Carbon.Presentation.Unity
         public static HeatMapClusterThresholdHitEvent GetEvent(HeatMapThreshold threshold, Entity<Pres> heatMap,
             InfluenceMapClusterTracker<Real> clusterTracker, Vector2 normalizedPosition)
         {
-            HeatMapClusterThresholdHitEvent damageApplyEvent = Reserve();
-            damageApplyEvent.Threshold = threshold;
-            damageApplyEvent.HeatMap = heatMap;
-            damageApplyEvent.ClusterTracker = clusterTracker;
-            damageApplyEvent.NormalizedPosition = normalizedPosition;
-            return damageApplyEvent;
+            HeatMapClusterThresholdHitEvent thresholdHitEvent = Reserve();
+            thresholdHitEvent.Threshold = threshold;
+            thresholdHitEvent.HeatMap = heatMap;
+            thresholdHitEvent.ClusterTracker = clusterTracker;
+            thresholdHitEvent.NormalizedPosition = normalizedPosition;
+            return thresholdHitEvent;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
