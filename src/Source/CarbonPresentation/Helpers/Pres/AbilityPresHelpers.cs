@@ -417,23 +417,23 @@ namespace Carbon.Presentation.Unity
 		where TCollection : ICollection<Entity<Pres>>
 		{
 			Entity<Pres> bestCaster = Entity<Pres>.Null;
-			float biggestMagnitude = Mathf.Infinity;
+			float closestSqrDistance = Mathf.Infinity;
 
 			foreach (Entity<Pres> caster in casterSet)
 			{
-				if (!TryGetCasterToPositionSqrDistance2D(caster, worldPosition2D, out float magnitude))
+				if (!TryGetCasterToPositionSqrDistance2D(caster, worldPosition2D, out float sqrDistance))
 				{
 					continue;
 				}
 
-				if (magnitude >= biggestMagnitude)
+				if (sqrDistance >= closestSqrDistance)
 				{
 					continue;
 				}
 
 				bestCaster = caster;
 				
-				biggestMagnitude = magnitude;
+				closestSqrDistance = sqrDistance;
 			}
 
 			return bestCaster;
