@@ -407,9 +407,7 @@ namespace Carbon.Presentation.Unity
 				}
 			}
 
-			Entity<Pres> bestCaster = GetClosestCasterToWorldPosition2D(casterSet, presTarget.Position.ToVector2());
-
-			return bestCaster;
+			return GetClosestCasterToWorldPosition2D(casterSet, presTarget.Position.ToVector2());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -451,9 +449,7 @@ namespace Carbon.Presentation.Unity
 
 			Vector2 curPosition = position.ToVector2();
 
-			float sqrDistanceFloat = (toPosition - curPosition).sqrMagnitude;
-
-			sqrDistance = sqrDistanceFloat;
+			sqrDistance = (toPosition - curPosition).sqrMagnitude;
 
 			return true;
 		}
@@ -461,9 +457,7 @@ namespace Carbon.Presentation.Unity
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static AbilityRequirementsCheckResult ValidateAbilityForEntity(AbilityAttributes abilityAttributes, Entity<Pres> entity, Entity<Pres> issuingCommander, GameAttributes gameAttributes)
 		{
-			AbilityRequirementsCheckResult abilityRequirementsCheckResult = sRequirementValidator.ValidateAttributesForEntity(entity, issuingCommander, gameAttributes, abilityAttributes.Requirements, sInventoryCostDataScratchpad);
-
-			return abilityRequirementsCheckResult;
+			return sRequirementValidator.ValidateAttributesForEntity(entity, issuingCommander, gameAttributes, abilityAttributes.Requirements, sInventoryCostDataScratchpad);
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
