@@ -79,9 +79,9 @@ namespace Carbon.Presentation.Unity
             bool visibleToAll = !entity.Has<VisibleToCommanderSightAccess>() && !mAreVisibilityRulesEnabled;
             var visibilityArray = visibleToAll ? null : entity.GetOptional<VisibleToCommanderSightAccess>()?.Commanders;
 
-            for (int obindex = OBserverCount - 1; obindex >= 0; obindex--)
+            for (int observerIndex = OBserverCount - 1; observerIndex >= 0; observerIndex--)
             {
-                var observer = GetObserver(obindex);
+                var observer = GetObserver(observerIndex);
 
                 var teamComp = observer.GetOptional<AllianceComponent>();
                 if (teamComp != null && teamComp.Alliance == Alliance.Independent) { continue; }
@@ -186,9 +186,9 @@ namespace Carbon.Presentation.Unity
         public Carbon.Core.Collections.Collection<EntityId> GetVisionEmitterIds(Entity<Pres> player, Entity<Pres> entity)
         {
             var emitterIds = new Carbon.Core.Collections.Collection<EntityId>();
-            for (int obindex = OBserverCount - 1; obindex >= 0; obindex--)
+            for (int observerIndex = OBserverCount - 1; observerIndex >= 0; observerIndex--)
             {
-                var observer = GetObserver(obindex);
+                var observer = GetObserver(observerIndex);
                 if (ObserverSees(observer, entity))
                 {
                     emitterIds.Add(mEntityMap.Map(observer));
@@ -201,9 +201,9 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ProvidesVisionOnEntity(Entity<Pres> visionProvider, Entity<Pres> visionReceiver)
         {
-            for (int obindex = OBserverCount - 1; obindex >= 0; obindex--)
+            for (int observerIndex = OBserverCount - 1; observerIndex >= 0; observerIndex--)
             {
-                if (GetObserver(obindex) == visionProvider)
+                if (GetObserver(observerIndex) == visionProvider)
                 {
                     return ObserverSees(visionProvider, visionReceiver);
                 }
