@@ -94,10 +94,10 @@ namespace Carbon.Presentation.Unity
                     continue;
                 }
 
-                var observedCommander = new CommanderRef { ID = observer.ID };
+                var observerCommander = new CommanderRef { ID = observer.ID };
 
                 if (!visibleToAll
-                    && !mCommanderInformation.CheckObserverCanSeeVisibleActor(observedCommander, visibilityArray))
+                    && !mCommanderInformation.CheckObserverCanSeeVisibleActor(observerCommander, visibilityArray))
                 {
                     continue;
                 }
@@ -107,7 +107,7 @@ namespace Carbon.Presentation.Unity
                 // visibility culling only if entity is buildable
                 if (visibleToAll
                     && entity.TryGet(out IBuildable isBuildable)
-                    && !IBuildingExtensions.ObserverCanSeeBuildable(observedCommander, observerPosition, isBuildable, mCommanderInformation))
+                    && !IBuildingExtensions.ObserverCanSeeBuildable(observerCommander, observerPosition, isBuildable, mCommanderInformation))
                 {
                     continue;
                 }
