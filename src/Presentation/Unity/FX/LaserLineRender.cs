@@ -193,15 +193,15 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetDefaultLinePositions()
         {
-            Vector3 startPosition;
+            Vector3 endPosition;
             
             if (mImpactTransform != null)
             {
-                startPosition = mImpactTransform.TransformPoint((Vector3) mImpactTarget.LocalPosition + ImpactOffset);
+                endPosition = mImpactTransform.TransformPoint((Vector3) mImpactTarget.LocalPosition + ImpactOffset);
             }
             else if (mTargetStartedAsValid)
             {
-                startPosition = (Vector3) mImpactTarget.Position + ImpactOffset;
+                endPosition = (Vector3) mImpactTarget.Position + ImpactOffset;
             }
             else
             {
@@ -209,7 +209,7 @@ namespace Carbon.Presentation.Unity
                 return; // Error happened, lets just ignore it
             }
             mLine.SetPosition(0, EmissionPoint);
-            mLine.SetPosition(1, startPosition);
+            mLine.SetPosition(1, endPosition);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
