@@ -48,8 +48,8 @@ namespace Carbon.Presentation.Unity
         private FXElement mFXElement;
 
         private Color mLaserColorEndLerp;
-        private float mIntitalStartAlpha;
-        private float mIntitalEndAlpha;
+        private float mInitialStartAlpha;
+        private float mInitialEndAlpha;
         
         private LineRenderer mLine;
         private Transform mImpactTransform;
@@ -149,8 +149,8 @@ namespace Carbon.Presentation.Unity
                 GradientColorKey[] colorKeys = Settings.Gradient.colorKeys;
                 GradientAlphaKey[] alphaKeys = Settings.Gradient.alphaKeys;
                 mLaserColorEndLerp = colorKeys[colorKeys.Length - 1].color;
-                mIntitalStartAlpha = alphaKeys[0].alpha;
-                mIntitalEndAlpha = alphaKeys[alphaKeys.Length - 1].alpha;
+                mInitialStartAlpha = alphaKeys[0].alpha;
+                mInitialEndAlpha = alphaKeys[alphaKeys.Length - 1].alpha;
             }
             
             mImpactTarget = options.EndPoint;
@@ -334,14 +334,14 @@ namespace Carbon.Presentation.Unity
                 Color targetEndColor = Color.Lerp(endColor, mLaserColorEndLerp, Settings.ColorFadeSpeed * (Time.deltaTime * 75));
 
                 mLine.endColor = targetEndColor;
-                mLine.startColor = new Color(targetEndColor.r, targetEndColor.g, targetEndColor.b, mIntitalStartAlpha);
+                mLine.startColor = new Color(targetEndColor.r, targetEndColor.g, targetEndColor.b, mInitialStartAlpha);
                 if (Settings.AlphaFade)
                 {
                     mLaserColorEndLerp.a = Mathf.Lerp(mLaserColorEndLerp.a, 0, Settings.AlphaFadeSpeed * (Time.deltaTime * 75));
                 }
                 else
                 {
-                    mIntitalStartAlpha = Mathf.Lerp(mIntitalStartAlpha, mIntitalEndAlpha, Settings.AlphaFadeSpeed * (Time.deltaTime * 75));
+                    mInitialStartAlpha = Mathf.Lerp(mInitialStartAlpha, mInitialEndAlpha, Settings.AlphaFadeSpeed * (Time.deltaTime * 75));
                 }
             }
         }
