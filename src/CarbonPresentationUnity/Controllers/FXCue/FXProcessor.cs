@@ -56,14 +56,11 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Process(EntitySystem<Pres> entitySystem, float subframeInterpolant, float deltaTime)
         {
-            Action<Entity<Pres>> updatePassiveFXDelegate = mUpdatePassiveFXDelegate;
-            EntitySystem.DispatchProcess(updatePassiveFXDelegate);
+            EntitySystem.DispatchProcess(mUpdatePassiveFXDelegate);
 
-            Action<Entity<Pres>> updateFXPositionDelegate = mUpdateFXPositionDelegate;
-            EntitySystem.DispatchProcess(updateFXPositionDelegate);
+            EntitySystem.DispatchProcess(mUpdateFXPositionDelegate);
 
-            Action<Entity<Pres>> cleanupDespawnedEntitiesDelegate = mCleanupDespawnedEntitiesDelegate;
-            EntitySystem.DispatchProcess(cleanupDespawnedEntitiesDelegate);
+            EntitySystem.DispatchProcess(mCleanupDespawnedEntitiesDelegate);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
