@@ -139,9 +139,9 @@ namespace Carbon.Presentation.Unity
         private void DespawnOldPassiveFX(Entity<Pres> entity, PassiveFXComponent passiveFXComponent, FXViewAttributes attributes, BBIHashSet<BoundFXAttribute> fxToSpawnScratchpad)
         {
             Collection<PassiveFXElement> passiveFXElements = passiveFXComponent.GetPassiveFXElements(attributes);
-            for (int FxIdx = passiveFXElements.Count - 1; FxIdx >= 0; --FxIdx)
+            for (int fxIdx = passiveFXElements.Count - 1; fxIdx >= 0; --fxIdx)
             {
-                PassiveFXElement passiveFXElement = passiveFXElements[FxIdx];
+                PassiveFXElement passiveFXElement = passiveFXElements[fxIdx];
 
                 FXComponent fxComponent = mEntityMapper.GetEntityComponent<FXComponent>(passiveFXElement.FXEntity);
                 FXElement fxElement = mEntityMapper.GetEntityComponent<FXComponent>(passiveFXElement.FXEntity).Element;
@@ -151,7 +151,7 @@ namespace Carbon.Presentation.Unity
                 if (fxToSpawnScratchpad == null || !fxToSpawnScratchpad.Remove(itemFxAttributes))
                 {
                     mFXSpawnerService.DespawnFX(EntitySystem, fxElement);
-                    passiveFXComponent.PassiveFXElements.RemoveAt(FxIdx);
+                    passiveFXComponent.PassiveFXElements.RemoveAt(fxIdx);
                     continue;
                 }
 

@@ -92,8 +92,8 @@ namespace Carbon.Presentation.Unity
             var entity = mEntityMapper[ev.Entity];
             if(EntitySystem.GetComponentContainsLive<ProjectileViewComponent>(entity))
             {
-                ProjectileService mProjectileService = EntitySystem.GetManager<ProjectileService>();
-				if(mProjectileService.TryGetView(entity, out var webView))
+                ProjectileService projectileService = EntitySystem.GetManager<ProjectileService>();
+				if(projectileService.TryGetView(entity, out var webView))
 				{
                     webView.Tail.position = webView.TailBone.ToWorld(webView.TailOffset);
                     webView.LaserPoint.transform.position = ev.NewTargetPosition.ToVector3();

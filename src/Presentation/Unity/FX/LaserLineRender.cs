@@ -262,11 +262,11 @@ namespace Carbon.Presentation.Unity
                 // Calculate the direction displacement vectors.
                 Vector3 forwardDirection = mTransform.forward;
                 Vector3 downDirection = -mTransform.up; 
-                float Speed = (2.5f - (0.5f * Settings.MagnitudeDistanceCurve.Evaluate(distance))) * 5 + //standard speed
+                float speed = (2.5f - (0.5f * Settings.MagnitudeDistanceCurve.Evaluate(distance))) * 5 + //standard speed
                               (Settings.TurbulenceRateInHertz + Settings.TurbulenceRateVariance) *
                               magnitudeBasedOnDistance;
-                forwardDirection *= currentDisplacement * Mathf.Sin((Speed * Mathf.Rad2Deg) * timeDelta);
-                downDirection *= currentDisplacement * Mathf.Cos((Speed * Mathf.Rad2Deg) * timeDelta);
+                forwardDirection *= currentDisplacement * Mathf.Sin((speed * Mathf.Rad2Deg) * timeDelta);
+                downDirection *= currentDisplacement * Mathf.Cos((speed * Mathf.Rad2Deg) * timeDelta);
                 midpoint += (forwardDirection + downDirection);
 
                 // turbulence

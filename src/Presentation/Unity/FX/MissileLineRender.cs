@@ -252,15 +252,15 @@ namespace Carbon.Presentation.Unity
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private object GetPropertyValue(string MemberName, Type type, Component c)
+        private object GetPropertyValue(string memberName, Type type, Component c)
         {
-            FieldInfo field = type.GetField(MemberName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo field = type.GetField(memberName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (field != null)
             {
                 return field.GetValue(c);
             }
 
-            PropertyInfo property = type.GetProperty(MemberName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            PropertyInfo property = type.GetProperty(memberName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (property != null)
             {
                 return property.GetValue(c, null);
