@@ -76,7 +76,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Equals(object o)
         {
-            return o is FXHostPayload fxComponent && Equals(fxComponent);
+            return o is FXHostPayload payload && Equals(payload);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
