@@ -120,7 +120,7 @@ namespace Carbon.Presentation.Unity
 			simToPresEventSystem.AttachHandler<AbilityCollectionComponentAttachedEvent>(AbilityCollectionComponentAttachedEventHandler);
 			simToPresEventSystem.AttachHandler<AbilityCreatedEvent>(AbilityCreatedEventHandler);
 			simToPresEventSystem.AttachHandler<AbilityRemovedEvent>(AbilityRemovedEventHandler);
-			simToPresEventSystem.AttachHandler<AbilityCastedEvent>(OnAbilityCastedEventHanlder);
+			simToPresEventSystem.AttachHandler<AbilityCastedEvent>(OnAbilityCastedEventHandler);
 			simToPresEventSystem.AttachHandler<GroupAbilityStateTransitionEvent>(GroupAbilityStateTransitionEventHandler);
 			simToPresEventSystem.AttachHandler<AbilityAutocastToggledEvent>(AbilityAutocastToggledEventHandler);
 			simToPresEventSystem.AttachHandler<AbilityOrderTransitionEvent>(AbilityOrderTransitionEventHandler);
@@ -138,7 +138,7 @@ namespace Carbon.Presentation.Unity
 		
 			simToPresEventSystem.RemoveHandler<GroupAbilityStateTransitionEvent>(GroupAbilityStateTransitionEventHandler);
 			simToPresEventSystem.RemoveHandler<AbilityAutocastToggledEvent>(AbilityAutocastToggledEventHandler);
-			simToPresEventSystem.RemoveHandler<AbilityCastedEvent>(OnAbilityCastedEventHanlder);
+			simToPresEventSystem.RemoveHandler<AbilityCastedEvent>(OnAbilityCastedEventHandler);
 			simToPresEventSystem.RemoveHandler<AbilityOrderTransitionEvent>(AbilityOrderTransitionEventHandler);
 			simToPresEventSystem.RemoveHandler<EntityLifetimeStageEvent<Pres>>(EntityLifetimeStageEventHandler);
 			simToPresEventSystem.RemoveHandler<EntitySuspensionStateChangedEvent<Pres>>(EntitySuspensionStateChangedEventHandler);
@@ -539,7 +539,7 @@ namespace Carbon.Presentation.Unity
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnAbilityCastedEventHanlder(AbilityCastedEvent ev)
+		private void OnAbilityCastedEventHandler(AbilityCastedEvent ev)
 		{
 			Entity<Pres> presentationEntity = mEntityMapper.GetPresAtID(ev.Entity);
 
