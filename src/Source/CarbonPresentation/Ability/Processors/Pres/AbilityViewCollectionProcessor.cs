@@ -100,11 +100,11 @@ namespace Carbon.Presentation.Unity
 		public override void Process(EntitySystem<Pres> entitySystem, 
 		float subframeInterpolant, float deltaTime)
 		{
-			Collection<Entity<Pres>>.Enumerator abilityEnumerator = entitySystem.GetView<AbilityViewCollectionComponent>().GetEnumerator();
+			Collection<Entity<Pres>>.Enumerator entityEnumerator = entitySystem.GetView<AbilityViewCollectionComponent>().GetEnumerator();
 
-			while (abilityEnumerator.MoveNext())
+			while (entityEnumerator.MoveNext())
 			{
-				ProcessAbilitiesView(abilityEnumerator.Current);
+				ProcessAbilitiesView(entityEnumerator.Current);
 			}
 
 			if(mUpdatedAbilityViews.Count > 0)
