@@ -16,8 +16,7 @@ namespace Carbon.Presentation.Unity
             {
                 var selectableView = SelectableViewComponent.Reserve(selectableViewAttributes);
                 entity.AttachComponent(selectableView);
-                var ev = SelectableViewAttachedEvent.GetEvent(entity);
-                eventSystem.BroadcastEvent(ev);
+                eventSystem.BroadcastEvent(SelectableViewAttachedEvent.GetEvent(entity));
             }
         }
 

@@ -331,8 +331,7 @@ namespace Carbon.Presentation.Unity
         private Vector3 CalcHelixVel()
         {
             Vector3 position = Vector3.zero;
-            Vector3 result = transform.InverseTransformDirection(new Vector3(position.x, Mathf.Sin(360 % m_Settings.RotationRate + mSpiralOffset), Mathf.Cos(360 % m_Settings.RotationRate + mSpiralOffset)));
-            return result;
+            return transform.InverseTransformDirection(new Vector3(position.x, Mathf.Sin(360 % m_Settings.RotationRate + mSpiralOffset), Mathf.Cos(360 % m_Settings.RotationRate + mSpiralOffset)));
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]

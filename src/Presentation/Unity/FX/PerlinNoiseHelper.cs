@@ -26,9 +26,7 @@ namespace Carbon.Presentation.Unity
             float y = Perlin.Noise(axisSampleOffsetY.y + 3.77f * p.x, time);
             float z = Perlin.Noise(axisSampleOffsetZ.y + 3.1f * p2.y, time);
 
-            Vector3 p3 = new Vector3(x, y, z);
-
-            return p3;
+            return new Vector3(x, y, z);
         }
     }
 }

@@ -41,8 +41,7 @@ namespace Carbon.Presentation.Unity
         public static Vector3 WorldToViewportPoint(this Camera cam, Matrix4x4 worldToViewport, Vector3 worldPoint)
         {
 
-            Vector3 screenPoint = worldToViewport.MultiplyPoint(worldPoint);
-            return screenPoint;
+            return worldToViewport.MultiplyPoint(worldPoint);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
