@@ -180,11 +180,11 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CacheComponentsForAsset<T>(AssetAttribute assetAttribute) where T : AssetComponentAttribute
         {
-            if (assetAttribute.TryGetComponents(out T[] cacheStrategyAttributes))
+            if (assetAttribute.TryGetComponents(out T[] components))
             {
                 var assetComponentsMap = GetOrCreateAssetComponentsMap<T>();
 
-                assetComponentsMap.Add(assetAttribute.Asset, cacheStrategyAttributes);
+                assetComponentsMap.Add(assetAttribute.Asset, components);
             }
         }
 
