@@ -270,7 +270,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TryPlayTriggeredSFX(Entity<Pres> entity, TriggeredSFXAttribute triggeredSFX, AudioEventHandle handle)
         {
-            if (air.bsl.IsTrue(triggeredSFX.ShouldPersistAfterKill))
+            if (triggeredSFX.ShouldPersistAfterKill)
             {
                 TryRequestSFX(entity, triggeredSFX.Begin, handle);
             }
@@ -289,7 +289,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TryStopTriggeredSFX(Entity<Pres> entity, TriggeredSFXAttribute triggeredSFX, AudioEventHandle handle)
         {
-            if (air.bsl.IsTrue(triggeredSFX.ShouldPersistAfterKill))
+            if (triggeredSFX.ShouldPersistAfterKill)
             {
                 TryReleaseAudioHandle(entity, handle);
             }
