@@ -345,10 +345,10 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int CountActiveCategoryTag(WwiseShortID categoryID, Func<IAudioObject, bool> predicate = null)
         {
-            IAudioService.AudioEventCategoryInfoGetter infoGetters = mAudioService.CreateInfoGetter().BuildGetter();
-            infoGetters(categoryID, out AudioEventCategoryInfo sinkCategoryInfo);
+            IAudioService.AudioEventCategoryInfoGetter infoGetter = mAudioService.CreateInfoGetter().BuildGetter();
+            infoGetter(categoryID, out AudioEventCategoryInfo categoryInfo);
 
-            return CountEventsInCategorySatisfyingPredicate(sinkCategoryInfo, predicate);
+            return CountEventsInCategorySatisfyingPredicate(categoryInfo, predicate);
         }
 
         /// <summary>
@@ -364,11 +364,11 @@ namespace Carbon.Presentation.Unity
 
             int total = 0;
 
-            foreach (WwiseShortID kCategoryID in tags)
+            foreach (WwiseShortID categoryID in tags)
             {
-                infoGetter(kCategoryID, out AudioEventCategoryInfo listenerInfo);
+                infoGetter(categoryID, out AudioEventCategoryInfo categoryInfo);
 
-                total += CountEventsInCategorySatisfyingPredicate(listenerInfo, predicate);
+                total += CountEventsInCategorySatisfyingPredicate(categoryInfo, predicate);
             }
 
             return total;
