@@ -46,12 +46,12 @@ namespace Carbon.Presentation.Unity {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool EntityIsActiveThisFrameBucket(Entity<Pres> entity) {
-            var frameBucket = entity.GetComponent<AudioViewComponent>();
-            if (frameBucket == null) {
+            var audioViewComponent = entity.GetComponent<AudioViewComponent>();
+            if (audioViewComponent == null) {
                 return false;
             }
 
-            return frameBucket.FrameBucket == mActiveFrameBucket;
+            return audioViewComponent.FrameBucket == mActiveFrameBucket;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
