@@ -180,15 +180,15 @@ namespace Carbon.Presentation.Unity
             
             var audioView = entity.GetComponent<AudioViewComponent>();
             
-            var playingID = audioView?.AudioObject?.PlayingIDs;
+            var playingIDs = audioView?.AudioObject?.PlayingIDs;
 
             var description =$"Id {entity.Id}: ({entity.name})\n";
-            description += $"AudioViewComponent: {playingID is {Length: > 0}}\n";
-            if (playingID is not null)
+            description += $"AudioViewComponent: {playingIDs is {Length: > 0}}\n";
+            if (playingIDs is not null)
             {
-                foreach (var playID in playingID)
+                foreach (var playingID in playingIDs)
                 {
-                    description += $" > playingID : {playID}";
+                    description += $" > playingID : {playingID}";
                 }
             }
             description += "\n";
@@ -201,15 +201,15 @@ namespace Carbon.Presentation.Unity
             
             var speechView = entity.GetComponent<SpeechViewComponent>();
             
-            var playingID = speechView?.SpeechObject?.PlayingIDs;
+            var playingIDs = speechView?.SpeechObject?.PlayingIDs;
 
             var description = $"Id {entity.Id}: ({entity.name})\n";
-            description += $"SpeechViewComponent: {playingID is {Length: > 0}}\n";
-            if (playingID is not null)
+            description += $"SpeechViewComponent: {playingIDs is {Length: > 0}}\n";
+            if (playingIDs is not null)
             {
-                foreach (var playID in playingID)
+                foreach (var playingID in playingIDs)
                 {
-                    description += $" > playingID : {playID}";
+                    description += $" > playingID : {playingID}";
                 }
             }
             description += "\n";
