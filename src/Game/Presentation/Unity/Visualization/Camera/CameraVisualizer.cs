@@ -21,8 +21,8 @@ namespace Carbon.Presentation.Unity
             {
                 return;
             }
-            var bufffer = mCameraService.Settings.LeftOffset;
-            var rect = new Rect(Screen.width * bufffer, Screen.height * bufffer, Screen.width * (1 - bufffer * 2), Screen.height * (1 - bufffer * 2));
+            var buffer = mCameraService.Settings.LeftOffset;
+            var rect = new Rect(Screen.width * buffer, Screen.height * buffer, Screen.width * (1 - buffer * 2), Screen.height * (1 - buffer * 2));
             DrawScreenRect(rect, Color.red);
         }
 
