@@ -182,7 +182,7 @@ namespace Carbon.Presentation.Unity
             }
 
             channel.ActiveControlSources.Add(controlSource);
-            var controlSourceRect = channel.SpatialGrid.AddControlSource(controlSource);
+            channel.SpatialGrid.AddControlSource(controlSource);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -233,10 +233,9 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RemoveControlSourceFromChannel(ControlSourceChannel channel, AudioParameterControlSource controlSource)
         {
-            var controlSourceCopy = controlSource;
             channel.ActiveControlSources.Remove(controlSource);
             this.mControlSourcePool.ReleaseAndRemove(controlSource);
-            channel.SpatialGrid.RemoveControlSource(controlSourceCopy, controlSourceCopy.SpatialGridRect);
+            channel.SpatialGrid.RemoveControlSource(controlSource, controlSource.SpatialGridRect);
         }
 
 #region Service Setup and Dependency binding
