@@ -227,10 +227,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnSpeechRequestEvent(SpeechRequestEvent ev)
         {
-            var eventAndFileTags = ev.Tags;
-            var speaker = ev.Speaker;
-            var callback = ev.Callback;
-            RequestSpeech(eventAndFileTags, speaker, callback);
+            RequestSpeech(ev.Tags, ev.Speaker, ev.Callback);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -315,9 +312,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnAudioViewRemovedEvent(AudioViewRemovedEvent ev)
         {
-            var presEntity = ev.Entity;
-
-            mAudioService.CancelSpeech(presEntity);
+            mAudioService.CancelSpeech(ev.Entity);
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
