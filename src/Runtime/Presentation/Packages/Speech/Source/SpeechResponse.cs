@@ -44,9 +44,9 @@ namespace Carbon.Presentation.Speech
             response.TagBindings = response.TagBindings ?? new TagBindings(bindings.Count);
 
             // Create bindings for all unique bindings
-            for (int count = 0; count < bindings.Count; ++count)
+            for (int i = 0; i < bindings.Count; ++i)
             {
-                TagBindingAttributes attributes = bindings[count];
+                TagBindingAttributes attributes = bindings[i];
 
                 ContextSlot slot = attributes.Slot;
                 WwiseShortID tagKey = attributes.Tag.WwiseID;
@@ -80,9 +80,9 @@ namespace Carbon.Presentation.Speech
             {
                 conditions = new Collection<ICondition>(attributes.Conditions.Count);
 
-                for (int count = 0; count < attributes.Conditions.Count; ++count)
+                for (int i = 0; i < attributes.Conditions.Count; ++i)
                 {
-                    Reference<Carbon.Audio.Unity.StimulusResponse.ConditionAttributesBase> conditionRef = attributes.Conditions[count];
+                    Reference<Carbon.Audio.Unity.StimulusResponse.ConditionAttributesBase> conditionRef = attributes.Conditions[i];
 
                     ICondition condition = conditionRef.Create;
                     Assert.IsNotNull(condition);
@@ -104,9 +104,9 @@ namespace Carbon.Presentation.Speech
 
             if (attributes.SharedBindings != null)
             {
-                for (int count = 0; count < attributes.SharedBindings.Count; ++count)
+                for (int i = 0; i < attributes.SharedBindings.Count; ++i)
                 {
-                    CreateBindingsFromAttributes(attributes.SharedBindings[count].Material.Bindings, response);
+                    CreateBindingsFromAttributes(attributes.SharedBindings[i].Material.Bindings, response);
                 }
             }
 
