@@ -15,53 +15,53 @@ namespace Carbon.Presentation.Unity
         [RequiredReference]
         public Reference<EntityBlueprint> MusicEntityBlueprint
         {
-            get { return BackingField_MusicEntityBlueprint; }
-            set { BackingField_MusicEntityBlueprint = value; }
+            get { return mMusicEntityBlueprint; }
+            set { mMusicEntityBlueprint = value; }
         }
-        private Reference<EntityBlueprint> BackingField_MusicEntityBlueprint;
+        private Reference<EntityBlueprint> mMusicEntityBlueprint;
 
         [PropertyMetadata(true, "Ambience Object Blueprint", "Audio", "Blueprint to create as the session's Ambience object")]
         [RequiredReference]
         public Reference<EntityBlueprint> AmbienceEntityBlueprint
         {
-            get { return BackingField_AmbienceEntityBlueprint; }
-            set { BackingField_AmbienceEntityBlueprint = value; }
+            get { return mAmbienceEntityBlueprint; }
+            set { mAmbienceEntityBlueprint = value; }
         }
-        private Reference<EntityBlueprint> BackingField_AmbienceEntityBlueprint;
+        private Reference<EntityBlueprint> mAmbienceEntityBlueprint;
 
         [PropertyMetadata(true, "NIS Object Blueprint", "Audio", "Blueprint to create as the session's NIS object")]
         [RequiredReference]
         public Reference<EntityBlueprint> NISEntityBlueprint
         {
-            get { return BackingField_NISEntityBlueprint; }
-            set { BackingField_NISEntityBlueprint = value; }
+            get { return mNISEntityBlueprint; }
+            set { mNISEntityBlueprint = value; }
         }
-        private Reference<EntityBlueprint> BackingField_NISEntityBlueprint;
+        private Reference<EntityBlueprint> mNISEntityBlueprint;
 
         [PropertyMetadata(true, "Ops Object Blueprint", "Audio", "Blueprint to create as the session's Ops object")]
         [RequiredReference]
         public Reference<EntityBlueprint> OpsEntityBlueprint
         {
-            get { return BackingField_OpsEntityBlueprint; }
-            set { BackingField_OpsEntityBlueprint = value; }
+            get { return mOpsEntityBlueprint; }
+            set { mOpsEntityBlueprint = value; }
         }
-        private Reference<EntityBlueprint> BackingField_OpsEntityBlueprint;
+        private Reference<EntityBlueprint> mOpsEntityBlueprint;
 
         [PropertyMetadata(true, "Speech Responses", "Audio", "Global Speech Responses")]
         public Collection<Reference<SpeechResponseAttributes>> SpeechResponses
         {
-            get { return BackingField_SpeechResponses; }
-            set { BackingField_SpeechResponses = value; }
+            get { return mSpeechResponses; }
+            set { mSpeechResponses = value; }
         }
-        Collection<Reference<SpeechResponseAttributes>> BackingField_SpeechResponses;
+        Collection<Reference<SpeechResponseAttributes>> mSpeechResponses;
 
         [PropertyMetadata(true, "Audio Tag Map", "Audio", "Audio Tag to RTPCs")]
         public TagMapAttributes AudioTagMap
         {
-            get { return BackingField_AudioTagMap; }
-            set { BackingField_AudioTagMap = value; }
+            get { return mAudioTagMap; }
+            set { mAudioTagMap = value; }
         }
-        TagMapAttributes BackingField_AudioTagMap = null;
+        TagMapAttributes mAudioTagMap = null;
 
         [PropertyMetadata(true, "Music Stimulus Update Rate", "Audio", "Seconds between the music update stimuli")]
         public Carbon.Core.Numerics.Q64.Real MusicStimulusUpdateRate { get; set; } = Carbon.Core.Numerics.Q64.Real.One;
