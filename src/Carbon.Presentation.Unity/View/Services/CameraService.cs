@@ -30,7 +30,7 @@ namespace Carbon.Presentation.Unity
         public Camera ActiveCamera => mCinemachineBrain.OutputCamera;
         public Camera DecoratorCamera => mSettings.DecoratorCamera;
 
-        const float kDefaultCameraZoomKey = 1.0f;
+        const float kDefaultCameraZoom = 1.0f;
         const KeyCode kResetCameraZoomKey = KeyCode.Backslash;
 
         public VirtualCameraSettings VirtualCameras => mSettings.VirtualCameras;
@@ -323,7 +323,7 @@ namespace Carbon.Presentation.Unity
                 if (keyCode != kResetCameraZoomKey)
                     return;
 
-                mDesiredFreeLookYValue = kDefaultCameraZoomKey;
+                mDesiredFreeLookYValue = kDefaultCameraZoom;
             }
         }
 
