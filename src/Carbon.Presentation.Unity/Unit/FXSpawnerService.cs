@@ -99,9 +99,9 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TrySpawnBoundFX(Entity<Pres> forEntity, BoundFXAttribute fxBinding)
         {
-            var presModel = forEntity.ComponentOfType<CharacterDataView>();
+            var characterDataView = forEntity.ComponentOfType<CharacterDataView>();
 
-            TrySpawnBoundFX(forEntity, fxBinding, forEntity.GetPosition() + presModel.FXJoints[fxBinding.AnchorFx].Offset,
+            TrySpawnBoundFX(forEntity, fxBinding, forEntity.GetPosition() + characterDataView.FXJoints[fxBinding.AnchorFx].Offset,
                 1f, Color.white, Vector3.zero, Quaternion.identity);
         }
 
@@ -114,8 +114,8 @@ namespace Carbon.Presentation.Unity
                 return;
             }
 
-            var presModel = forEntity.ComponentOfType<CharacterDataView>();
-            TrySpawnBoundFX(forEntity, fxBinding, forEntity.GetPosition() + presModel.FXJoints[fxBinding.AnchorFx].Offset, spawnOptions.Scale,
+            var characterDataView = forEntity.ComponentOfType<CharacterDataView>();
+            TrySpawnBoundFX(forEntity, fxBinding, forEntity.GetPosition() + characterDataView.FXJoints[fxBinding.AnchorFx].Offset, spawnOptions.Scale,
                 Color.white, Vector3.zero, Quaternion.identity, spawnOptions.IsBone ? fxBinding.BoneIndex : 0, spawnOptions.IsStealthed, spawnOptions.AssetContextHook);
         }
 
@@ -181,9 +181,9 @@ namespace Carbon.Presentation.Unity
 
                         // It could be a live fx target
                         if (endPoint.TryGetEntityWriteableAttribute(PresAttributes.ActiveFXColor,
-                            out FXColorComponent neutralToolcolor))
+                            out FXColorComponent neutralComponentTint))
                         {
-                            mFXSpawner.TrySpawnOrAssignBoundFX(forEntity, fxBinding, endPoint, neutralToolcolor, extraScale,
+                            mFXSpawner.TrySpawnOrAssignBoundFX(forEntity, fxBinding, endPoint, neutralComponentTint, extraScale,
                                 extraTint, additionalOffset, additionalRotation, boneIndexToBind, ignoreStealthVisibility, assetContextHook);
                         }
                         return;
