@@ -155,7 +155,7 @@ namespace Carbon.Presentation.Unity
             {
                 case FxTeamColoringMethod.UnassignedTeamColorDefaultToGreyTeam:
                     mFXSpawner.TrySpawnOrAssignBoundFX(forEntity, fxBinding, endPoint,
-                        TeamColorConstants.AssignTeamColorAssuagedToGreyteamForMissingTeamColor,
+                        TeamColorConstants.AssignGreyTeamColorForMissingTeamColor,
                         extraScale, extraTint, additionalOffset, additionalRotation, boneIndexToBind, ignoreStealthVisibility, assetContextHook);
                     return;
                 case FxTeamColoringMethod.StrictlyEnemyTeam:

@@ -22,6 +22,6 @@ namespace Carbon.Presentation.Unity
         public static readonly FxAssignTeamColor AssignAlliedTeamColor = new FxAssignTeamColor { TeamColor = new Color(0.2f, 0.5f, 1f) };
         public static readonly FxAssignTeamColor AssignEnemyTeamColor = new FxAssignTeamColor { TeamColor = new Color(1f, 0.2f, 0.2f) };
         public static readonly FxAssignTeamColor AssignNeutralTeamColor = new FxAssignTeamColor { TeamColor = new Color(0.8f, 0.8f, 0.8f) };
-        public static readonly FxAssignTeamColor AssignTeamColorAssuagedToGreyteamForMissingTeamColor = new FxAssignTeamColor { TeamColor = new Color(0.5f, 0.5f, 0.5f) };
+        public static readonly FxAssignTeamColor AssignGreyTeamColorForMissingTeamColor = new FxAssignTeamColor { TeamColor = new Color(0.5f, 0.5f, 0.5f) };
     }
 }
