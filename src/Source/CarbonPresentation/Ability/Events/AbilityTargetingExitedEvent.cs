@@ -26,14 +26,14 @@ namespace Carbon.Presentation.Unity
 		public IAbilityTargetingRequester RequestedBy
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get => mRequested;
+			get => mRequestedBy;
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			private set => mRequested = value;
+			private set => mRequestedBy = value;
 		}
 		
 		private Entity<Pres> mIssuingCommander;
 		private AbilityAttributes mAbility;
-		private IAbilityTargetingRequester mRequested;
+		private IAbilityTargetingRequester mRequestedBy;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static AbilityTargetingExitedEvent GetEvent(Entity<Pres> issuingCommander, AbilityAttributes ability, IAbilityTargetingRequester requestedBy)
@@ -46,7 +46,7 @@ namespace Carbon.Presentation.Unity
 		{
 			mIssuingCommander = default;
 			mAbility = default;
-			mRequested = default;
+			mRequestedBy = default;
 		}
 	}
 }
