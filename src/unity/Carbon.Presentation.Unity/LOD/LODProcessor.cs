@@ -16,7 +16,7 @@ namespace Carbon.Presentation.Unity
 {
     public sealed class LODProcessor : PresentationProcessor, IUse<LocalCommanderService>
     {
-        private const string kLODProcesorSystemName = "LODComponents";
+        private const string kLODProcessorSystemName = "LODComponents";
         private readonly EntityMap<Sim, Pres> mEntityMapper;
         private readonly IEventSystem mPresentationEventSystem;
         private readonly ICommandScheduler mCommandScheduler;
@@ -94,7 +94,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Process(EntitySystem<Pres> entitySystem, float subframeInterpolant, float deltaTime)
         {
-            Profiler.BeginSample(kLODProcesorSystemName);
+            Profiler.BeginSample(kLODProcessorSystemName);
 
             foreach (var entity in mTokenToEntityMap.Values)
             {
@@ -208,11 +208,11 @@ namespace Carbon.Presentation.Unity
                 mTokenToEntityMap[token] = entity;
             }
 
-            var vizualizerAnimdriven = instance.GetComponent<AnimDrivenVisualizer>();
+            var animDrivenVisualizer = instance.GetComponent<AnimDrivenVisualizer>();
 
-            if (vizualizerAnimdriven != null)
+            if (animDrivenVisualizer != null)
             {
-                vizualizerAnimdriven.PresEntity = entity;
+                animDrivenVisualizer.PresEntity = entity;
             }
 
             UpdateCameraFrustrumForEntity(entity);
