@@ -40,7 +40,7 @@ namespace Carbon.Presentation.Speech
             obj.RespondsToStimulus = attributes.RespondsToStimulus.Value;
             obj.AudioEvent = (WwiseShortID)attributes.AudioEvent;
 
-            var provider = ((Reference<PresEntityProviderAttributesBase>)attributes.FindSpeaker).ReferenceObject as IFactory<IPresEntityProvider>;
+            var provider = attributes.FindSpeaker.ReferenceObject as IFactory<IPresEntityProvider>;
             obj.Speaker = provider != null ?
                 provider.Create() :
                 new RelativeEntityProvider(slot: ContextSlot.Instigator, relationType: RelativeEntityProvider.RelationType.Self);
