@@ -76,8 +76,7 @@ namespace Carbon.Presentation.Unity
                 return null;
             }
 
-            var entity = mEntityMaker.SetUpEntity(blueprint, new PresCreationPayload(true, false));
-            return entity;
+            return mEntityMaker.SetUpEntity(blueprint, new PresCreationPayload(true, false));
         }
         public void StopGame()
         {

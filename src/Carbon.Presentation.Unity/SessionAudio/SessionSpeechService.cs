@@ -28,8 +28,7 @@ namespace Carbon.Presentation.Unity
         {
             if (OpsEntity == null)
             {
-                var entity = mEntityMaker.SetUpEntity(mGlobalAudioAttributes.OpsEntityBlueprint, new PresCreationPayload(true, false));
-                OpsEntity = entity;
+                OpsEntity = mEntityMaker.SetUpEntity(mGlobalAudioAttributes.OpsEntityBlueprint, new PresCreationPayload(true, false));
             }
             else
             {

@@ -159,9 +159,7 @@ namespace Carbon.Presentation.Unity
                         extraScale, extraTint, additionalOffset, additionalRotation, boneIndexToBind, ignoreStealthVisibility, assetContextHook);
                     return;
                 case FxTeamColoringMethod.StrictlyEnemyTeam:
-                    FxAssignTeamColor teamColoring = TeamColorConstants.AssignEnemyTeamColor;
-
-                    mFXSpawner.TrySpawnOrAssignBoundFX(forEntity, fxBinding, endPoint, teamColoring, extraScale,
+                    mFXSpawner.TrySpawnOrAssignBoundFX(forEntity, fxBinding, endPoint, TeamColorConstants.AssignEnemyTeamColor, extraScale,
                         extraTint, additionalOffset, additionalRotation, boneIndexToBind, ignoreStealthVisibility, assetContextHook);
 
                     // It could be a live fx target
@@ -175,8 +173,7 @@ namespace Carbon.Presentation.Unity
                     return;
                 case FxTeamColoringMethod.StrictlyNeutralTeam:
                     {
-                        FxAssignTeamColor neutralTeamColoring = TeamColorConstants.AssignNeutralTeamColor;
-                        mFXSpawner.TrySpawnOrAssignBoundFX(forEntity, fxBinding, endPoint, neutralTeamColoring,
+                        mFXSpawner.TrySpawnOrAssignBoundFX(forEntity, fxBinding, endPoint, TeamColorConstants.AssignNeutralTeamColor,
                             extraScale, extraTint, additionalOffset, additionalRotation, boneIndexToBind, ignoreStealthVisibility, assetContextHook);
 
                         // It could be a live fx target

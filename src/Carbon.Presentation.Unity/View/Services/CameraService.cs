@@ -210,10 +210,8 @@ namespace Carbon.Presentation.Unity
                 ScreenResolution.AspectRatio,
                 ActiveCamera.nearClipPlane, ActiveCamera.farClipPlane);
 
-            var screenMatrix =
+            WorldToScreenMatrix =
                 GL.GetGPUProjectionMatrix(projectionMatrix, false) * ActiveCamera.worldToCameraMatrix;
-
-            WorldToScreenMatrix = screenMatrix;
         }
 
         private void UpdateMousePan()

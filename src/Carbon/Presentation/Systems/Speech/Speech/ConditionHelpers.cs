@@ -19,9 +19,7 @@ namespace Carbon.Presentation.Speech
                     continue;
                 }
 
-                var condition = factory.Create();
-
-                conditions.Add(condition);
+                conditions.Add(factory.Create());
             }
         }
 

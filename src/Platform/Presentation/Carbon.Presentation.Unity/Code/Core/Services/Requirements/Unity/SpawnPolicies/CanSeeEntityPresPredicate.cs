@@ -36,8 +36,7 @@ namespace Carbon.Presentation.Unity
                 entityRadius = shapeAttributes.Radius; 
             }
             
-            Entity<Pres> sightReceiver = this.mSpottable;
-            var entityCircle = new Circle(UnityVectorHelper.PresVector3ToSimVector2(sightReceiver.GetComponent<Pres, TransformComponent>(ComponentBase<Pres, TransformComponent>.ComponentID).Transform.position), entityRadius);
+            var entityCircle = new Circle(UnityVectorHelper.PresVector3ToSimVector2(this.mSpottable.GetComponent<Pres, TransformComponent>(ComponentBase<Pres, TransformComponent>.ComponentID).Transform.position), entityRadius);
             
             return DistancePresChecks.EdgeToEdge.InRange2D(entity, entityCircle, sightRange);
         }
