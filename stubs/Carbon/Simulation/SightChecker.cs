@@ -119,7 +119,7 @@ namespace Carbon.Simulation
         protected readonly Dictionary<EntityId, CommanderRef> mCommanderToObserverMap = new Dictionary<EntityId, CommanderRef>();
         protected ComponentRepository<T> mCompRepository;
 
-        protected int OBserverCount
+        protected int ObserverCount
         {
             get { return mObservers.Count; }
         }

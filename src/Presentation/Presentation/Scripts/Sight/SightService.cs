@@ -79,7 +79,7 @@ namespace Carbon.Presentation.Unity
             bool visibleToAll = !entity.Has<VisibleToCommanderSightAccess>() && !mAreVisibilityRulesEnabled;
             var visibilityArray = visibleToAll ? null : entity.GetOptional<VisibleToCommanderSightAccess>()?.Commanders;
 
-            for (int observerIndex = OBserverCount - 1; observerIndex >= 0; observerIndex--)
+            for (int observerIndex = ObserverCount - 1; observerIndex >= 0; observerIndex--)
             {
                 var observer = GetObserver(observerIndex);
 
@@ -186,7 +186,7 @@ namespace Carbon.Presentation.Unity
         public Carbon.Core.Collections.Collection<EntityId> GetVisionEmitterIds(Entity<Pres> player, Entity<Pres> entity)
         {
             var emitterIds = new Carbon.Core.Collections.Collection<EntityId>();
-            for (int observerIndex = OBserverCount - 1; observerIndex >= 0; observerIndex--)
+            for (int observerIndex = ObserverCount - 1; observerIndex >= 0; observerIndex--)
             {
                 var observer = GetObserver(observerIndex);
                 if (ObserverSees(observer, entity))
@@ -201,7 +201,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ProvidesVisionOnEntity(Entity<Pres> visionProvider, Entity<Pres> visionReceiver)
         {
-            for (int observerIndex = OBserverCount - 1; observerIndex >= 0; observerIndex--)
+            for (int observerIndex = ObserverCount - 1; observerIndex >= 0; observerIndex--)
             {
                 if (GetObserver(observerIndex) == visionProvider)
                 {
