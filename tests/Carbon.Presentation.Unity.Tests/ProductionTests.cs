@@ -41,7 +41,7 @@ namespace Carbon.Presentation.Unity.Tests
 
             Bootstrap.PresEventSystem.Broadcast(EntityAddToProductionQueueEvent.GetEvent(simFactory.ID, 0, 7));
             Bootstrap.PresEventSystem.Broadcast(ProductionStartedEvent<Sim>.GetEvent(simFactory.ID, 0, 7));
-            Assert.Equal(new[] { 7, -1, -1 }, queue.Items.Select(item => item.ProductionItemID));
+            Assert.Equal(new[] { 7, ProductionComponent.kInvalidProductionItemID, ProductionComponent.kInvalidProductionItemID }, queue.Items.Select(item => item.ProductionItemID));
 
             Bootstrap.PresEventSystem.Broadcast(ProductionProgressUpdatedEvent.GetEvent(simFactory.ID, 0, 0, 0.5f));
             Assert.Equal(0.5f, queue.Items[0].ProgressNoSubframe);
@@ -56,7 +56,7 @@ namespace Carbon.Presentation.Unity.Tests
             Assert.Equal(0.75f, queue.Items[1].Progress);
 
             Bootstrap.PresEventSystem.Broadcast(ProductionFinishedEvent<Sim>.GetEvent(simFactory.ID, 0));
-            Assert.Equal(-1, queue.Items[0].ProductionItemID);
+            Assert.Equal(ProductionComponent.kInvalidProductionItemID, queue.Items[0].ProductionItemID);
             Assert.Equal(3, queue.Items.Count);
         }
 
