@@ -233,7 +233,6 @@ namespace Carbon.Core.Entities
             ForEachActiveEntity(process);
         }
 
-        // A component that is a destroyed engine object is no longer live.
         // The live entities that hold a component of type C.
         public Collections.Collection<Entity<T>> GetView<C>()
         {
@@ -246,6 +245,7 @@ namespace Carbon.Core.Entities
             return view;
         }
 
+        // A component that is a destroyed engine object is no longer live.
         public bool GetComponentContainsLive<C>(Entity<T> entity) { return entity.TryGetComponent(out C component) && !(component is UnityEngine.Object engineObject && engineObject == null); }
         public C GetComponent<C>(Entity<T> entity) { return entity.GetComponent<C>(); }
 
