@@ -138,7 +138,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ShowViewEventHandler(ShowViewEvent ev)
         {
-            UpdateCameraFrustrumForEntity(ev.ViewController);
+            UpdateCameraFrustumForEntity(ev.ViewController);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -150,7 +150,7 @@ namespace Carbon.Presentation.Unity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HideViewEventHandler(HideViewEvent ev)
         {
-            UpdateCameraFrustrumForEntity(ev.ViewController);
+            UpdateCameraFrustumForEntity(ev.ViewController);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -161,7 +161,7 @@ namespace Carbon.Presentation.Unity
                 return;
             }
 
-            UpdateCameraFrustrumForEntity(ev.Entity);
+            UpdateCameraFrustumForEntity(ev.Entity);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -215,7 +215,7 @@ namespace Carbon.Presentation.Unity
                 animDrivenVisualizer.PresEntity = entity;
             }
 
-            UpdateCameraFrustrumForEntity(entity);
+            UpdateCameraFrustumForEntity(entity);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -242,7 +242,7 @@ namespace Carbon.Presentation.Unity
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateCameraFrustrumForEntity(Entity<Pres> entity)
+        private void UpdateCameraFrustumForEntity(Entity<Pres> entity)
         {
             var commanderOk = mLocalCommanderService.TryGetLocalCommander(out var localCommander);
 
@@ -351,7 +351,7 @@ namespace Carbon.Presentation.Unity
             if (frustumVisibility)
             {
                 AddEntityInCameraFrustum(entity);
-                UpdateCameraFrustrumForEntity(entity);
+                UpdateCameraFrustumForEntity(entity);
             }
             else
             {
